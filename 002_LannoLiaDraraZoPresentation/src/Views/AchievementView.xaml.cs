@@ -1,0 +1,130 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using System.Waf.Applications;
+using System.Windows;
+using System.Windows.Controls;
+using LannoLia.DraraZo.Applications.Properties;
+using LannoLia.DraraZo.Applications.Views;
+using LannoLia.DraraZo.Presentation.Properties;
+
+
+namespace LannoLia.DraraZo.Presentation.Views
+{
+    /// <summary>
+    /// AchievementView.xaml 的交互逻辑
+    /// </summary>
+    [Export(typeof(IAchievementView))]
+    public partial class AchievementView : UserControl, IAchievementView
+    {
+        /// <summary>
+        /// The initial Result of ShowDialog
+        /// </summary>
+        private bool? DResult = false;
+
+        /// <summary>
+        /// True, if Hide() or Close() was called.
+        /// </summary>
+        private bool _hideRequest = false;
+
+
+        private UIElement _parent;
+        public AchievementView()
+        {
+            InitializeComponent();
+        }
+        /// <summary>
+        /// Set the parent element which is re-enabled when the dialog is closed or hidden.
+        /// </summary>
+        /// <param name="parent">Window for dialog</param>
+        public void SetParent(UIElement parent)
+        {
+            _parent = parent;
+        }
+        /// <summary>
+        /// Shows dialog
+        /// </summary>
+        /// <returns>DialogResult</returns>
+        public bool? ShowDialog()
+        {
+            DResult = false;
+            _hideRequest = false;
+            return DResult;
+        }
+
+
+        /// <summary>
+        /// Close the Dialog
+        /// </summary>
+        public void Close()
+        {
+            _hideRequest = true;
+            _parent.IsEnabled = true;
+
+        }
+
+        /// <summary>
+        /// Hide the dialog.
+        /// </summary>
+        public void Hide()
+        {
+            _hideRequest = true;
+            _parent.IsEnabled = true;
+        }
+
+        /// <summary>
+        /// Gets the string associated with the specified name.
+        /// </summary>
+        /// <param name="resourceName">Name of string resource.</param>
+        /// <returns>Value of resource</returns>
+        public string GetResourceStringByName(String resourceName, params object[] args)
+        {
+            string resourceString = string.Empty;
+
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(Settings.Default.Language.Name);
+            resourceString = string.Format(Properties.Resources.ResourceManager.GetString(resourceName, System.Globalization.CultureInfo.CurrentUICulture), args);
+            return resourceString;
+        }
+
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/DraraZo;component/views/achievementview.xaml", System.UriKind.Relative);
+
+#line 1 "..\..\Views\AchievementView.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+
+#line default
+#line hidden
+        }
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never), System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
+        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
+        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            this._contentLoaded = true;
+        }
+
+        object IView.DataContext
+        {
+            get { return DataContext; }
+            set { DataContext = value; }
+        }
+        private bool _contentLoaded;
+    }
+}
