@@ -12,12 +12,12 @@ internal partial class Module1 {
         double num;
         switch (param->kernel_type) {
             case 0:
-                return bsu(x, y);
+                return Dot(x, y);
 
             case 1:
                 double num2;
                 int degree = param->degree;
-                double num3 = bsu(x, y) * param->gamma + param->coef0;
+                double num3 = Dot(x, y) * param->gamma + param->coef0;
                 num2 = 1.0;
                 int num4 = degree;
                 if (degree > 0) {
@@ -67,7 +67,7 @@ internal partial class Module1 {
                 return Math.Exp(-(param->gamma * num));
 
             case 3:
-                return tanh((bsu(x, y) * param->gamma) + param->coef0);
+                return Math.Tanh((Dot(x, y) * param->gamma) + param->coef0);
 
             case 4:
                 // y[0].value is used as a position within row x, so x must have more entries than
@@ -75,13 +75,13 @@ internal partial class Module1 {
                 return x[(int) y[0].value].value;
 
             case 5:
-                return ((1.0 - bsw(x, y)) - bsw(x, y));
+                return ((1.0 - ChiSquareDistance(x, y)) - ChiSquareDistance(x, y));
 
             case 6:
-                return bsv(x, y);
+                return HarmonicSum(x, y);
 
             case 7:
-                return Math.Exp(-(bsw(x, y) * param->gamma));
+                return Math.Exp(-(ChiSquareDistance(x, y) * param->gamma));
 
             // An unrecognised kernel_type yields 0.0 rather than an error.
             default:

@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+
+namespace LannoLia.DraraZo.Domain
+{
+    // Лицо, найденное на медиафайле
+    [DataContract]
+    public class Face
+    {
+        [DataMember]
+        [System.ComponentModel.DataAnnotations.Key]
+        [System.ComponentModel.DataAnnotations.Schema.DatabaseGenerated(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity)]
+        public int Id { get; set; }
+
+        [DataMember]
+        public int MediaId { get; set; }
+
+        // "Идентификатор лица для распознавания"
+        [DataMember]
+        [System.ComponentModel.DataAnnotations.MaxLength(100)]
+        public string FaceIdString { get; set; }
+    }
+}

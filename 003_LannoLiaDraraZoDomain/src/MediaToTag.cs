@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace LannoLia.DraraZo.Domain
+{
+    // Связь медиафайла с тэгом
+    [DataContract]
+    public class MediaToTag
+    {
+        [DataMember]
+        [System.ComponentModel.DataAnnotations.Key]
+        [System.ComponentModel.DataAnnotations.Schema.DatabaseGenerated(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity)]
+        public int Id { get; set; }
+
+        [DataMember]
+        public int MediaId { get; set; }
+
+        [DataMember]
+        public int TagId { get; set; }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+// The libsvm and detector value types of this module. Only the fields the code reads are
+// declared; the others stay opaque.
+
+[StructLayout(LayoutKind.Sequential, Size=16), NativeCppClass]
+internal struct svm_node {
+    public int index;
+    public double value;
+}
+
+[NativeCppClass]
+internal struct svm_parameter {
+    public int svm_type;
+    public int kernel_type;
+    public int degree;
+    public double gamma;
+    public double coef0;
+}
+
+[NativeCppClass]
+internal struct svm_model {
+    public svm_parameter param;
+    public int nr_class;
+}
+
+[NativeCppClass]
+internal unsafe struct SVC_Q {
+    public double* QD;
+}
+
+[NativeCppClass]
+internal unsafe struct ONE_CLASS_Q {
+    public double* QD;
+}
+
+[NativeCppClass]
+internal unsafe struct SVR_Q {
+    public double* QD;
+}
+
+[StructLayout(LayoutKind.Sequential, Size=20), NativeCppClass]
+internal struct Cache {
+    [StructLayout(LayoutKind.Sequential, Size=16), NativeCppClass]
+    internal struct head_t {
+    }
+}
+
+[StructLayout(LayoutKind.Sequential, Size=8), NativeCppClass]
+internal struct PetValidator {
+}
