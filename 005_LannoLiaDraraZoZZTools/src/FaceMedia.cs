@@ -5,9 +5,7 @@ using LannoLia.DraraZo.Applications.Common;
 using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
-using LannoLia.DraraZo.Applications.Interface;
 using LannoLia.DraraZo.Applications.Services;
-using LannoLia.DraraZo.Applications.ZZTools;
 using LannoLia.DraraZo.Domain;
 using LannoLia.DraraZo.ZZTools.Services;
 
@@ -141,7 +139,7 @@ namespace LannoLia.DraraZo.ZZTools
                 int num = tag.GetFaceCount();
                 if (num > 0 && num % 5 == 0)
                 {
-                  _detective.AddTaskFaceModelsTraining(_zzToolsCommonService.GetFaceIdByFaceIds(tag.GetFaceList()), tag.TagId);
+                  _detective.AddTaskFaceModelsTraining(_zzToolsCommonService.GetFaceIdByFaceIds(tag.GetFaceId()), tag.TagId);
                 }
               }
             }

@@ -551,15 +551,15 @@ namespace LannoLia.DraraZo.ZZTools
                 SmartAlbum smartAlbum;
 
                 // Each collection is a comma-joined list of tag ids for one operation. For
-                // example, Add items with tag ids 3 and 7 give "3,7", and no Clarify items give
+                // example, Include items with tag ids 3 and 7 give "3,7", and no Clarify items give
                 // "".
                 smartAlbum = new SmartAlbum
                 {
                     Name = name,
                     Path = "SmartAlbum",
-                    SearchCollection = GetLBPHString(searchItemElements, SearchOperation.Add),
+                    SearchCollection = GetLBPHString(searchItemElements, SearchOperation.Include),
                     ClarifyCollection = GetLBPHString(searchItemElements, SearchOperation.Clarify),
-                    ExcludeCollection = GetLBPHString(searchItemElements, SearchOperation.Except)
+                    ExcludeCollection = GetLBPHString(searchItemElements, SearchOperation.Exclude)
                 };
 
                 // The in-memory element is added only when the database insert reports success, so
@@ -815,10 +815,10 @@ namespace LannoLia.DraraZo.ZZTools
                             _scanMedia.FileScan(new FileInfo(path), RatioFiles.Part, StateFiles.Continue);
                         }
                         break;
-                    // Stop and pause here go through StopCore and PauseCore, while ZZToolsScanStop
+                    // Stop and pause here go through StopChiefCore and PauseCore, while ZZToolsScanStop
                     // and ZZToolsScanPause use Stop and Pause.
                     case ScanState.Stop:
-                        _scanCore.StopCore();
+                        _scanCore.StopChiefCore();
                         break;
                     case ScanState.Pause:
                         _scanCore.PauseCore(true);

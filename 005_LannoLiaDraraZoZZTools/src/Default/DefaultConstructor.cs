@@ -6,7 +6,6 @@ using System.IO;
 using LannoLia.DraraZo.Applications.Common;
 using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
-using LannoLia.DraraZo.Applications.Interface;
 using LannoLia.DraraZo.Applications.Resources.Category;
 using LannoLia.DraraZo.Applications.Resources.Tags;
 using LannoLia.DraraZo.Applications.Services;

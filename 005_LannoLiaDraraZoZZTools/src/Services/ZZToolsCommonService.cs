@@ -421,7 +421,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
 
                 // Only image extensions are kept. A null or missing extension, or any other type,
                 // returns null and adds nothing.
-                if (!CrawlerService.ExtentionFilters.ImageExtensions.Contains(extension))
+                if (!Applications.Common.CrawlerService.ExtentionFilters.ImageExtensions.Contains(extension))
                 {
                     return null;
                 }
@@ -471,7 +471,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
                         extension = extension.ToLower();
                     }
 
-                    if (!CrawlerService.ExtentionFilters.ImageExtensions.Contains(extension))
+                    if (!Applications.Common.CrawlerService.ExtentionFilters.ImageExtensions.Contains(extension))
                     {
                         continue;
                     }
@@ -933,13 +933,13 @@ namespace LannoLia.DraraZo.ZZTools.Services
                     {
                         switch (item.SearchItemOperation)
                         {
-                            case SearchOperation.IncludedCollection:
+                            case SearchOperation.Include:
                                 includedAndCollections.Add(item);
                                 break;
-                            case SearchOperation.IncludedOrCollection:
+                            case SearchOperation.Clarify:
                                 includedOrCollections.Add(item);
                                 break;
-                            case SearchOperation.ExcludedCollection:
+                            case SearchOperation.Exclude:
                                 excludedCollections.Add(item);
 
                                 break;

@@ -1,0 +1,7 @@
+namespace LannoLia.DraraZo.Applications.Common.SearchModule
+{
+    public enum SearchObject
+    {
+        TagObject
+    }
+}

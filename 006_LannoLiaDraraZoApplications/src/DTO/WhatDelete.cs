@@ -1,0 +1,10 @@
+namespace LannoLia.DraraZo.Applications.DTO
+{
+    public enum WhatDelete
+    {
+        MediaById,
+        MediaByPath,
+        PrivateById,
+        PrivateByPath
+    }
+}
