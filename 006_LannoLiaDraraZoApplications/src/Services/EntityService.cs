@@ -291,8 +291,9 @@ namespace LannoLia.DraraZo.Applications.Services
         public string GetApplicationDataByKey(string key)
         {
             using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, "SELECT Value FROM ApplicationData WHERE Key = @p0", key))
             {
-                return Command(connection, "SELECT Value FROM ApplicationData WHERE Key = @p0", key).ExecuteScalar() as string ?? string.Empty;
+                return command.ExecuteScalar() as string ?? string.Empty;
             }
         }
 
@@ -322,8 +323,9 @@ namespace LannoLia.DraraZo.Applications.Services
                     connection.Open();
                     using (Stream stream = typeof(EntityService).Assembly.GetManifestResourceStream("LannoLia.DraraZo.Applications.Services.Schema.sql"))
                     using (var reader = new StreamReader(stream))
+                    using (SqliteCommand command = Command(connection, reader.ReadToEnd()))
                     {
-                        Command(connection, reader.ReadToEnd()).ExecuteNonQuery();
+                        command.ExecuteNonQuery();
                     }
                     _createdFor = file;
                     return connection;
@@ -347,8 +349,9 @@ namespace LannoLia.DraraZo.Applications.Services
         private static void Execute(string sql, params object[] values)
         {
             using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql, values))
             {
-                Command(connection, sql, values).ExecuteNonQuery();
+                command.ExecuteNonQuery();
             }
         }
 
@@ -356,7 +359,8 @@ namespace LannoLia.DraraZo.Applications.Services
         {
             var result = new List<T>();
             using (SqliteConnection connection = Open())
-            using (SqliteDataReader reader = Command(connection, sql, values).ExecuteReader())
+            using (SqliteCommand command = Command(connection, sql, values))
+            using (SqliteDataReader reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -384,9 +388,9 @@ namespace LannoLia.DraraZo.Applications.Services
             string sql = "INSERT INTO " + typeof(T).Name + " (" + string.Join(", ", columns.Select(column => column.Name)) + ") VALUES (" +
                 string.Join(", ", columns.Select((column, i) => "@p" + i)) + "); SELECT last_insert_rowid();";
             using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql, columns.Select(column => column.GetValue(entity)).ToArray()))
             {
-                long id = (long)Command(connection, sql, columns.Select(column => column.GetValue(entity)).ToArray()).ExecuteScalar();
-                typeof(T).GetProperty("Id").SetValue(entity, (int)id);
+                typeof(T).GetProperty("Id").SetValue(entity, (int)(long)command.ExecuteScalar());
             }
         }
 

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using LannoLia.DraraZo.Applications.Common.Helpers;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
+using LannoLia.DraraZo.Applications.Common.Settings;
+using LannoLia.DraraZo.Applications.Common.ZZTools;
+using LannoLia.DraraZo.Applications.ViewModels;
+using LannoLia.DraraZo.ZZTools;
+using Xunit;
+
+namespace DraraZo.Tests.ZZTools
+{
+    /// <summary>
+    /// One ZZTools service for all its tests, composed and hosted as the program does it, with its
+    /// data folder in a temporary folder, and a client connected over net.tcp on localhost. Before
+    /// the service starts, a scan task is left in the data folder as an interrupted scan leaves it.
+    /// </summary>
+    public sealed class ServiceFixture : IDisposable
+    {
+        private readonly CompositionContainer _container;
+        private readonly ServiceHost _host;
+        private readonly DuplexChannelFactory<IZZToolsService> _factory;
+
+        public ServiceFixture()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "DraraZoTests-" + Guid.NewGuid().ToString("N"));
+            ZZSettings.DataFolder = Path.Combine(Root, "Data");
+            Directory.CreateDirectory(ZZSettings.DataFolder);
+            SavedTaskPicture = Picture("Resumed", "saved.jpg", Color.Olive);
+            using (FileStream stream = File.Create(Path.Combine(ZZSettings.DataFolder, "MediaTasks.xml")))
+            {
+                new DataContractSerializer(typeof(List<MediaTask>)).WriteObject(stream,
+                    new List<MediaTask> { new MediaTask { FileInfo = new FileInfo(SavedTaskPicture), StateFiles = StateFiles.Create } });
+            }
+
+            _container = Program.CreateContainer();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string address = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/ZZTools";
+            listener.Stop();
+            _host = Program.CreateHost(_container.GetExportedValue<IZZToolsService>(), address);
+            _host.Open();
+
+            Callback = new RecordingCallback();
+            _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), Program.Binding(), address);
+            Client = _factory.CreateChannel();
+            Client.InitializeChannel();
+            Client.ApplicationOn();
+            Callback.Wait("SendTagItemElementCollectionToClient", args => ((List<TagItemElement>)args[2]).Any(tag => tag.Name == "Family"));
+        }
+
+        public string Root { get; }
+
+        public string SavedTaskPicture { get; }
+
+        public IZZToolsService Client { get; }
+
+        public RecordingCallback Callback { get; }
+
+        public T Part<T>()
+        {
+            return _container.GetExportedValue<T>();
+        }
+
+        /// <summary>
+        /// Draws a small JPEG of one colour under the test root and gives its path.
+        /// </summary>
+        public string Picture(string folder, string name, Color color, int width = 64, int height = 48)
+        {
+            string directory = Path.Combine(Root, folder);
+            Directory.CreateDirectory(directory);
+            string path = Path.Combine(directory, name);
+            using (var bitmap = new Bitmap(width, height))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    graphics.Clear(color);
+                }
+                bitmap.Save(path, ImageFormat.Jpeg);
+            }
+            return path;
+        }
+
+        public static string ExifTool(params string[] arguments)
+        {
+            var startInfo = new ProcessStartInfo("exiftool", string.Join(" ", arguments.Select(argument => "\"" + argument + "\"")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            using (Process process = Process.Start(startInfo))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// Scans the folder through the service, waits until its pictures are in the catalogue and
+        /// gives the folder's album.
+        /// </summary>
+        public AlbumItemElement Import(string folder, int pictures)
+        {
+            string directory = Path.Combine(Root, folder);
+            Client.ZZToolsScan(LannoLia.DraraZo.Applications.Common.CrawlerService.ScanState.PartialScan,
+                LannoLia.DraraZo.Applications.Common.CrawlerService.ImageSizeFilter.All, new List<string> { directory });
+            return WaitForAlbum(directory, pictures);
+        }
+
+        public AlbumItemElement WaitForAlbum(string directory, int pictures)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (true)
+            {
+                Guid id = Guid.NewGuid();
+                Client.GetAlbumCollection(id, SmartAlbumType.Folder);
+                var albums = (List<AlbumItemElement>)Callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == id)[1];
+                AlbumItemElement album = albums.FirstOrDefault(item => item.Path == directory);
+                if (album != null && Media(album.AlbumId).Count == pictures)
+                {
+                    return album;
+                }
+                Assert.True(DateTime.Now < end, "The pictures of " + directory + " did not reach the catalogue.");
+                System.Threading.Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>
+        /// The visible media of an album, as the client receives them.
+        /// </summary>
+        public List<MediaItemElement> Media(int albumId)
+        {
+            Guid id = Guid.NewGuid();
+            Client.GetMediaCollection(id, albumId);
+            return (List<MediaItemElement>)Callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == id)[1];
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                ((IClientChannel)Client).Abort();
+                _host.Abort();
+                _container.Dispose();
+                Directory.Delete(Root, true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+
+    [CollectionDefinition("ZZTools service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+}
