@@ -603,14 +603,14 @@ namespace LannoLia.DraraZo.ZZTools
         }
 
         /// <summary>
-        /// Only Update changes are handled. Other states just queue a collection.
+        /// Only Update and cover changes are handled. Other states just queue a collection.
         /// </summary>
         public void SetAlbumChangeToZZTools(AlbumItemChange albumItemChange)
         {
             CheckChannel();
             _workChangeItem.QueueUserTask(() =>
             {
-                if (albumItemChange.AlbumItemChangeState == AlbumItemChangeState.Update)
+                if (albumItemChange.AlbumItemChangeState == AlbumItemChangeState.Update || albumItemChange.AlbumItemChangeState == AlbumItemChangeState.ChangeStateCover)
                 {
                     switch (albumItemChange.AlbumViewLevel)
                     {

@@ -137,6 +137,19 @@ namespace DraraZo.Tests.ZZTools
         }
 
         /// <summary>
+        /// Waits until the condition holds; fails after 60 seconds.
+        /// </summary>
+        public static void WaitUntil(Func<bool> condition, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, what);
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
         /// The visible media of an album, as the client receives them.
         /// </summary>
         public List<MediaItemElement> Media(int albumId)

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
+using System.IO;
+using System.Text;
 
 namespace LannoLia.DraraZo.Applications.Common.Exif
 {
@@ -15,6 +17,9 @@ namespace LannoLia.DraraZo.Applications.Common.Exif
     public class ExifHelper
     {
         private static readonly Lazy<ExifHelper> _instance = new Lazy<ExifHelper>(() => new ExifHelper());
+        private readonly object _lock = new object();
+        private Process _exifTool;
+        private StreamWriter _input;
 
         private static readonly string[] _tags =
         {
@@ -70,29 +75,39 @@ namespace LannoLia.DraraZo.Applications.Common.Exif
             });
         }
 
-        private static string Run(IEnumerable<string> arguments)
+        /// <summary>
+        /// One ExifTool process stays open and takes the requests one after another, each ended by
+        /// -execute; its answer ends with the line {ready}.
+        /// </summary>
+        private string Run(IEnumerable<string> arguments)
         {
-            var startInfo = new ProcessStartInfo(ExifTool)
+            lock (_lock)
             {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                CreateNoWindow = true,
-                StandardOutputEncoding = System.Text.Encoding.UTF8
-            };
-            var quoted = new List<string>();
-            foreach (string argument in arguments)
-            {
-                quoted.Add("\"" + argument.Replace("\"", "\\\"") + "\"");
-            }
-            startInfo.Arguments = string.Join(" ", quoted);
-            using (Process process = Process.Start(startInfo))
-            {
-                process.ErrorDataReceived += (sender, e) => { };
-                process.BeginErrorReadLine();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
+                if (_exifTool == null || _exifTool.HasExited)
+                {
+                    _exifTool = Process.Start(new ProcessStartInfo(ExifTool, "-stay_open True -@ -")
+                    {
+                        UseShellExecute = false,
+                        RedirectStandardInput = true,
+                        RedirectStandardOutput = true,
+                        CreateNoWindow = true,
+                        StandardOutputEncoding = Encoding.UTF8
+                    });
+                    _input = new StreamWriter(_exifTool.StandardInput.BaseStream, new UTF8Encoding(false)) { NewLine = "\n" };
+                }
+                foreach (string argument in arguments)
+                {
+                    _input.WriteLine(argument);
+                }
+                _input.WriteLine("-execute");
+                _input.Flush();
+                var output = new StringBuilder();
+                string line;
+                while ((line = _exifTool.StandardOutput.ReadLine()) != null && line != "{ready}")
+                {
+                    output.AppendLine(line);
+                }
+                return output.ToString();
             }
         }
     }
