@@ -21,6 +21,11 @@ namespace DraraZo.Tests.ZZTools
         private readonly List<Tuple<string, object[]>> _calls = new List<Tuple<string, object[]>>();
 
         /// <summary>
+        /// Runs on every call as it arrives.
+        /// </summary>
+        public Action<string, object[]> OnCall { get; set; }
+
+        /// <summary>
         /// The arguments of the first call of that name, made from now on or already recorded,
         /// that match; fails after 60 seconds.
         /// </summary>
@@ -53,6 +58,7 @@ namespace DraraZo.Tests.ZZTools
             {
                 _calls.Add(Tuple.Create(name, args));
             }
+            OnCall?.Invoke(name, args);
         }
 
         public void SynchronizationComplete() => Add(nameof(SynchronizationComplete));

@@ -55,6 +55,8 @@ namespace DraraZo.Tests.ZZTools
             _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), Program.Binding(), address);
             Client = _factory.CreateChannel();
             Client.InitializeChannel();
+            // The tests load the machine; the scan must not pause for it.
+            Client.SetScanLoadPerformance(LoadPerformance.NoPause);
             Client.ApplicationOn();
             Callback.Wait("SendTagItemElementCollectionToClient", args => ((List<TagItemElement>)args[2]).Any(tag => tag.Name == "Family"));
         }
@@ -165,8 +167,8 @@ namespace DraraZo.Tests.ZZTools
             {
                 ((IClientChannel)Client).Abort();
                 _host.Abort();
-                _container.Dispose();
                 Directory.Delete(Root, true);
+                _container.Dispose();
             }
             catch (Exception)
             {

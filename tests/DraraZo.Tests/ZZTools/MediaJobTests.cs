@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using LannoLia.DraraZo.Applications.Common;
+using LannoLia.DraraZo.Applications.Common.CrawlerService;
+using LannoLia.DraraZo.Applications.Common.Helpers;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
+using LannoLia.DraraZo.Applications.Common.Settings;
+using LannoLia.DraraZo.Applications.Common.ZZTools;
+using LannoLia.DraraZo.Applications.Services;
+using LannoLia.DraraZo.Domain;
+using LannoLia.DraraZo.ZZTools.Core;
+using LannoLia.DraraZo.ZZTools.Services;
+using Xunit;
+
+namespace DraraZo.Tests.ZZTools
+{
+    [Collection("ZZTools service")]
+    public class MediaJobTests
+    {
+        private readonly ServiceFixture _service;
+
+        public MediaJobTests(ServiceFixture service)
+        {
+            _service = service;
+        }
+
+        private List<MediaItemElement> Collection(string name, Action<Guid> request)
+        {
+            Guid id = Guid.NewGuid();
+            request(id);
+            return (List<MediaItemElement>)_service.Callback.Wait(name, args => (Guid)args[0] == id)[1];
+        }
+
+        private int NewTagFromTheClient(Action<Guid> request)
+        {
+            Guid id = Guid.NewGuid();
+            request(id);
+            return (int)_service.Callback.Wait("SendTagForTaggingCuentMediaToClient", args => (Guid)args[0] == id)[1];
+        }
+
+        [Fact]
+        public void PrivateMediaLeaveTheAlbumAndComeBack()
+        {
+            _service.Picture("Private", "secret.jpg", Color.Black);
+            _service.Picture("Private", "open.jpg", Color.White);
+            AlbumItemElement album = _service.Import("Private", 2);
+            int secret = _service.Media(album.AlbumId).Single(media => media.MediaItems.Name == "secret.jpg").MediaId;
+
+            Guid id = Guid.NewGuid();
+            _service.Client.PrivateMedias(id, new List<int> { secret }, MediaAlbumTag.Media, true, false);
+            _service.Callback.Wait("SendDeleteStateToClient", args => (Guid)args[0] == id && (bool)args[5]);
+
+            Assert.Contains(Collection("MediaPriavteCollectionToClient", _service.Client.GetPrivateMediaCollection), media => media.MediaId == secret);
+            Assert.Equal("open.jpg", _service.Media(album.AlbumId).Single().MediaItems.Name);
+            Assert.True(new EntityService().RetrieveMediaByAlbumId(album.AlbumId).Single(media => media.Id == secret).IsPrivate);
+
+            _service.Client.PrivateMedias(Guid.NewGuid(), new List<int> { album.AlbumId }, MediaAlbumTag.Album, false, true);
+            ServiceFixture.WaitUntil(() => _service.Media(album.AlbumId).Count == 2, "The private media did not come back.");
+        }
+
+        [Fact]
+        public void DeletedMediaLeaveTheCatalogueAndWithTheirFileTheDisk()
+        {
+            string kept = _service.Picture("Delete", "kept.jpg", Color.Maroon);
+            string erased = _service.Picture("Delete", "erased.jpg", Color.Lime);
+            AlbumItemElement album = _service.Import("Delete", 2);
+            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+
+            _service.Client.DeleteMedias(Guid.NewGuid(), new List<int> { media["kept.jpg"] }, MediaAlbumTag.Media, false, false);
+            _service.Client.DeleteMedias(Guid.NewGuid(), new List<int> { media["erased.jpg"] }, MediaAlbumTag.Media, true, false);
+
+            ServiceFixture.WaitUntil(() => _service.Media(album.AlbumId).Count == 0, "The media were not deleted.");
+            Assert.True(File.Exists(kept));
+            Assert.False(File.Exists(erased));
+            Assert.All(new EntityService().RetrieveMediaByAlbumId(album.AlbumId), item => Assert.True(item.IsDeleted));
+
+            // Scanning the folder again restores the media whose file is still there.
+            _service.Client.ZZToolsScan(ScanState.PartialScan, ImageSizeFilter.All, new List<string> { Path.GetDirectoryName(kept) });
+            ServiceFixture.WaitUntil(() => _service.Media(album.AlbumId).Count == 1, "The media was not restored.");
+        }
+
+        [Fact]
+        public void ACancelledDeleteStopsAtTheNextMedia()
+        {
+            var notification = _service.Part<INotificationZZToolsService>();
+            INotificationZZToolsCallback client = notification.NotificationObject;
+            var local = new RecordingCallback();
+            local.OnCall = (name, args) =>
+            {
+                if (name == "SendDeleteStateToClient" && (int)args[4] == 3)
+                {
+                    _service.Part<IZZToolsService>().DeleteCancel();
+                }
+            };
+            notification.NotificationObject = local;
+            try
+            {
+                Guid id = Guid.NewGuid();
+                _service.Part<IZZToolsService>().DeleteMedias(id, Enumerable.Range(900000, 50).ToList(), MediaAlbumTag.Media, false, false);
+                object[] closed = local.Wait("SendDeleteStateToClient", args => (Guid)args[0] == id && (bool)args[5]);
+                Assert.Equal(3, (int)closed[4]);
+            }
+            finally
+            {
+                notification.NotificationObject = client;
+            }
+        }
+
+        [Fact]
+        public void CopiesOfAPictureAreFoundAsDuplicates()
+        {
+            string original = _service.Picture("Twins", "original.jpg", Color.Indigo);
+            File.Copy(original, Path.Combine(Path.GetDirectoryName(original), "copy.jpg"));
+            _service.Picture("Twins", "different.jpg", Color.Khaki);
+            AlbumItemElement album = _service.Import("Twins", 3);
+            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+
+            _service.Client.RefreshDuplicate();
+            _service.Callback.Wait("SendDuplicateToClient", args => (int)args[0] == Math.Max(media["original.jpg"], media["copy.jpg"]) && (bool)args[1]);
+
+            List<MediaItemElement> duplicates = Collection("MediaDuplicateCollectionToClient", id => _service.Client.GetMediaDuplicateCollection(id, media["original.jpg"]));
+            Assert.Equal("copy.jpg", duplicates.Single().MediaItems.Name);
+            Assert.Empty(Collection("MediaDuplicateCollectionToClient", id => _service.Client.GetMediaDuplicateCollection(id, media["different.jpg"])));
+        }
+
+        [Fact]
+        public void PicturesTakenOnThisDayInEarlierYearsAreSent()
+        {
+            string then = _service.Picture("ThisDay", "then.jpg", Color.Tan);
+            string other = _service.Picture("ThisDay", "other.jpg", Color.Wheat);
+            ServiceFixture.ExifTool("-overwrite_original", "-CreateDate=" + DateTime.Today.AddYears(-3).ToString("yyyy:MM:dd") + " 10:00:00", then);
+            ServiceFixture.ExifTool("-overwrite_original", "-CreateDate=" + DateTime.Today.AddYears(-3).AddDays(-40).ToString("yyyy:MM:dd") + " 10:00:00", other);
+            AlbumItemElement album = _service.Import("ThisDay", 2);
+            Assert.Equal(DateTime.Today.AddYears(-3).AddHours(10), _service.Media(album.AlbumId).Single(media => media.MediaItems.Name == "then.jpg").MediaItems.Exif_CreationDate);
+
+            _service.Client.CheckPhotoThisDay();
+
+            var sent = (List<Media>)_service.Callback.Wait("PhotosThisDayToClient", args => ((List<Media>)args[0]).Any(media => media.Name == "then.jpg"))[0];
+            Assert.DoesNotContain(sent, media => media.Name == "other.jpg");
+        }
+
+        [Fact]
+        public void AGeoTagWritesItsPlaceIntoTheTaggedFiles()
+        {
+            string picture = _service.Picture("Geo", "place.jpg", Color.SeaGreen);
+            AlbumItemElement album = _service.Import("Geo", 1);
+            int mediaId = _service.Media(album.AlbumId).Single().MediaId;
+            int paris = NewTagFromTheClient(id => _service.Client.AddNewGeoTag(id, "Paris", 2.3522, 48.8566, new byte[0]));
+
+            _service.Client.TagingMedia(Guid.NewGuid(), paris, new List<int> { mediaId }, MediaAlbumTag.Media, TagWorkState.AddEntityTagItemElement);
+
+            ServiceFixture.WaitUntil(() => ServiceFixture.ExifTool("-s", "-GPSPosition", picture).Contains("48 deg 51'"), "The place was not written into the file.");
+            Assert.Contains("2 deg 21'", ServiceFixture.ExifTool("-s", "-GPSPosition", picture));
+            ServiceFixture.WaitUntil(() => new EntityService().RetrieveMediaByAlbumId(album.AlbumId).Single().Exif_GeolocationCoordinates_Longitude == 2.3522, "The place was not stored.");
+            Assert.Contains(Collection("MediaGeoCollectionToClient", _service.Client.GetGeoMediaCollection), media => media.MediaId == mediaId);
+            Assert.Equal(paris, NewTagFromTheClient(id => _service.Client.AddNewGeoTag(id, "Paris", 0, 0, new byte[0])));
+        }
+
+        [Fact]
+        public void NamingAFaceMakesAPersonWithTheFacesMediaAndHypotheses()
+        {
+            _service.Picture("Faces", "portrait.jpg", Color.Beige);
+            _service.Picture("Faces", "group.jpg", Color.Brown);
+            AlbumItemElement album = _service.Import("Faces", 2);
+            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            // The detector hands each face it finds to the catalogue.
+            var common = _service.Part<IZZToolsCommonService>();
+            common.AddFaceItemElements(new Face { Id = 7001, MediaId = media["portrait.jpg"], FaceIdString = "face-7001" });
+            common.AddFaceItemElements(new Face { Id = 7002, MediaId = media["group.jpg"], FaceIdString = "face-7002" });
+
+            Guid id = Guid.NewGuid();
+            _service.Client.AddNewFace(id, "Anna", 7001, new byte[] { 1 });
+            var change = (TagItemChange)_service.Callback.Wait("SendTagChangeToClient", args => (Guid)args[0] == id)[1];
+            Assert.Equal(TagItemChangeState.PeopleWait, change.TagItemChangeState);
+            Assert.Equal(7001, change.FaceId);
+            int anna = new EntityService().RetriveAllFaceTags().Single(tag => tag.Tag.Name == "Anna").Tag.Id;
+            Assert.Contains(new EntityService().GetAllFaceToTags(), link => link.TagId == anna && link.FaceId == 7001);
+
+            Assert.Equal("portrait.jpg", Collection("MediaCollectionToClient", request => _service.Client.GetMediaCollectionByPerson(request, anna)).Single().MediaItems.Name);
+            Assert.Equal("group.jpg", Collection("MediaCollectionToClient", request => _service.Client.GetMediaCollectionByFace(request, 7002)).Single().MediaItems.Name);
+
+            ZZEvent.Instance.SendHypothesisToFace("face-7002", anna, 0.75, true);
+            _service.Callback.Wait("SendHypothesisCountToClent", args => (int)args[0] == anna && (int)args[1] == 1);
+            Guid hypotheses = Guid.NewGuid();
+            _service.Client.GetHypothesisCollectionByPerson(hypotheses, anna);
+            object[] sent = _service.Callback.Wait("FaceHypothesisToClient", args => (Guid)args[0] == hypotheses);
+            Assert.Equal(7002, ((List<FaceItemElement>)sent[1]).Single().FaceId);
+            Assert.Equal(0.75, ((Dictionary<int, double>)sent[2])[7002]);
+
+            _service.Client.SendFakeFace(Guid.NewGuid(), anna, 7001);
+            ServiceFixture.WaitUntil(() => !common.GetFaceItemElementByFaceId(7001).IsRecognized, "The person was not taken back from the face.");
+            _service.Client.ChangeFace(Guid.NewGuid(), new FaceItemChange { FaceId = 7002, FaceItemChangeState = FaceItemChangeState.UnFow });
+            ServiceFixture.WaitUntil(() => !common.GetFaceItemElementByFaceId(7002).IsFace, "The face was not marked as no face.");
+        }
+
+        [Fact]
+        public void ScanControlsReachTheScanCore()
+        {
+            var scanCore = _service.Part<IScanCore>();
+
+            _service.Client.SetScanLoadPerformance(LoadPerformance.HardPause);
+            ServiceFixture.WaitUntil(() => scanCore.CurentLoadPerformance == LoadPerformance.HardPause, "The load profile was not set.");
+
+            _service.Client.ZZToolsScanPause(true);
+            ServiceFixture.WaitUntil(() => scanCore.PauseChiefTokenSource.IsPaused, "The scan was not paused.");
+            Assert.Equal("True", ZZSettings.Instance.Load(12));
+            _service.Client.ZZToolsScan(ScanState.UnPause, ImageSizeFilter.None, null);
+            ServiceFixture.WaitUntil(() => !scanCore.PauseChiefTokenSource.IsPaused, "The scan was not resumed.");
+
+            MediaTaskKeeper.Instance.AddMediaTask(new MediaTask { FileInfo = new FileInfo(Path.Combine(_service.Root, "never.jpg")) });
+            _service.Client.ZZToolsScanStop();
+            ServiceFixture.WaitUntil(() => MediaTaskKeeper.Instance.TaskCount == 0, "Stop did not drop the waiting tasks.");
+            Assert.False(scanCore.IsStop);
+            _service.Client.SetScanLoadPerformance(LoadPerformance.NoPause);
+        }
+
+        [Fact]
+        public void AFullScanTakesOnlyLargePicturesWhileTheSizeFilterIsOn()
+        {
+            _service.Picture("Sizes", "first.jpg", Color.Plum);
+            AlbumItemElement album = _service.Import("Sizes", 1);
+            string small = _service.Picture("Sizes", "small.jpg", Color.Peru);
+            string large = Path.Combine(_service.Root, "Sizes", "large.png");
+            using (var bitmap = new Bitmap(1000, 800, PixelFormat.Format24bppRgb))
+            {
+                BitmapData data = bitmap.LockBits(new Rectangle(0, 0, 1000, 800), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+                var noise = new byte[data.Stride * 800];
+                new Random(1).NextBytes(noise);
+                Marshal.Copy(noise, 0, data.Scan0, noise.Length);
+                bitmap.UnlockBits(data);
+                bitmap.Save(large, ImageFormat.Png);
+            }
+
+            _service.Client.ZZToolsScan(ScanState.FullScan, ImageSizeFilter.GreaterThan800, null);
+            _service.WaitForAlbum(Path.GetDirectoryName(small), 2);
+            ServiceFixture.WaitUntil(() => MediaTaskKeeper.Instance.TaskCount == 0, "The full scan did not end.");
+            Assert.Contains(_service.Media(album.AlbumId), media => media.MediaPath == large);
+
+            _service.Client.ZZToolsScan(ScanState.FullScan, ImageSizeFilter.All, null);
+            _service.WaitForAlbum(Path.GetDirectoryName(small), 3);
+        }
+
+        [Fact]
+        public void TheSystemWatcherAddsNewPicturesOfAWatchedFolderOnlyWhileOn()
+        {
+            _service.Picture("Watched", "before.jpg", Color.Azure);
+            AlbumItemElement album = _service.Import("Watched", 1);
+
+            _service.Client.ChangeSystemWacherSettings(Guid.NewGuid(), true);
+            ServiceFixture.WaitUntil(() => _service.Part<IScanCore>().IsSystemWatcher, "The watcher was not switched on.");
+            _service.Picture("Watched", "arrived.jpg", Color.Ivory);
+            _service.WaitForAlbum(Path.GetDirectoryName(album.Path + "/x"), 2);
+
+            _service.Client.ChangeSystemWacherSettings(Guid.NewGuid(), false);
+            ServiceFixture.WaitUntil(() => !_service.Part<IScanCore>().IsSystemWatcher, "The watcher was not switched off.");
+            _service.Picture("Watched", "unseen.jpg", Color.Linen);
+            System.Threading.Thread.Sleep(1500);
+            Assert.Equal(2, _service.Media(album.AlbumId).Count);
+        }
+    }
+}
