@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Threading;
 using LannoLia.DraraZo.Applications.Common.Settings;
 
 namespace LannoLia.DraraZo.Applications.Common.Helpers
 {
     /// <summary>
-    /// The media tasks not yet done. They are saved to MediaTasks.xml in the data folder on every
-    /// change, so that the tasks of an interrupted scan are found again after a restart.
+    /// The media tasks not yet done. They are saved to MediaTasks.xml in the data folder within a
+    /// second of a change, so that the tasks of an interrupted scan are found again after a
+    /// restart; a large scan does not rewrite the file for every picture.
     /// </summary>
     public class MediaTaskKeeper
     {
@@ -16,12 +18,15 @@ namespace LannoLia.DraraZo.Applications.Common.Helpers
         private static readonly DataContractSerializer _serializer = new DataContractSerializer(typeof(List<MediaTask>));
         private readonly List<MediaTask> _mediaTasks;
         private readonly string _file;
+        private readonly Timer _saveTimer;
+        private bool _isChanged;
 
         public readonly object locks = new object();
 
         private MediaTaskKeeper()
         {
             _file = Path.Combine(ZZSettings.DataFolder, "MediaTasks.xml");
+            _saveTimer = new Timer(state => Save(), null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
             _mediaTasks = new List<MediaTask>();
             try
             {
@@ -70,7 +75,7 @@ namespace LannoLia.DraraZo.Applications.Common.Helpers
                 if (!_mediaTasks.Contains(mediaTask))
                 {
                     _mediaTasks.Add(mediaTask);
-                    Save();
+                    _isChanged = true;
                 }
             }
         }
@@ -79,10 +84,7 @@ namespace LannoLia.DraraZo.Applications.Common.Helpers
         {
             lock (locks)
             {
-                if (_mediaTasks.Remove(mediaTask))
-                {
-                    Save();
-                }
+                _isChanged |= _mediaTasks.Remove(mediaTask);
             }
         }
 
@@ -91,23 +93,31 @@ namespace LannoLia.DraraZo.Applications.Common.Helpers
             lock (locks)
             {
                 _mediaTasks.Clear();
-                Save();
+                _isChanged = true;
             }
         }
 
         private void Save()
         {
-            try
+            lock (locks)
             {
-                Directory.CreateDirectory(ZZSettings.DataFolder);
-                using (FileStream stream = File.Create(_file))
+                if (!_isChanged)
                 {
-                    _serializer.WriteObject(stream, _mediaTasks);
+                    return;
                 }
-            }
-            catch (Exception ex)
-            {
-                EventLogs.WriteLog(ex, ELS._85_AddSaveTask);
+                _isChanged = false;
+                try
+                {
+                    Directory.CreateDirectory(ZZSettings.DataFolder);
+                    using (FileStream stream = File.Create(_file))
+                    {
+                        _serializer.WriteObject(stream, _mediaTasks);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    EventLogs.WriteLog(ex, ELS._85_AddSaveTask);
+                }
             }
         }
     }
