@@ -18,5 +18,11 @@ namespace LannoLia.DraraZo.Domain
         [DataMember]
         [System.ComponentModel.DataAnnotations.MaxLength(100)]
         public string FaceIdString { get; set; }
+
+        // "Изображение лица, вырезанное из медиафайла"
+        [DataMember]
+        [System.ComponentModel.DataAnnotations.MaxLength]
+        [System.ComponentModel.DataAnnotations.Schema.Column(TypeName = "image")]
+        public byte[] PreviewImage { get; set; }
     }
 }

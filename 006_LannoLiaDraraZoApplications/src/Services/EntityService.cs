@@ -265,6 +265,29 @@ namespace LannoLia.DraraZo.Applications.Services
             return Query<Face>("SELECT * FROM Face");
         }
 
+        public void AddFace(Face face)
+        {
+            Insert(face);
+        }
+
+        /// <summary>
+        /// Records that the detector has looked at the media and how many faces it found.
+        /// </summary>
+        public void SetMediaFaces(int mediaId, int countFace)
+        {
+            Execute("UPDATE Media SET ScanLevel = 1, CountFace = @p0 WHERE Id = @p1", countFace, mediaId);
+        }
+
+        public void AddHypothesis(Hypothesis hypothesis)
+        {
+            Insert(hypothesis);
+        }
+
+        public void DeleteHypotheses(int tagId)
+        {
+            Execute("DELETE FROM Hypothesis WHERE TagId = @p0", tagId);
+        }
+
         public List<TagToFace> GetAllFaceToTags()
         {
             return Query<TagToFace>("SELECT * FROM TagToFace");

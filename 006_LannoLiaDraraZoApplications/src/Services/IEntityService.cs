@@ -45,6 +45,10 @@ namespace LannoLia.DraraZo.Applications.Services
         void DeleteTagToCategory(int tagId, int categoryId);
 
         List<Face> GetFaces();
+        void AddFace(Face face);
+        void SetMediaFaces(int mediaId, int countFace);
+        void AddHypothesis(Hypothesis hypothesis);
+        void DeleteHypotheses(int tagId);
         List<TagToFace> GetAllFaceToTags();
         bool AddTagToFace(TagToFace tagToFace);
         List<Hypothesis> GetHypotheses();
