@@ -5,10 +5,8 @@ using System.Security.Permissions;
 using System.Runtime.InteropServices;
 using System.Device.Location;
 using LannoLia.DraraZo.Applications.Common.Google.Api.Maps.Service.Geocoding;
-using LannoLia.DraraZo.Applications.Common.GoogleAPI;
 using LannoLia.DraraZo.Applications.Properties;
 using LannoLia.DraraZo.Applications.ViewModels;
-using LannoLia.DraraZo.Applications.Utilities;
 
 namespace LannoLia.DraraZo.Presentation.GeoMap
 {

@@ -3,16 +3,11 @@ using System.Windows.Threading;
 using System.Security.Permissions;
 using System.Runtime.InteropServices;
 using LannoLia.DraraZo.Applications.Common.Google.Api.Maps.Service.Geocoding;
-using LannoLia.DraraZo.Applications.Common.GoogleAPI;
 using LannoLia.DraraZo.Applications.Properties;
 using System.Device.Location;
 using LannoLia.DraraZo.Presentation.Views;
 using LannoLia.DraraZo.Applications.ViewModels;
-using LannoLia.DraraZo.Applications.Common.Google.Api.Common;
-using LannoLia.DraraZo.Applications.Common.Google.Api.Maps.Service;
-using LannoLia.DraraZo.Applications.Common.Google.Api.Maps.Service.Places.Nearby;
 
-using LannoLia.DraraZo.Applications.Utilities;
 namespace LannoLia.DraraZo.Presentation.GeoMap
 {
     /// <summary>

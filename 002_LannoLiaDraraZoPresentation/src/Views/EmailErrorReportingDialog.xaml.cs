@@ -38,12 +38,12 @@ namespace LannoLia.DraraZo.Presentation.Views
             {
                 EmailSender emailSender = new EmailSender
                 {
-                    FromEmail = "error.report@mail.example",
-                    ToEmail = "support@vendor.example",
-                    SmtpHost = "smtp.gmail.com",
-                    Port = 587,
-                    UserName = "error.report@mail.example",
-                    Password = "<SMTP_PASSWORD>",
+                    FromEmail = Applications.Properties.Settings.Default.ErrorReportFrom,
+                    ToEmail = Applications.Properties.Settings.Default.ErrorReportTo,
+                    SmtpHost = Applications.Properties.Settings.Default.SmtpHost,
+                    Port = Applications.Properties.Settings.Default.SmtpPort,
+                    UserName = Applications.Properties.Settings.Default.SmtpUserName,
+                    Password = Applications.Properties.Settings.Default.SmtpPassword,
                     EnableSSL = true,
                     ApplicationTitle = "Image Library",
                     ApplicationVersion = "0.0.0.1"

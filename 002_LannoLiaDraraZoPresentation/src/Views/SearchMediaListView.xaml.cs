@@ -17,14 +17,10 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using LannoLia.DraraZo.Applications.Common;
 using LannoLia.DraraZo.Applications.Controllers;
-using LannoLia.DraraZo.Applications.Extensions;
 using LannoLia.DraraZo.Applications.Properties;
 using LannoLia.DraraZo.Applications.Views;
 using LannoLia.DraraZo.Applications.ViewModels;
 using LannoLia.DraraZo.Domain;
-using LannoLia.DraraZo.Domain.Common.Medias;
-using LannoLia.DraraZo.Domain.DB;
-using LannoLia.DraraZo.Presentation.Extensions;
 
 namespace LannoLia.DraraZo.Presentation.Views
 {

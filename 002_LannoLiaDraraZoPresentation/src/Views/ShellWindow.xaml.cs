@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Waf.Applications;
-using System.Waf.Applications.Services;
 using System.Windows;
 using System.Windows.Controls;
 using Applications.Views;

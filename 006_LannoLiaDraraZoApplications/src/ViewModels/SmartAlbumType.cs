@@ -1,5 +1,9 @@
 namespace LannoLia.DraraZo.Applications.ViewModels
 {
+    /// <summary>
+    /// The kinds of albums. The client's names for the social-network and recent albums are the
+    /// service's under another name.
+    /// </summary>
     public enum SmartAlbumType
     {
         None,
@@ -16,6 +20,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         Recent,
         FacebookAlbum,
         InstagramAlbum,
-        FlickrAlbum
+        FlickrAlbum,
+        Facebook = FacebookAlbum,
+        Instagram = InstagramAlbum,
+        Flickr = FlickrAlbum,
+        RecentlyAddedAlbum = Recent,
+        Dropbox,
+        SmartAlbumByTag,
+        SmartAlbumByUser,
+        AlbumWithPhotos,
+        Pano,
+        SelfieAlbum,
+        ScreenshotAlbam,
+        SlideShow,
+        Vodeo,
+        AnimatedAlbum,
+        LivePhotoAlbum
     }
 }

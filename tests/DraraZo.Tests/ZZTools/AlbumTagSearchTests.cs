@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using LannoLia.DraraZo.Applications.Common;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.SearchModule;
 using LannoLia.DraraZo.Applications.Common.ZZTools;

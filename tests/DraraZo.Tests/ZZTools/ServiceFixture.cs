@@ -46,13 +46,13 @@ namespace DraraZo.Tests.ZZTools
             _container = Program.CreateContainer();
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            string address = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/ZZTools";
+            Address = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/ZZTools";
             listener.Stop();
-            _host = Program.CreateHost(_container.GetExportedValue<IZZToolsService>(), address);
+            _host = Program.CreateHost(_container.GetExportedValue<IZZToolsService>(), Address);
             _host.Open();
 
             Callback = new RecordingCallback();
-            _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), Program.Binding(), address);
+            _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), Program.Binding(), Address);
             Client = _factory.CreateChannel();
             Client.InitializeChannel();
             // The tests load the machine; the scan must not pause for it.
@@ -62,6 +62,8 @@ namespace DraraZo.Tests.ZZTools
         }
 
         public string Root { get; }
+
+        public string Address { get; }
 
         public string SavedTaskPicture { get; }
 

@@ -30,10 +30,4 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
     {
         Update
     }
-
-    public enum AlbumViewLevel
-    {
-        TopLevel,
-        SecondLevel
-    }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using LannoLia.DraraZo.Applications.Views;
 using System.Waf.Foundation;
-using System.Waf.Applications.Services;
 using System.Waf.Applications;
 using System.Windows;
 using System.Windows.Controls;

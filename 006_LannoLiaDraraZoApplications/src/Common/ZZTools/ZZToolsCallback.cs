@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
+using LannoLia.DraraZo.Applications.ViewModels;
+using LannoLia.DraraZo.Domain;
+
+namespace LannoLia.DraraZo.Applications.Common.ZZTools
+{
+    /// <summary>
+    /// Receives what the service sends and hands each result to the view model that shows it.
+    /// The application controller gives it the view models once they are created. Callbacks run
+    /// on the thread that opened the connection, the UI thread in the client.
+    /// </summary>
+    [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class ZZToolsCallback : INotificationZZToolsCallback
+    {
+        public MainViewModel Main { get; set; }
+
+        public AlbumsListViewModel AlbumsList { get; set; }
+
+        public MediaListViewModel MediaList { get; set; }
+
+        public SearchMediaListViewModel SearchMediaList { get; set; }
+
+        public MediaPrivateViewModel MediaPrivate { get; set; }
+
+        public MediaMapViewModel MediaMap { get; set; }
+
+        public FacesViewModel Faces { get; set; }
+
+        public TagsViewModel Tags { get; set; }
+
+        public void SynchronizationComplete()
+        {
+        }
+
+        public void AlbumTopCollectionToClient(Guid idTransaction, List<AlbumItemElement> albumItemElements)
+        {
+            AlbumsList?.ShowTopAlbums(albumItemElements);
+        }
+
+        public void AlbumCollectionToClient(Guid idTransaction, List<AlbumItemElement> albumItemElements)
+        {
+            AlbumsList?.ShowAlbums(albumItemElements);
+        }
+
+        public void MediaCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+        {
+            MediaList?.ShowMedias(mediaItemElements);
+        }
+
+        public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+        {
+            MediaList?.ShowDuplicates(mediaItemElements);
+        }
+
+        public void FaceHypothesisToClient(Guid idTransaction, List<FaceItemElement> faceItemElements, Dictionary<int, double> faceItemHypothesis)
+        {
+            Faces?.ShowFaces(faceItemElements);
+        }
+
+        public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+        {
+            MediaPrivate?.ShowMedias(mediaItemElements);
+        }
+
+        public void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+        {
+            MediaMap?.ShowMedias(mediaItemElements);
+        }
+
+        public void MediaSearchCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+        {
+            SearchMediaList?.ShowMedias(mediaItemElements);
+        }
+
+        public void SendMediaChangeToClient(Guid idTransaction, MediaItemChange mediaItemChange)
+        {
+        }
+
+        public void AlbumTopCountToClient(SmartAlbumType smartAlbumType, List<int> albumIds)
+        {
+        }
+
+        public void AlbumTopHideToClient(SmartAlbumType smartAlbumType, AlbumItemElement albumItemElement)
+        {
+        }
+
+        public void SyncMediasToAlbumToClient(int albumId, CountState isDoState, Dictionary<int, string> mediasCollection)
+        {
+        }
+
+        public void SyncMediasCountInAlbumToClient(AlbumItemElement albumItemElement, SmartAlbumType smartAlbumType, CountState isAttend)
+        {
+        }
+
+        public void SendAlbumChangeToClient(AlbumItemChange albumItemChange)
+        {
+        }
+
+        public void SyncChangeAlbumCollectionToClient(AlbumItemElement albumItemElement, SmartAlbumType smartAlbumType, CountState isAttend)
+        {
+        }
+
+        public void SendMediaItemElementsCountToClient(int mediaCount, int approxMedia)
+        {
+            if (Main != null)
+            {
+                Main.MediaCount = mediaCount;
+            }
+        }
+
+        public void SendScanPathToClient(string scanPath)
+        {
+        }
+
+        public void SendCpuAndHddStateToClient(bool cpu, bool hdd)
+        {
+        }
+
+        public void SendCoreScanStateToClient(bool state)
+        {
+        }
+
+        public void SendSocialNetworkCurentFindFileAndFindFileCountToClient(SocialNetwork socialNetwork, int curentFile, int findFileCount)
+        {
+        }
+
+        public void SendSocialNetworkScanCompleteToClient(SocialNetwork socialNetwork)
+        {
+        }
+
+        public void SendSocialNetworkStateToClient(SocialNetwork socialNetwork, bool isImporting)
+        {
+        }
+
+        public void SendCategoryItemElementCollectionToClient(Guid idTransaction, List<CategoryItemElement> categoryItemElements)
+        {
+            Tags?.ShowCategories(categoryItemElements);
+        }
+
+        public void SendTagItemElementCollectionToClient(Guid idTransaction, int categoryId, List<TagItemElement> tagItemElements)
+        {
+            Tags?.ShowTags(categoryId, tagItemElements);
+        }
+
+        public void SendTagStateToClient(Guid idTransaction, StateTagControl stateTagControl)
+        {
+        }
+
+        public void SendTagChangeToClient(Guid idTransaction, TagItemChange tagItemChange)
+        {
+        }
+
+        public void FromTagCountToMediaToClient(int mediaId, int tagId, TagTypeState tagType, TagWorkState tagWorkState)
+        {
+        }
+
+        public void RefreshTagStateToClient()
+        {
+        }
+
+        public void FromTagToMedia(int tagId, int mediaId, TagWorkState tagState)
+        {
+        }
+
+        public void FaceCollectionToClient(Guid idTransaction, List<FaceItemElement> faceItemElements)
+        {
+            MediaList?.ShowFaces(faceItemElements);
+        }
+
+        public void SendTagForTaggingCuentMediaToClient(Guid idTransaction, int tagId)
+        {
+        }
+
+        public void SendDeleteStateToClient(Guid idTransaction, int countAlbum, int countMedia, int countAlbumCurent, int countMediaCurent, bool close, string albumMessage, string mediaMessage)
+        {
+        }
+
+        public void SendNewMediaToClient(int count)
+        {
+        }
+
+        public void SendNewFaceToClient(int count)
+        {
+        }
+
+        public void SendHypothesisCountToClent(int tagId, int hypothesisCount)
+        {
+        }
+
+        public void SendDuplicateToClient(int mediaId, bool isDuplicate)
+        {
+        }
+
+        public void PhotosThisDayToClient(List<Media> PhotosThisDayToClient)
+        {
+        }
+
+        public void SendSocialNetworkMessageTransferStateToClient(SocialNetwork socialNetwork, PostToSN status)
+        {
+        }
+    }
+}

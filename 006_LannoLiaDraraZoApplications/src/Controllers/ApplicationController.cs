@@ -1,0 +1,61 @@
+using System;
+using System.ComponentModel.Composition;
+using LannoLia.DraraZo.Applications.Common;
+using LannoLia.DraraZo.Applications.Common.ZZTools;
+using LannoLia.DraraZo.Applications.ViewModels;
+
+namespace LannoLia.DraraZo.Applications.Controllers
+{
+    /// <summary>
+    /// Starts the client: hands the view models to the service's callback, shows the main window,
+    /// connects to the service and asks it for the catalogue; at the end tells the service the
+    /// client is gone.
+    /// </summary>
+    [Export]
+    public class ApplicationController
+    {
+        private readonly ShellViewModel _shell;
+
+        [ImportingConstructor]
+        public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
+            SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags)
+        {
+            _shell = shell;
+            ZZToolsCallback callback = ZZToolsClient.Instance.Callback;
+            callback.Main = main;
+            callback.AlbumsList = albumsList;
+            callback.MediaList = mediaList;
+            callback.SearchMediaList = searchMediaList;
+            callback.MediaPrivate = mediaPrivate;
+            callback.Faces = faces;
+            callback.Tags = tags;
+        }
+
+        public void Run()
+        {
+            _shell.Show();
+            try
+            {
+                ZZToolsClient.Instance.ApplicationOn();
+                ZZToolsClient.Instance.SynchronizationRequest();
+            }
+            catch (Exception ex)
+            {
+                EventLogs.WriteLog(ex, ELS.NetServices);
+            }
+        }
+
+        public void Shutdown()
+        {
+            try
+            {
+                ZZToolsClient.Instance.ApplicationOff();
+            }
+            catch (Exception ex)
+            {
+                EventLogs.WriteLog(ex, ELS.NetServices);
+            }
+            ZZToolsClient.Instance.Close();
+        }
+    }
+}

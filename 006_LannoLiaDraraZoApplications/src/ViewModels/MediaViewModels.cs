@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Waf.Applications;
+using LannoLia.DraraZo.Applications.Common;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
+using LannoLia.DraraZo.Applications.DataModels;
+using LannoLia.DraraZo.Applications.Views;
+
+namespace LannoLia.DraraZo.Applications.ViewModels
+{
+    /// <summary>
+    /// A view that lists media with thumbnails made for the items in view. The view remembers in
+    /// _oldFirstVisibleIndex and _oldLastVisibleIndex the range it last asked for.
+    /// </summary>
+    public abstract class MediaCollectionViewModel<TView> : ViewModel<TView> where TView : IView
+    {
+        public int _oldFirstVisibleIndex = -1;
+        public int _oldLastVisibleIndex = -1;
+        private bool _isMagicChecked;
+        private MediaItemViewModel _selectedMagicMedia;
+
+        protected MediaCollectionViewModel(TView view) : base(view)
+        {
+        }
+
+        public ObservableCollection<MediaItemViewModel> Medias { get; } = new ObservableCollection<MediaItemViewModel>();
+
+        public bool IsMagicChecked
+        {
+            get { return _isMagicChecked; }
+            set { SetProperty(ref _isMagicChecked, value); }
+        }
+
+        public MediaItemViewModel SelectedMagicMedia
+        {
+            get { return _selectedMagicMedia; }
+            set { SetProperty(ref _selectedMagicMedia, value); }
+        }
+
+        /// <summary>
+        /// Shows the media the service sent, in place of the ones shown.
+        /// </summary>
+        public void ShowMedias(IEnumerable<MediaItemElement> mediaItemElements)
+        {
+            Medias.Clear();
+            foreach (MediaItemElement element in mediaItemElements)
+            {
+                Medias.Add(new MediaItemViewModel(element));
+            }
+            _oldFirstVisibleIndex = -1;
+            _oldLastVisibleIndex = -1;
+        }
+
+        public void GenerateThumbnailsForVisibleItems(int first, int last)
+        {
+            LoadThumbnails(Medias, first, last, false);
+        }
+
+        protected static void LoadThumbnails(IList<MediaItemViewModel> medias, int first, int last, bool isHighQuality)
+        {
+            for (int i = Math.Max(0, first); i <= last && i < medias.Count; i++)
+            {
+                medias[i].IsVisible = true;
+                medias[i].LoadThumbnail(isHighQuality);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The photos of an album, with the bar of one series and the bar of the faces found in them.
+    /// </summary>
+    [Export]
+    public class MediaListViewModel : MediaCollectionViewModel<IMediaListView>
+    {
+        private bool _isPanelBuilding;
+
+        [ImportingConstructor]
+        public MediaListViewModel(IMediaListView view) : base(view)
+        {
+        }
+
+        public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
+
+        public ObservableCollection<FaceItemElement> Faces { get; } = new ObservableCollection<FaceItemElement>();
+
+        public bool IsPanelBuilding
+        {
+            get { return _isPanelBuilding; }
+            set { SetProperty(ref _isPanelBuilding, value); }
+        }
+
+        public void GenerateThumbnailsForVisibleItemsForBar(int first, int last)
+        {
+            LoadThumbnails(BarMedias, first, last, false);
+        }
+
+        /// <summary>
+        /// The bar shows the duplicates of the media asked about.
+        /// </summary>
+        public void ShowDuplicates(IEnumerable<MediaItemElement> mediaItemElements)
+        {
+            BarMedias.Clear();
+            foreach (MediaItemElement element in mediaItemElements)
+            {
+                BarMedias.Add(new MediaItemViewModel(element));
+            }
+        }
+
+        public void ShowFaces(IEnumerable<FaceItemElement> faces)
+        {
+            Faces.Clear();
+            foreach (FaceItemElement face in faces)
+            {
+                Faces.Add(face);
+            }
+        }
+
+        /// <summary>
+        /// The user says the faces in view are no faces.
+        /// </summary>
+        public void DeleteFAce(List<object> faces)
+        {
+            foreach (FaceItemElement face in faces.OfType<FaceItemElement>().ToList())
+            {
+                Common.ZZTools.ZZToolsClient.Instance.ChangeFace(Guid.NewGuid(), new FaceItemChange { FaceId = face.FaceId, FaceItemChangeState = FaceItemChangeState.UnFow });
+                Faces.Remove(face);
+            }
+        }
+    }
+
+    [Export]
+    public class SearchMediaListViewModel : MediaCollectionViewModel<ISearchMediaListView>
+    {
+        [ImportingConstructor]
+        public SearchMediaListViewModel(ISearchMediaListView view) : base(view)
+        {
+        }
+
+        public void GenerateThumbnailsForVisibleItemsForBar(int first, int last)
+        {
+            LoadThumbnails(Medias, first, last, false);
+        }
+    }
+
+    [Export]
+    public class MediaPrivateViewModel : MediaCollectionViewModel<IMediaPrivateView>
+    {
+        [ImportingConstructor]
+        public MediaPrivateViewModel(IMediaPrivateView view) : base(view)
+        {
+        }
+    }
+
+    [Export]
+    public class MediaFavoritesViewModel : MediaCollectionViewModel<IMediaFavoritesView>
+    {
+        [ImportingConstructor]
+        public MediaFavoritesViewModel(IMediaFavoritesView view) : base(view)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The large preview: the thumbnails of its strip are the full pictures.
+    /// </summary>
+    [Export]
+    public class BigPreviewViewModel : MediaCollectionViewModel<IBigPreviewView>
+    {
+        [ImportingConstructor]
+        public BigPreviewViewModel(IBigPreviewView view) : base(view)
+        {
+        }
+
+        public new void GenerateThumbnailsForVisibleItems(int first, int last)
+        {
+            LoadThumbnails(Medias, first, last, true);
+        }
+    }
+
+    [Export]
+    public class FacebookAuthorizationViewModel : MediaCollectionViewModel<IFacebookAuthorizationView>
+    {
+        [ImportingConstructor]
+        public FacebookAuthorizationViewModel(IFacebookAuthorizationView view) : base(view)
+        {
+        }
+
+        public void GenerateThumbnailsForVisibleItemsForBar(int first, int last)
+        {
+            LoadThumbnails(Medias, first, last, false);
+        }
+    }
+
+    /// <summary>
+    /// The timeline: one group of media a day.
+    /// </summary>
+    [Export]
+    public class MediaTimelineViewModel : ViewModel<IMediaTimelineView>
+    {
+        private TimelineGroupDataModel _newSelectedGroup;
+        private MediaItemViewModel _selectedMedia;
+        private TimelineGroupDataModel _selectedDay;
+
+        [ImportingConstructor]
+        public MediaTimelineViewModel(IMediaTimelineView view) : base(view)
+        {
+        }
+
+        public ObservableCollection<TimelineGroupDataModel> Days { get; } = new ObservableCollection<TimelineGroupDataModel>();
+
+        public ICollection<MediaItemViewModel> SelectedMedias { get; } = new ObservableCollection<MediaItemViewModel>();
+
+        public bool IsMagicChecked { get; set; }
+
+        public TimelineGroupDataModel NewSelectedGroup
+        {
+            get { return _newSelectedGroup; }
+            set { SetProperty(ref _newSelectedGroup, value); }
+        }
+
+        public MediaItemViewModel SelectedMedia
+        {
+            get { return _selectedMedia; }
+            set { SetProperty(ref _selectedMedia, value); }
+        }
+
+        public TimelineGroupDataModel SelectedDay
+        {
+            get { return _selectedDay; }
+            set { SetProperty(ref _selectedDay, value); }
+        }
+
+        /// <summary>
+        /// Groups the media by the day they were taken, newest first.
+        /// </summary>
+        public void ShowMedias(IEnumerable<MediaItemElement> mediaItemElements)
+        {
+            Days.Clear();
+            foreach (var day in mediaItemElements.GroupBy(media => (media.MediaItems.Exif_CreationDate ?? media.MediaItems.CreationDate).Date).OrderByDescending(day => day.Key))
+            {
+                var group = new TimelineGroupDataModel(day.Key);
+                foreach (MediaItemElement media in day)
+                {
+                    group.Medias.Add(new MediaItemViewModel(media));
+                }
+                Days.Add(group);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The map of the media that carry coordinates.
+    /// </summary>
+    [Export]
+    public class MediaMapViewModel : MediaCollectionViewModel<IMediaMapView>
+    {
+        [ImportingConstructor]
+        public MediaMapViewModel(IMediaMapView view) : base(view)
+        {
+        }
+
+        public GMap.NET.WindowsPresentation.GMapControl Map { get; set; }
+
+        public void GenerateThumbnailsForVisibleItemsForGmapBar(int first, int last)
+        {
+            LoadThumbnails(Medias, first, last, false);
+        }
+    }
+}

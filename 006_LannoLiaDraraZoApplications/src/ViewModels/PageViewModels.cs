@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Waf.Applications;
+using System.Windows.Input;
+using System.Windows.Media;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
+using LannoLia.DraraZo.Applications.Common.ZZTools;
+using LannoLia.DraraZo.Applications.Services;
+using LannoLia.DraraZo.Applications.Views;
+
+namespace LannoLia.DraraZo.Applications.ViewModels
+{
+    /// <summary>
+    /// The main page. The lists that keep a scroll position are asked to reset it through
+    /// NeedToRefreshScrollViewFromMainView.
+    /// </summary>
+    [Export]
+    public class MainViewModel : ViewModel<IMainView>
+    {
+        public delegate void NeedToResetScrollViewDelegate();
+
+        public static event NeedToResetScrollViewDelegate NeedToRefreshScrollViewFromMainView;
+
+        private int _mediaCount;
+
+        [ImportingConstructor]
+        public MainViewModel(IMainView view, ITagsView tagsView, ISearchView searchView, IAlbumsListView albumsView, IMediaListView mediaView,
+            IMediaImportView importView, ISearchMediaListView searchListView) : base(view)
+        {
+            TagsView = tagsView;
+            SearchView = searchView;
+            AlbumsView = albumsView;
+            MediaView = mediaView;
+            ImportView = importView;
+            SearchListView = searchListView;
+        }
+
+        public object TagsView { get; }
+
+        public object SearchView { get; }
+
+        public object AlbumsView { get; }
+
+        public object MediaView { get; }
+
+        public object ImportView { get; }
+
+        public object SearchListView { get; }
+
+        public int MediaCount
+        {
+            get { return _mediaCount; }
+            set { SetProperty(ref _mediaCount, value); }
+        }
+
+        public static void RefreshScrollView()
+        {
+            NeedToRefreshScrollViewFromMainView?.Invoke();
+        }
+    }
+
+    /// <summary>
+    /// The top-level albums and the albums of the kind chosen.
+    /// </summary>
+    [Export]
+    public class AlbumsListViewModel : ViewModel<IAlbumsListView>
+    {
+        public int _oldFirstVisibleIndex = -1;
+        public int _oldLastVisibleIndex = -1;
+        private Common.AlbumViewLevel _currentAlbumViewLevel;
+        private AlbumItemViewModel _selectedMagicAlbum;
+
+        [ImportingConstructor]
+        public AlbumsListViewModel(IAlbumsListView view) : base(view)
+        {
+        }
+
+        public ObservableCollection<AlbumItemViewModel> TopAlbums { get; } = new ObservableCollection<AlbumItemViewModel>();
+
+        public ObservableCollection<AlbumItemViewModel> Albums { get; } = new ObservableCollection<AlbumItemViewModel>();
+
+        public Common.AlbumViewLevel CurrentAlbumViewLevel
+        {
+            get { return _currentAlbumViewLevel; }
+            set { SetProperty(ref _currentAlbumViewLevel, value); }
+        }
+
+        public bool IsMagicChecked { get; set; }
+
+        public AlbumItemViewModel SelectedMagicAlbum
+        {
+            get { return _selectedMagicAlbum; }
+            set { SetProperty(ref _selectedMagicAlbum, value); }
+        }
+
+        public void ShowTopAlbums(IEnumerable<AlbumItemElement> albums)
+        {
+            Show(TopAlbums, albums);
+            CurrentAlbumViewLevel = Common.AlbumViewLevel.TopLevel;
+        }
+
+        public void ShowAlbums(IEnumerable<AlbumItemElement> albums)
+        {
+            Show(Albums, albums);
+            CurrentAlbumViewLevel = Common.AlbumViewLevel.SecondLevel;
+        }
+
+        /// <summary>
+        /// Asks the service for the covers of the albums in view.
+        /// </summary>
+        public void GenerateThumbnailsForVisibleItems(int first, int last)
+        {
+            IList<AlbumItemViewModel> albums = CurrentAlbumViewLevel == Common.AlbumViewLevel.TopLevel ? TopAlbums : Albums;
+            for (int i = Math.Max(0, first); i <= last && i < albums.Count; i++)
+            {
+                AlbumItemElement album = albums[i].AlbumItemElement;
+                ZZToolsClient.Instance.SetAlbumChangeToZZTools(new AlbumItemChange
+                {
+                    AlbumId = album.AlbumId,
+                    SmartAlbumId = album.SmartAlbumId,
+                    TagId = album.TagId,
+                    SmartAlbumType = album.SmartAlbumItemType,
+                    AlbumItemChangeState = AlbumItemChangeState.Update,
+                    AlbumViewLevel = CurrentAlbumViewLevel == Common.AlbumViewLevel.TopLevel ? Common.AlbumViewLevel.TopLevel : Common.AlbumViewLevel.SecondLevel
+                });
+            }
+        }
+
+        private static void Show(ObservableCollection<AlbumItemViewModel> list, IEnumerable<AlbumItemElement> albums)
+        {
+            list.Clear();
+            foreach (AlbumItemElement album in albums)
+            {
+                list.Add(new AlbumItemViewModel(album));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The faces that still need a name, grouped by the person the service guesses.
+    /// </summary>
+    [Export]
+    public class FacesViewModel : ViewModel<IFacesView>
+    {
+        [ImportingConstructor]
+        public FacesViewModel(IFacesView view) : base(view)
+        {
+        }
+
+        public ObservableCollection<FaceGroup> FaceGroups { get; } = new ObservableCollection<FaceGroup>();
+
+        public void ShowFaces(IEnumerable<FaceItemElement> faces)
+        {
+            FaceGroups.Clear();
+            var group = new FaceGroup("?");
+            foreach (FaceItemElement face in faces)
+            {
+                group.Faces.Add(face);
+            }
+            FaceGroups.Add(group);
+        }
+
+        public class FaceGroup
+        {
+            public FaceGroup(string name)
+            {
+                Name = name;
+            }
+
+            public string Name { get; }
+
+            public ObservableCollection<FaceItemElement> Faces { get; } = new ObservableCollection<FaceItemElement>();
+        }
+    }
+
+    /// <summary>
+    /// The tagging panel: the categories with their tags, and the place map.
+    /// </summary>
+    [Export]
+    public class TagsViewModel : ViewModel<ITagsView>
+    {
+        private string _autoSearchText;
+        private string _testLocation;
+
+        [ImportingConstructor]
+        public TagsViewModel(ITagsView view) : base(view)
+        {
+        }
+
+        public ObservableCollection<CategoryItemElement> Categories { get; } = new ObservableCollection<CategoryItemElement>();
+
+        public ObservableCollection<string> SearchDropDown { get; } = new ObservableCollection<string>();
+
+        public GMap.NET.WindowsPresentation.GMapControl TaggingMap { get; set; }
+
+        public System.Windows.Controls.WebBrowser PlaceaBrowser { get; set; }
+
+        public IManagementTaggingAndSearchService ManagementTASS { get; set; }
+
+        public string AutoSearchText
+        {
+            get { return _autoSearchText; }
+            set { SetProperty(ref _autoSearchText, value); }
+        }
+
+        public string TestLocation
+        {
+            get { return _testLocation; }
+            set { SetProperty(ref _testLocation, value); }
+        }
+
+        public void ShowCategories(IEnumerable<CategoryItemElement> categories)
+        {
+            Categories.Clear();
+            foreach (CategoryItemElement category in categories)
+            {
+                Categories.Add(category);
+            }
+        }
+
+        /// <summary>
+        /// Puts the category's tags, as the service sent them, into the category shown.
+        /// </summary>
+        public void ShowTags(int categoryId, List<TagItemElement> tags)
+        {
+            CategoryItemElement category = Categories.FirstOrDefault(item => item.CategoryId == categoryId);
+            if (category != null)
+            {
+                category.CategoryWithTag = tags;
+                RaisePropertyChanged(nameof(Categories));
+            }
+        }
+
+        /// <summary>
+        /// Offers the names of the tags that contain the keywords.
+        /// </summary>
+        public void FillSearchDropDownByKeywords(string keywords)
+        {
+            SearchDropDown.Clear();
+            foreach (string name in Categories.SelectMany(category => category.CategoryWithTag).Select(tag => tag.Name)
+                         .Where(name => name != null && name.IndexOf(keywords, StringComparison.CurrentCultureIgnoreCase) >= 0).Distinct())
+            {
+                SearchDropDown.Add(name);
+            }
+        }
+
+        /// <summary>
+        /// Creates the place at the position chosen on the map.
+        /// </summary>
+        public void PushAddOrTaggingGeoTag()
+        {
+            if (ManagementTASS != null && !string.IsNullOrEmpty(AutoSearchText))
+            {
+                AddOrTaggingGeoTag(AutoSearchText, ManagementTASS.CurentCountry, ManagementTASS.CurentLongitude, ManagementTASS.CurentLatitude);
+            }
+        }
+
+        public void AddOrTaggingGeoTag(string nameTag, string country, double lng, double lat)
+        {
+            ZZToolsClient.Instance.AddNewGeoTag(Guid.NewGuid(), nameTag, lng, lat, new byte[0]);
+        }
+    }
+
+    [Export]
+    public class SearchViewModel : ViewModel<ISearchView>
+    {
+        [ImportingConstructor]
+        public SearchViewModel(ISearchView view) : base(view)
+        {
+        }
+    }
+
+    [Export]
+    public class MessageBoxShellViewModel : ViewModel<IMessageBoxShellView>
+    {
+        [ImportingConstructor]
+        public MessageBoxShellViewModel(IMessageBoxShellView view) : base(view)
+        {
+        }
+
+        public string Message { get; set; }
+
+        public MessageBoxType MessageBoxType { get; set; }
+
+        public ObservableCollection<ButtonInfo> Buttons { get; } = new ObservableCollection<ButtonInfo>();
+    }
+
+    /// <summary>
+    /// The import page; its drop zone's border changes colour while something is dragged over it.
+    /// </summary>
+    [Export]
+    public class MediaImportViewModel : ViewModel<IMediaImportView>
+    {
+        private Brush _dragDropColorBorder;
+
+        [ImportingConstructor]
+        public MediaImportViewModel(IMediaImportView view) : base(view)
+        {
+            _dragDropColorBorder = DragDropColorFirst;
+        }
+
+        public Brush DragDropColorFirst { get; } = Brushes.Gray;
+
+        public Brush DragDropColorSecond { get; } = Brushes.DodgerBlue;
+
+        public Brush DragDropColorBorder
+        {
+            get { return _dragDropColorBorder; }
+            set { SetProperty(ref _dragDropColorBorder, value); }
+        }
+    }
+
+    /// <summary>
+    /// The activation dialog: step 0 enters a key, step 1 buys one.
+    /// </summary>
+    [Export]
+    public class ActivationDialogViewModel : ViewModel<IActivationDialogView>
+    {
+        private int _currentStep;
+
+        [ImportingConstructor]
+        public ActivationDialogViewModel(IActivationDialogView view) : base(view)
+        {
+        }
+
+        public int CurrentStep
+        {
+            get { return _currentStep; }
+            set { SetProperty(ref _currentStep, value); }
+        }
+    }
+
+    [Export]
+    public class AutoUpdaterViewModel : ViewModel<IAutoUpdaterView>
+    {
+        [ImportingConstructor]
+        public AutoUpdaterViewModel(IAutoUpdaterView view) : base(view)
+        {
+        }
+
+        /// <summary>
+        /// The page of release notes that the update window shows.
+        /// </summary>
+        public static string ChangeLogURL { get; set; }
+    }
+
+    /// <summary>
+    /// The help overlay; it closes on a click.
+    /// </summary>
+    [Export]
+    public class HelpLayerViewModel : ViewModel<IHelpLayerView>
+    {
+        [ImportingConstructor]
+        public HelpLayerViewModel(IHelpLayerView view) : base(view)
+        {
+            CloseCommand = new DelegateCommand(() => ViewCore.Close());
+        }
+
+        public ICommand CloseCommand { get; }
+
+        public void SizeChanged()
+        {
+            RaisePropertyChanged(nameof(SizeChanged));
+        }
+    }
+
+    /// <summary>
+    /// The slide show over the photos it is given.
+    /// </summary>
+    [Export]
+    public class SlideShowViewModel : MediaCollectionViewModel<ISlideShowView>
+    {
+        [ImportingConstructor]
+        public SlideShowViewModel(ISlideShowView view) : base(view)
+        {
+        }
+
+        public event EventHandler StartSlideShow;
+
+        public event EventHandler ResetSlideShow;
+
+        public void Start(IEnumerable<MediaItemElement> medias)
+        {
+            ShowMedias(medias);
+            ResetSlideShow?.Invoke(this, EventArgs.Empty);
+            StartSlideShow?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

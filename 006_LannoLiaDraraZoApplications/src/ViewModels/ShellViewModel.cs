@@ -1,0 +1,29 @@
+using System.ComponentModel.Composition;
+using System.Waf.Applications;
+using LannoLia.DraraZo.Applications.Views;
+
+namespace LannoLia.DraraZo.Applications.ViewModels
+{
+    /// <summary>
+    /// The main window, which holds the main page and the status bar.
+    /// </summary>
+    [Export]
+    public class ShellViewModel : ViewModel<IShellView>
+    {
+        [ImportingConstructor]
+        public ShellViewModel(IShellView view, IMainView mainView, IStatusBarView statusBarView) : base(view)
+        {
+            MainView = mainView;
+            StatusBarView = statusBarView;
+        }
+
+        public object MainView { get; }
+
+        public object StatusBarView { get; }
+
+        public void Show()
+        {
+            ViewCore.Show();
+        }
+    }
+}
