@@ -13,6 +13,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     {
         private bool _isVisible;
         private bool _isVisibleBig;
+        private bool _isSelected;
         private string _thumbnail;
 
         public MediaItemViewModel(MediaItemElement mediaItemElement)
@@ -41,6 +42,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             get { return _isVisible; }
             set { SetProperty(ref _isVisible, value); }
+        }
+
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { SetProperty(ref _isSelected, value); }
         }
 
         public bool IsVisibleBig

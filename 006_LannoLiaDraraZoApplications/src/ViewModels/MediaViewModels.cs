@@ -84,6 +84,24 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
 
+        public List<int> SelectedMediaIds
+        {
+            get { return Medias.Where(media => media.IsSelected).Select(media => media.MediaId).ToList(); }
+        }
+
+        /// <summary>
+        /// Deletes the selected media from the catalogue, and with fromDisk their files too.
+        /// </summary>
+        public void DeleteSelected(bool fromDisk)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
+        }
+
+        public void MakeSelectedPrivate(bool isPrivate)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.PrivateMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, isPrivate, false);
+        }
+
         public ObservableCollection<FaceItemElement> Faces { get; } = new ObservableCollection<FaceItemElement>();
 
         public bool IsPanelBuilding

@@ -56,6 +56,28 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             set { SetProperty(ref _mediaCount, value); }
         }
 
+        /// <summary>
+        /// How far the last delete or private change has come: done of all.
+        /// </summary>
+        public string DeleteState { get; private set; }
+
+        public ObservableCollection<Domain.Media> PhotosThisDay { get; } = new ObservableCollection<Domain.Media>();
+
+        public void ShowDeleteState(int countMedia, int countMediaCurent, bool close)
+        {
+            DeleteState = close ? string.Empty : countMediaCurent + "/" + countMedia;
+            RaisePropertyChanged(nameof(DeleteState));
+        }
+
+        public void ShowPhotosThisDay(IEnumerable<Domain.Media> medias)
+        {
+            PhotosThisDay.Clear();
+            foreach (Domain.Media media in medias)
+            {
+                PhotosThisDay.Add(media);
+            }
+        }
+
         public static void RefreshScrollView()
         {
             NeedToRefreshScrollViewFromMainView?.Invoke();
@@ -152,6 +174,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public ObservableCollection<FaceGroup> FaceGroups { get; } = new ObservableCollection<FaceGroup>();
 
+        /// <summary>
+        /// Names the person on the face; the service makes the person if the name is new.
+        /// </summary>
+        public void NameFace(FaceItemElement face, string name)
+        {
+            ZZToolsClient.Instance.AddNewFace(Guid.NewGuid(), name, face.FaceId, face.FaceItem?.PreviewImage ?? new byte[0]);
+        }
+
         public void ShowFaces(IEnumerable<FaceItemElement> faces)
         {
             FaceGroups.Clear();
@@ -185,18 +215,113 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         private string _autoSearchText;
         private string _testLocation;
 
+        private readonly MediaListViewModel _mediaList;
+        private string _message;
+
         [ImportingConstructor]
-        public TagsViewModel(ITagsView view) : base(view)
+        public TagsViewModel(ITagsView view, MediaListViewModel mediaList) : base(view)
         {
+            _mediaList = mediaList;
+        }
+
+        /// <summary>
+        /// How each tag stands for the selected media.
+        /// </summary>
+        public Dictionary<int, StateControls> TagStates { get; } = new Dictionary<int, StateControls>();
+
+        /// <summary>
+        /// The service's word on the last change that went wrong ("existTag", "somethingWrong").
+        /// </summary>
+        public string Message
+        {
+            get { return _message; }
+            set { SetProperty(ref _message, value); }
+        }
+
+        /// <summary>
+        /// Creates the tag (or finds it by name); the service answers with its id, and the selected
+        /// media are tagged with it.
+        /// </summary>
+        public void AddTag(string name)
+        {
+            ZZToolsClient.Instance.AddNewTag(Guid.NewGuid(), name);
+        }
+
+        public void RenameTag(int tagId, string name)
+        {
+            ZZToolsClient.Instance.ChangeTag(Guid.NewGuid(), new TagItemChange(tagId, TagItemChangeState.Rename, (Domain.Tag)null) { ChangeName = name });
+        }
+
+        public void TagSelectedMedia(int tagId, bool isTagged)
+        {
+            List<int> mediaIds = _mediaList.SelectedMediaIds;
+            if (mediaIds.Count > 0)
+            {
+                ZZToolsClient.Instance.TagingMedia(Guid.NewGuid(), tagId, mediaIds, MediaAlbumTag.Media,
+                    isTagged ? TagWorkState.AddEntityTagItemElement : TagWorkState.DeleteEntityTagItemElement);
+            }
+        }
+
+        /// <summary>
+        /// Asks how the tags stand for the selected media.
+        /// </summary>
+        public void RefreshTagStates()
+        {
+            ZZToolsClient.Instance.GetTagInfoForMedia(Guid.NewGuid(), _mediaList.SelectedMediaIds, MediaAlbumTag.Media, false);
+        }
+
+        /// <summary>
+        /// A tag id -1 with IsChecked false starts a new answer.
+        /// </summary>
+        public void ShowTagState(StateTagControl state)
+        {
+            if (state.TagId == -1)
+            {
+                TagStates.Clear();
+            }
+            else
+            {
+                TagStates[state.TagId] = state.StateControl;
+            }
+            RaisePropertyChanged(nameof(TagStates));
+        }
+
+        public void TagChanged(TagItemChange change)
+        {
+            if (change.TagItemChangeState == TagItemChangeState.SomethingWrong)
+            {
+                Message = change.Message;
+                return;
+            }
+            if (change.TagItemChangeState == TagItemChangeState.Rename && change.TagItem != null)
+            {
+                foreach (TagItemElement tag in Categories.SelectMany(category => category.CategoryWithTag).Where(tag => tag.TagId == change.TagId))
+                {
+                    tag.Name = change.TagItem.Name;
+                }
+                RaisePropertyChanged(nameof(Categories));
+            }
         }
 
         public ObservableCollection<CategoryItemElement> Categories { get; } = new ObservableCollection<CategoryItemElement>();
 
         public ObservableCollection<string> SearchDropDown { get; } = new ObservableCollection<string>();
 
-        public GMap.NET.WindowsPresentation.GMapControl TaggingMap { get; set; }
+        // Kept as objects, so that the view model loads where WPF does not exist.
+        private object _taggingMap;
+        private object _placeaBrowser;
 
-        public System.Windows.Controls.WebBrowser PlaceaBrowser { get; set; }
+        public GMap.NET.WindowsPresentation.GMapControl TaggingMap
+        {
+            get { return (GMap.NET.WindowsPresentation.GMapControl)_taggingMap; }
+            set { _taggingMap = value; }
+        }
+
+        public System.Windows.Controls.WebBrowser PlaceaBrowser
+        {
+            get { return (System.Windows.Controls.WebBrowser)_placeaBrowser; }
+            set { _placeaBrowser = value; }
+        }
 
         public IManagementTaggingAndSearchService ManagementTASS { get; set; }
 
@@ -264,12 +389,35 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
     }
 
+    /// <summary>
+    /// The search panel: the tags to include, to clarify with and to exclude.
+    /// </summary>
     [Export]
     public class SearchViewModel : ViewModel<ISearchView>
     {
         [ImportingConstructor]
         public SearchViewModel(ISearchView view) : base(view)
         {
+        }
+
+        public ObservableCollection<SearchItemElement> Terms { get; } = new ObservableCollection<SearchItemElement>();
+
+        public void AddTerm(int tagId, DataModels.SearchOperation searchOperation)
+        {
+            Terms.Add(new SearchItemElement { TagId = tagId, SearchItemOperation = searchOperation, SearchItemObject = Common.SearchModule.SearchObject.TagObject });
+        }
+
+        public void Search()
+        {
+            ZZToolsClient.Instance.SearchThisElements(Guid.NewGuid(), Terms.ToList());
+        }
+
+        /// <summary>
+        /// Keeps the search as a smart album of that name.
+        /// </summary>
+        public void CreateSmartAlbum(string name)
+        {
+            ZZToolsClient.Instance.CreateSmartAlbum(Guid.NewGuid(), name, Terms.ToList());
         }
     }
 

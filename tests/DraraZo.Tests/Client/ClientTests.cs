@@ -28,16 +28,18 @@ namespace DraraZo.Tests.Client
         {
             _service = service;
             _client = new ZZToolsClient(service.Address);
+            ZZToolsClient.Instance = _client;
         }
 
         public void Dispose()
         {
             _client.Close();
+            ZZToolsClient.Instance = null;
             // The service answers the client that connected last; the tests' own client takes it back.
             _service.Client.InitializeChannel();
         }
 
-        private class View : IAlbumsListView, IMediaListView
+        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView
         {
             public object DataContext { get; set; }
         }
@@ -70,6 +72,82 @@ namespace DraraZo.Tests.Client
             Assert.Equal("dropped.jpg", media.Medias[0].Name);
             media.GenerateThumbnailsForVisibleItems(0, 5);
             Assert.Equal(dropped, media.Medias[0].Thumbnail);
+        }
+    
+
+        private MediaListViewModel ShowFolder(string folder, params Color[] colors)
+        {
+            var paths = colors.Select((color, i) => _service.Picture(folder, "p" + i + ".jpg", color)).ToList();
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            _client.ZZToolsScan(ScanState.LocateFolder, ImageSizeFilter.All, new List<string> { Path.GetDirectoryName(paths[0]) });
+            ServiceFixture.WaitUntil(() => paths.All(path => common.GetMediaItemElementByPath(path) != null), "The folder was not imported.");
+            var media = new MediaListViewModel(new View());
+            _client.Callback.MediaList = media;
+            _client.GetMediaCollection(Guid.NewGuid(), common.GetMediaItemElementByPath(paths[0]).AlbumId);
+            ServiceFixture.WaitUntil(() => media.Medias.Count == paths.Count, "The album's media did not reach the list.");
+            return media;
+        }
+
+        [Fact]
+        public void ANewTagFromTheTagsPanelTagsTheSelectedMediaAndTheirTagStateComesBack()
+        {
+            MediaListViewModel media = ShowFolder("ClientTags", Color.Aqua, Color.Olive);
+            var tags = new TagsViewModel(new View(), media);
+            _client.Callback.Tags = tags;
+            media.Medias[0].IsSelected = true;
+
+            tags.AddTag("Picnic");
+
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            ServiceFixture.WaitUntil(() => common.GetTagItemElementByTagItemElement("Picnic")?.GetMediaId().Contains(media.Medias[0].MediaId) == true, "The selected media was not tagged.");
+            int tagId = common.GetTagItemElementByTagItemElement("Picnic").TagId;
+            tags.RefreshTagStates();
+            ServiceFixture.WaitUntil(() => tags.TagStates.TryGetValue(tagId, out var state) && state.ToString().EndsWith("ertainlyActive"), "The tag state did not come back.");
+
+            tags.RenameTag(tagId, "Family");
+            ServiceFixture.WaitUntil(() => tags.Message == "existTag", "The refused rename was not reported.");
+        }
+
+        [Fact]
+        public void TheSearchPanelFindsTheTaggedMediaAndKeepsASmartAlbum()
+        {
+            MediaListViewModel media = ShowFolder("ClientSearch", Color.Navy, Color.Salmon);
+            var tags = new TagsViewModel(new View(), media);
+            _client.Callback.Tags = tags;
+            media.Medias[1].IsSelected = true;
+            tags.AddTag("Harbour");
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            ServiceFixture.WaitUntil(() => common.GetTagItemElementByTagItemElement("Harbour")?.GetMediaId().Count == 1, "The media was not tagged.");
+
+            var search = new SearchViewModel(new View());
+            var results = new SearchMediaListViewModel(new View());
+            _client.Callback.SearchMediaList = results;
+            search.AddTerm(common.GetTagItemElementByTagItemElement("Harbour").TagId, LannoLia.DraraZo.Applications.DataModels.SearchOperation.Include);
+            search.Search();
+            ServiceFixture.WaitUntil(() => results.Medias.Count == 1 && results.Medias[0].MediaId == media.Medias[1].MediaId, "The search results did not come back.");
+
+            search.CreateSmartAlbum("Harbour days");
+            ServiceFixture.WaitUntil(() => common.GetAlbumTopItemElementByName("Harbour days") != null, "The smart album was not kept.");
+        }
+
+        [Fact]
+        public void TheSelectedMediaAreMadePrivateAndDeletedFromTheList()
+        {
+            MediaListViewModel media = ShowFolder("ClientDelete", Color.Sienna, Color.Orchid);
+            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View());
+            _client.Callback.Main = main;
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            int first = media.Medias[0].MediaId, second = media.Medias[1].MediaId;
+
+            media.Medias[0].IsSelected = true;
+            media.MakeSelectedPrivate(true);
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(first).IsPrivate, "The media was not made private.");
+
+            media.Medias[0].IsSelected = false;
+            media.Medias[1].IsSelected = true;
+            media.DeleteSelected(false);
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(second).IsDelete, "The media was not deleted.");
+            ServiceFixture.WaitUntil(() => main.DeleteState == string.Empty, "The end of the delete was not shown.");
         }
     }
 }

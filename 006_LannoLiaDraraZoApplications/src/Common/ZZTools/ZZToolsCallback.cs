@@ -147,10 +147,12 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendTagStateToClient(Guid idTransaction, StateTagControl stateTagControl)
         {
+            Tags?.ShowTagState(stateTagControl);
         }
 
         public void SendTagChangeToClient(Guid idTransaction, TagItemChange tagItemChange)
         {
+            Tags?.TagChanged(tagItemChange);
         }
 
         public void FromTagCountToMediaToClient(int mediaId, int tagId, TagTypeState tagType, TagWorkState tagWorkState)
@@ -172,10 +174,12 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendTagForTaggingCuentMediaToClient(Guid idTransaction, int tagId)
         {
+            Tags?.TagSelectedMedia(tagId, true);
         }
 
         public void SendDeleteStateToClient(Guid idTransaction, int countAlbum, int countMedia, int countAlbumCurent, int countMediaCurent, bool close, string albumMessage, string mediaMessage)
         {
+            Main?.ShowDeleteState(countMedia, countMediaCurent, close);
         }
 
         public void SendNewMediaToClient(int count)
@@ -196,6 +200,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void PhotosThisDayToClient(List<Media> PhotosThisDayToClient)
         {
+            Main?.ShowPhotosThisDay(PhotosThisDayToClient);
         }
 
         public void SendSocialNetworkMessageTransferStateToClient(SocialNetwork socialNetwork, PostToSN status)

@@ -15,7 +15,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
     /// </summary>
     public class ZZToolsClient : IZZToolsService
     {
-        private static readonly Lazy<ZZToolsClient> _instance = new Lazy<ZZToolsClient>(() => new ZZToolsClient(Properties.Settings.Default.ServiceAddress));
+        private static ZZToolsClient _instance;
         private readonly string _address;
         private readonly object _lock = new object();
         private DuplexChannelFactory<IZZToolsService> _factory;
@@ -26,9 +26,13 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             _address = address;
         }
 
+        /// <summary>
+        /// The client of the service at the setting ServiceAddress.
+        /// </summary>
         public static ZZToolsClient Instance
         {
-            get { return _instance.Value; }
+            get { return _instance ?? (_instance = new ZZToolsClient(Properties.Settings.Default.ServiceAddress)); }
+            internal set { _instance = value; }
         }
 
         public ZZToolsCallback Callback { get; } = new ZZToolsCallback();
