@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition.Hosting;
 using System.Windows;
+using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Controllers;
 
 namespace LannoLia.DraraZo.Presentation
@@ -16,6 +17,12 @@ namespace LannoLia.DraraZo.Presentation
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // An error nobody caught is offered to the user to send as a report.
+            DispatcherUnhandledException += (sender, args) =>
+            {
+                args.Handled = true;
+                new Views.EmailErrorReportingDialog(new ExceptionReportEntity(args.Exception)).ShowDialog();
+            };
             _container = new CompositionContainer(new AggregateCatalog(
                 new AssemblyCatalog(typeof(ApplicationController).Assembly),
                 new AssemblyCatalog(typeof(App).Assembly)));

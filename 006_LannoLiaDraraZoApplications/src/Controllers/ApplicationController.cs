@@ -18,7 +18,8 @@ namespace LannoLia.DraraZo.Applications.Controllers
 
         [ImportingConstructor]
         public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
-            SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags)
+            SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags,
+            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline)
         {
             _shell = shell;
             ZZToolsCallback callback = ZZToolsClient.Instance.Callback;
@@ -29,6 +30,8 @@ namespace LannoLia.DraraZo.Applications.Controllers
             callback.MediaPrivate = mediaPrivate;
             callback.Faces = faces;
             callback.Tags = tags;
+            callback.MediaMap = mediaMap;
+            callback.Timeline = timeline;
         }
 
         public void Run()

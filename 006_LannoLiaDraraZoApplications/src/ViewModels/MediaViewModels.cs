@@ -97,6 +97,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
         }
 
+        /// <summary>
+        /// The bar shows the other media with the same content as the media.
+        /// </summary>
+        public void FindDuplicates(int mediaId)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.GetMediaDuplicateCollection(Guid.NewGuid(), mediaId);
+        }
+
         public void MakeSelectedPrivate(bool isPrivate)
         {
             Common.ZZTools.ZZToolsClient.Instance.PrivateMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, isPrivate, false);
@@ -280,7 +288,18 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
         }
 
-        public GMap.NET.WindowsPresentation.GMapControl Map { get; set; }
+        private object _map;
+
+        public GMap.NET.WindowsPresentation.GMapControl Map
+        {
+            get { return (GMap.NET.WindowsPresentation.GMapControl)_map; }
+            set { _map = value; }
+        }
+
+        public void Refresh()
+        {
+            Common.ZZTools.ZZToolsClient.Instance.GetGeoMediaCollection(Guid.NewGuid());
+        }
 
         public void GenerateThumbnailsForVisibleItemsForGmapBar(int first, int last)
         {

@@ -69,6 +69,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             RaisePropertyChanged(nameof(DeleteState));
         }
 
+        public void CheckPhotoThisDay()
+        {
+            ZZToolsClient.Instance.CheckPhotoThisDay();
+        }
+
         public void ShowPhotosThisDay(IEnumerable<Domain.Media> medias)
         {
             PhotosThisDay.Clear();
@@ -98,7 +103,16 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public AlbumsListViewModel(IAlbumsListView view) : base(view)
         {
+            OpenAlbumCommand = new DelegateCommand(album =>
+            {
+                if (album is AlbumItemViewModel item)
+                {
+                    OpenAlbum(item);
+                }
+            });
         }
+
+        public ICommand OpenAlbumCommand { get; }
 
         public ObservableCollection<AlbumItemViewModel> TopAlbums { get; } = new ObservableCollection<AlbumItemViewModel>();
 
@@ -116,6 +130,27 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             get { return _selectedMagicAlbum; }
             set { SetProperty(ref _selectedMagicAlbum, value); }
+        }
+
+        /// <summary>
+        /// A top-level album opens the albums of its kind (the folder albums for Folders, the
+        /// media found for a smart album); an album opens its media.
+        /// </summary>
+        public void OpenAlbum(AlbumItemViewModel album)
+        {
+            AlbumItemElement element = album.AlbumItemElement;
+            if (element.SmartAlbumId != 0)
+            {
+                ZZToolsClient.Instance.GetSmartAlbumMediaCollection(Guid.NewGuid(), element.SmartAlbumId);
+            }
+            else if (CurrentAlbumViewLevel == Common.AlbumViewLevel.TopLevel && element.AlbumId == 0)
+            {
+                ZZToolsClient.Instance.GetAlbumCollection(Guid.NewGuid(), element.SmartAlbumItemType == SmartAlbumType.Folders ? SmartAlbumType.Folder : element.SmartAlbumItemType);
+            }
+            else
+            {
+                ZZToolsClient.Instance.GetMediaCollection(Guid.NewGuid(), element.AlbumId);
+            }
         }
 
         public void ShowTopAlbums(IEnumerable<AlbumItemElement> albums)
@@ -173,6 +208,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
 
         public ObservableCollection<FaceGroup> FaceGroups { get; } = new ObservableCollection<FaceGroup>();
+
+        /// <summary>
+        /// The request of the faces shown; the service's other face lists go to the media list.
+        /// </summary>
+        public Guid RequestId { get; private set; }
+
+        /// <summary>
+        /// Asks for up to count faces that still need a name, the likely persons first.
+        /// </summary>
+        public void Refresh(int count)
+        {
+            RequestId = Guid.NewGuid();
+            List<int> shown = FaceGroups.SelectMany(group => group.Faces).Select(face => face.FaceId).ToList();
+            ZZToolsClient.Instance.RefreshFaceBundle(RequestId, shown, count, FaceRefreshState.FaceRefreshLastFaceItemElement);
+        }
 
         /// <summary>
         /// Names the person on the face; the service makes the person if the name is new.
@@ -479,6 +529,18 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             get { return _currentStep; }
             set { SetProperty(ref _currentStep, value); }
         }
+
+        public bool IsActivated { get; private set; }
+
+        /// <summary>
+        /// Asks the licence server to accept the key.
+        /// </summary>
+        public bool Activate(string key)
+        {
+            IsActivated = LicenseServer.LicenseServerClient.Activate(key);
+            RaisePropertyChanged(nameof(IsActivated));
+            return IsActivated;
+        }
     }
 
     [Export]
@@ -493,6 +555,45 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// The page of release notes that the update window shows.
         /// </summary>
         public static string ChangeLogURL { get; set; }
+
+        public string NewVersion { get; private set; }
+
+        /// <summary>
+        /// Asks the update server for a version newer than this one.
+        /// </summary>
+        public bool CheckForUpdates()
+        {
+            bool isNewer = UpdateServer.UpdateServerClient.TryGetUpdate(GetType().Assembly.GetName().Version.ToString(), out string newVersion, out string changeLogUrl);
+            NewVersion = newVersion;
+            ChangeLogURL = changeLogUrl;
+            return isNewer;
+        }
+    }
+
+    /// <summary>
+    /// The preferences: the language of the program.
+    /// </summary>
+    [Export]
+    public class PreferencesViewModel : ViewModel<IPreferencesView>
+    {
+        [ImportingConstructor]
+        public PreferencesViewModel(IPreferencesView view) : base(view)
+        {
+        }
+
+        public IEnumerable<System.Globalization.CultureInfo> Languages { get; } =
+            new[] { "en-US", "ru-RU", "uk-UA" }.Select(name => new System.Globalization.CultureInfo(name)).ToList();
+
+        public System.Globalization.CultureInfo Language
+        {
+            get { return Properties.Settings.Default.Language; }
+            set
+            {
+                Properties.Settings.Default.Language = value;
+                Properties.Settings.Default.Save();
+                RaisePropertyChanged();
+            }
+        }
     }
 
     /// <summary>

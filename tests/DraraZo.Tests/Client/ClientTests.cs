@@ -39,7 +39,7 @@ namespace DraraZo.Tests.Client
             _service.Client.InitializeChannel();
         }
 
-        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView
+        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView
         {
             public object DataContext { get; set; }
         }
@@ -148,6 +148,44 @@ namespace DraraZo.Tests.Client
             media.DeleteSelected(false);
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(second).IsDelete, "The media was not deleted.");
             ServiceFixture.WaitUntil(() => main.DeleteState == string.Empty, "The end of the delete was not shown.");
+        }
+    
+
+        [Fact]
+        public void AnAlbumOpensFromTheTopLevelDownToItsMedia()
+        {
+            ShowFolder("ClientAlbum", Color.Gray, Color.Violet);
+            var albums = new AlbumsListViewModel(new View());
+            var media = new MediaListViewModel(new View());
+            _client.Callback.AlbumsList = albums;
+            _client.Callback.MediaList = media;
+            _client.GetTopAlbumCollection(Guid.NewGuid());
+            ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The top albums did not come.");
+
+            albums.OpenAlbumCommand.Execute(albums.TopAlbums.First(album => album.SmartAlbumType == SmartAlbumType.Folders));
+            ServiceFixture.WaitUntil(() => albums.Albums.Any(album => album.Name == "ClientAlbum"), "The folder albums did not come.");
+            Assert.Equal(LannoLia.DraraZo.Applications.Common.AlbumViewLevel.SecondLevel, albums.CurrentAlbumViewLevel);
+
+            media.Medias.Clear();
+            albums.OpenAlbum(albums.Albums.First(album => album.Name == "ClientAlbum"));
+            ServiceFixture.WaitUntil(() => media.Medias.Count == 2, "The album's media did not come.");
+        }
+
+        [Fact]
+        public void TheFacesPageGetsTheFacesItAskedForAndTheMediaBarItsDuplicates()
+        {
+            MediaListViewModel media = ShowFolder("ClientFaces", Color.Tomato, Color.Tomato);
+            _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>().AddFaceItemElements(
+                new LannoLia.DraraZo.Domain.Face { Id = 8001, MediaId = media.Medias[0].MediaId, FaceIdString = "face-8001" });
+            var faces = new FacesViewModel(new View());
+            _client.Callback.Faces = faces;
+
+            faces.Refresh(50);
+            ServiceFixture.WaitUntil(() => faces.FaceGroups.SelectMany(group => group.Faces).Any(face => face.FaceId == 8001), "The faces did not come.");
+            Assert.Empty(media.Faces);
+
+            media.FindDuplicates(media.Medias[0].MediaId);
+            ServiceFixture.WaitUntil(() => media.BarMedias.Count == 1 && media.BarMedias[0].MediaId == media.Medias[1].MediaId, "The duplicates did not come.");
         }
     }
 }

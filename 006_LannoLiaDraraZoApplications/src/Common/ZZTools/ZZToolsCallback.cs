@@ -31,6 +31,8 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public TagsViewModel Tags { get; set; }
 
+        public MediaTimelineViewModel Timeline { get; set; }
+
         public void SynchronizationComplete()
         {
         }
@@ -48,6 +50,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void MediaCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
             MediaList?.ShowMedias(mediaItemElements);
+            Timeline?.ShowMedias(mediaItemElements);
         }
 
         public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
@@ -169,7 +172,14 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void FaceCollectionToClient(Guid idTransaction, List<FaceItemElement> faceItemElements)
         {
-            MediaList?.ShowFaces(faceItemElements);
+            if (Faces != null && Faces.RequestId == idTransaction)
+            {
+                Faces.ShowFaces(faceItemElements);
+            }
+            else
+            {
+                MediaList?.ShowFaces(faceItemElements);
+            }
         }
 
         public void SendTagForTaggingCuentMediaToClient(Guid idTransaction, int tagId)
