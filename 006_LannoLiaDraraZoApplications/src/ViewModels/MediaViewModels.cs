@@ -270,7 +270,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 var group = new TimelineGroupDataModel(day.Key);
                 foreach (MediaItemElement media in day)
                 {
-                    group.Medias.Add(new MediaItemViewModel(media));
+                    var item = new MediaItemViewModel(media);
+                    item.LoadThumbnail(false);
+                    group.Medias.Add(item);
                 }
                 Days.Add(group);
             }

@@ -272,6 +272,43 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public TagsViewModel(ITagsView view, MediaListViewModel mediaList) : base(view)
         {
             _mediaList = mediaList;
+            AddTagCommand = new DelegateCommand(name =>
+            {
+                if (!string.IsNullOrWhiteSpace(name as string))
+                {
+                    AddTag((string)name);
+                }
+            });
+            TagSelectedCommand = new DelegateCommand(tag => TagSelectedMedia(((TagItemElement)tag).TagId, true));
+        }
+
+        public ICommand AddTagCommand { get; }
+
+        public ICommand TagSelectedCommand { get; }
+
+        public IEnumerable<CategoryItemElement> TagCategories
+        {
+            get { return CategoriesOf(Common.DestinationType.TagT); }
+        }
+
+        public IEnumerable<CategoryItemElement> FaceCategories
+        {
+            get { return CategoriesOf(Common.DestinationType.FaceT); }
+        }
+
+        public IEnumerable<CategoryItemElement> PlaceCategories
+        {
+            get { return CategoriesOf(Common.DestinationType.GeoT); }
+        }
+
+        public IEnumerable<string> TagNames
+        {
+            get { return Categories.SelectMany(category => category.CategoryWithTag).Select(tag => tag.Name).Distinct().ToList(); }
+        }
+
+        private IEnumerable<CategoryItemElement> CategoriesOf(Common.DestinationType destination)
+        {
+            return Categories.Where(category => category.CategoryItem.Destination == (int)destination).ToList();
         }
 
         /// <summary>
@@ -394,6 +431,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 Categories.Add(category);
             }
+            RaisePropertyChanged(nameof(TagCategories));
+            RaisePropertyChanged(nameof(FaceCategories));
+            RaisePropertyChanged(nameof(PlaceCategories));
         }
 
         /// <summary>
@@ -406,6 +446,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 category.CategoryWithTag = tags;
                 RaisePropertyChanged(nameof(Categories));
+                RaisePropertyChanged(nameof(TagCategories));
+                RaisePropertyChanged(nameof(FaceCategories));
+                RaisePropertyChanged(nameof(PlaceCategories));
+                RaisePropertyChanged(nameof(TagNames));
             }
         }
 
