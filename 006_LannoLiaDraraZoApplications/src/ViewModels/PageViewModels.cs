@@ -26,9 +26,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         private int _mediaCount;
 
+        private string _currentPage = "Albums";
+
         [ImportingConstructor]
         public MainViewModel(IMainView view, ITagsView tagsView, ISearchView searchView, IAlbumsListView albumsView, IMediaListView mediaView,
-            IMediaImportView importView, ISearchMediaListView searchListView) : base(view)
+            IMediaImportView importView, ISearchMediaListView searchListView, IFacesView facesView, IMediaTimelineView timelineView,
+            IMediaMapView mapView, IMediaPrivateView privateView) : base(view)
         {
             TagsView = tagsView;
             SearchView = searchView;
@@ -36,6 +39,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             MediaView = mediaView;
             ImportView = importView;
             SearchListView = searchListView;
+            FacesView = facesView;
+            TimelineView = timelineView;
+            MapView = mapView;
+            PrivateView = privateView;
+            ShowPageCommand = new DelegateCommand(page => ShowPage((string)page));
         }
 
         public object TagsView { get; }
@@ -49,6 +57,71 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public object ImportView { get; }
 
         public object SearchListView { get; }
+
+        public object FacesView { get; }
+
+        public object TimelineView { get; }
+
+        public object MapView { get; }
+
+        public object PrivateView { get; }
+
+        public ICommand ShowPageCommand { get; }
+
+        /// <summary>
+        /// The page shown: Albums, Media, Timeline, Faces, Map, Private, Import or SearchList.
+        /// </summary>
+        public string CurrentPage
+        {
+            get { return _currentPage; }
+            private set
+            {
+                _currentPage = value;
+                foreach (string page in new[] { "Albums", "Media", "Timeline", "Faces", "Map", "Private", "Import", "SearchList" })
+                {
+                    RaisePropertyChanged("Is" + page + "Page");
+                }
+            }
+        }
+
+        public bool IsAlbumsPage => CurrentPage == "Albums";
+
+        public bool IsMediaPage => CurrentPage == "Media";
+
+        public bool IsTimelinePage => CurrentPage == "Timeline";
+
+        public bool IsFacesPage => CurrentPage == "Faces";
+
+        public bool IsMapPage => CurrentPage == "Map";
+
+        public bool IsPrivatePage => CurrentPage == "Private";
+
+        public bool IsImportPage => CurrentPage == "Import";
+
+        public bool IsSearchListPage => CurrentPage == "SearchList";
+
+        /// <summary>
+        /// Shows the page and asks the service for what it lists.
+        /// </summary>
+        public void ShowPage(string page)
+        {
+            CurrentPage = page;
+            switch (page)
+            {
+                case "Albums":
+                    ZZToolsClient.Instance.GetTopAlbumCollection(Guid.NewGuid());
+                    break;
+                case "Faces":
+                    (FacesView as IView)?.GetViewModel<FacesViewModel>()?.Refresh(50);
+                    break;
+                case "Map":
+                    ZZToolsClient.Instance.GetGeoMediaCollection(Guid.NewGuid());
+                    break;
+                case "Private":
+                    ZZToolsClient.Instance.GetPrivateMediaCollection(Guid.NewGuid());
+                    break;
+            }
+        }
 
         public int MediaCount
         {

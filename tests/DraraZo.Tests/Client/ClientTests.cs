@@ -134,7 +134,7 @@ namespace DraraZo.Tests.Client
         public void TheSelectedMediaAreMadePrivateAndDeletedFromTheList()
         {
             MediaListViewModel media = ShowFolder("ClientDelete", Color.Sienna, Color.Orchid);
-            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View());
+            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null);
             _client.Callback.Main = main;
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             int first = media.Medias[0].MediaId, second = media.Medias[1].MediaId;

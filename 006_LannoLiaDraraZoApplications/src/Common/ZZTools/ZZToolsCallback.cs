@@ -51,6 +51,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         {
             MediaList?.ShowMedias(mediaItemElements);
             Timeline?.ShowMedias(mediaItemElements);
+            if (Main != null && !Main.IsTimelinePage)
+            {
+                Main.ShowPage("Media");
+            }
         }
 
         public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
@@ -76,6 +80,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void MediaSearchCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
             SearchMediaList?.ShowMedias(mediaItemElements);
+            Main?.ShowPage("SearchList");
         }
 
         public void SendMediaChangeToClient(Guid idTransaction, MediaItemChange mediaItemChange)
