@@ -97,6 +97,45 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
         }
 
+        public List<MediaItemViewModel> SelectedMedias
+        {
+            get { return Medias.Where(media => media.IsSelected).ToList(); }
+        }
+
+        /// <summary>
+        /// Turns the selected media a quarter clockwise.
+        /// </summary>
+        public void RotateSelected()
+        {
+            foreach (MediaItemViewModel media in SelectedMedias)
+            {
+                Domain.Media item = media.MediaItemElement.MediaItems;
+                item.Exif_OrientationOfCamera = ((item.Exif_OrientationOfCamera ?? 0) + 90) % 360;
+                Common.ZZTools.ZZToolsClient.Instance.SetMediaChangeToZZTools(new MediaItemChange
+                {
+                    MediaItemChangeState = MediaItemChangeState.Update, MediaId = media.MediaId, MediaItem = item
+                });
+            }
+        }
+
+        /// <summary>
+        /// Makes the selected media the cover of its album.
+        /// </summary>
+        public void SetSelectedAsCover()
+        {
+            MediaItemViewModel media = SelectedMedias.FirstOrDefault();
+            if (media != null)
+            {
+                Common.ZZTools.ZZToolsClient.Instance.SetAlbumChangeToZZTools(new AlbumItemChange
+                {
+                    AlbumId = media.MediaItemElement.AlbumId,
+                    MediaId = media.MediaId,
+                    AlbumItemChangeState = AlbumItemChangeState.ChangeStateCover,
+                    AlbumViewLevel = Common.AlbumViewLevel.SecondLevel
+                });
+            }
+        }
+
         /// <summary>
         /// The bar shows the other media with the same content as the media.
         /// </summary>
@@ -195,9 +234,34 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     [Export]
     public class BigPreviewViewModel : MediaCollectionViewModel<IBigPreviewView>
     {
+        private MediaItemViewModel _selectedMedia;
+
         [ImportingConstructor]
         public BigPreviewViewModel(IBigPreviewView view) : base(view)
         {
+        }
+
+        /// <summary>
+        /// The media shown large, in full.
+        /// </summary>
+        public MediaItemViewModel SelectedMedia
+        {
+            get { return _selectedMedia; }
+            set
+            {
+                value?.LoadThumbnail(true);
+                SetProperty(ref _selectedMedia, value);
+            }
+        }
+
+        /// <summary>
+        /// Opens the preview window on the media, at the one chosen.
+        /// </summary>
+        public void Open(IEnumerable<MediaItemElement> medias, int mediaId)
+        {
+            ShowMedias(medias);
+            SelectedMedia = Medias.FirstOrDefault(media => media.MediaId == mediaId) ?? Medias.FirstOrDefault();
+            ViewCore.Show();
         }
 
         public new void GenerateThumbnailsForVisibleItems(int first, int last)

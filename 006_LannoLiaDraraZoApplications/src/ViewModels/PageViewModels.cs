@@ -44,6 +44,33 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             MapView = mapView;
             PrivateView = privateView;
             ShowPageCommand = new DelegateCommand(page => ShowPage((string)page));
+            DeleteCommand = new DelegateCommand(() => MediaList?.DeleteSelected(false));
+            RotateCommand = new DelegateCommand(() => MediaList?.RotateSelected());
+            AlbumCoverCommand = new DelegateCommand(() => MediaList?.SetSelectedAsCover());
+            SlideShowCommand = new DelegateCommand(() => SlideShow?.Start(MediaList.Medias.Select(media => media.MediaItemElement).ToList()));
+            PreviewCommand = new DelegateCommand(() => BigPreview?.Open(MediaList.Medias.Select(media => media.MediaItemElement).ToList(),
+                MediaList.SelectedMedias.Select(media => media.MediaId).FirstOrDefault()));
+        }
+
+        [Import(AllowDefault = true)]
+        public SlideShowViewModel SlideShow { get; set; }
+
+        [Import(AllowDefault = true)]
+        public BigPreviewViewModel BigPreview { get; set; }
+
+        public ICommand DeleteCommand { get; }
+
+        public ICommand RotateCommand { get; }
+
+        public ICommand AlbumCoverCommand { get; }
+
+        public ICommand SlideShowCommand { get; }
+
+        public ICommand PreviewCommand { get; }
+
+        private MediaListViewModel MediaList
+        {
+            get { return (MediaView as IView)?.GetViewModel<MediaListViewModel>(); }
         }
 
         public object TagsView { get; }
@@ -734,11 +761,17 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     }
 
     /// <summary>
-    /// The slide show over the photos it is given.
+    /// The slide show over the photos it is given: every four seconds the next picture fades in
+    /// over the previous one.
     /// </summary>
     [Export]
     public class SlideShowViewModel : MediaCollectionViewModel<ISlideShowView>
     {
+        private int _index;
+        private string _currentPicture;
+        private string _previousPicture;
+        private System.Windows.Threading.DispatcherTimer _timer;
+
         [ImportingConstructor]
         public SlideShowViewModel(ISlideShowView view) : base(view)
         {
@@ -748,10 +781,41 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public event EventHandler ResetSlideShow;
 
+        public string CurrentPicture
+        {
+            get { return _currentPicture; }
+            private set { SetProperty(ref _currentPicture, value); }
+        }
+
+        public string PreviousPicture
+        {
+            get { return _previousPicture; }
+            private set { SetProperty(ref _previousPicture, value); }
+        }
+
         public void Start(IEnumerable<MediaItemElement> medias)
         {
             ShowMedias(medias);
+            _index = -1;
             ResetSlideShow?.Invoke(this, EventArgs.Empty);
+            ViewCore.Show();
+            Next();
+            _timer?.Stop();
+            _timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(4) };
+            _timer.Tick += (sender, e) => Next();
+            _timer.Start();
+            ViewCore.Closed += (sender, e) => _timer.Stop();
+        }
+
+        public void Next()
+        {
+            if (Medias.Count == 0)
+            {
+                return;
+            }
+            _index = (_index + 1) % Medias.Count;
+            PreviousPicture = CurrentPicture;
+            CurrentPicture = Medias[_index].MediaItemElement.MediaItems.Path;
             StartSlideShow?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -172,10 +172,11 @@ namespace LannoLia.DraraZo.Applications.Views
     }
 
     /// <summary>
-    /// The large preview.
+    /// The large preview, a window of its own.
     /// </summary>
     public interface IBigPreviewView : IView
     {
+        void Show();
     }
 
     /// <summary>

@@ -131,6 +131,21 @@ namespace DraraZo.Tests.Client
         }
 
         [Fact]
+        public void TheSelectedMediaIsRotatedAndMadeTheAlbumCover()
+        {
+            MediaListViewModel media = ShowFolder("ClientRotate", Color.Moccasin, Color.Chocolate);
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            media.Medias[1].IsSelected = true;
+
+            media.RotateSelected();
+            media.SetSelectedAsCover();
+
+            int mediaId = media.Medias[1].MediaId;
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(mediaId).MediaItems.Exif_OrientationOfCamera == 90, "The media was not rotated.");
+            ServiceFixture.WaitUntil(() => new LannoLia.DraraZo.Applications.Services.EntityService().RetrieveAlbumByMediaId(mediaId).PreviewId == mediaId, "The cover was not changed.");
+        }
+
+        [Fact]
         public void TheSelectedMediaAreMadePrivateAndDeletedFromTheList()
         {
             MediaListViewModel media = ShowFolder("ClientDelete", Color.Sienna, Color.Orchid);
