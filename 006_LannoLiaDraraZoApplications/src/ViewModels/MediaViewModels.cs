@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Waf.Applications;
+using System.Windows.Input;
 using LannoLia.DraraZo.Applications.Common;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.DataModels;
@@ -370,6 +371,63 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void GenerateThumbnailsForVisibleItemsForGmapBar(int first, int last)
         {
             LoadThumbnails(Medias, first, last, false);
+        }
+    }
+
+    /// <summary>
+    /// Exports the selected media of the media list: copies their files into the target folder,
+    /// or, with IsZip, packs them into DraraZo.zip there.
+    /// </summary>
+    [Export]
+    public class MediaExportViewModel : ViewModel<IMediaExportView>
+    {
+        private readonly MediaListViewModel _mediaList;
+        private int _progress;
+
+        [ImportingConstructor]
+        public MediaExportViewModel(IMediaExportView view, MediaListViewModel mediaList) : base(view)
+        {
+            _mediaList = mediaList;
+            ExportCommand = new DelegateCommand(() => Export(_mediaList.SelectedMedias.Select(media => media.MediaItemElement.MediaItems.Path).ToList(), TargetFolder));
+        }
+
+        public ICommand ExportCommand { get; }
+
+        public string TargetFolder { get; set; } = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+
+        public bool IsZip { get; set; }
+
+        /// <summary>
+        /// The share of the files done, in percent.
+        /// </summary>
+        public int Progress
+        {
+            get { return _progress; }
+            private set { SetProperty(ref _progress, value); }
+        }
+
+        public void Export(IList<string> paths, string folder)
+        {
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.Compression.ZipArchive zip = IsZip
+                ? System.IO.Compression.ZipFile.Open(System.IO.Path.Combine(folder, "DraraZo.zip"), System.IO.Compression.ZipArchiveMode.Create)
+                : null;
+            using (zip)
+            {
+                for (int i = 0; i < paths.Count; i++)
+                {
+                    string name = System.IO.Path.GetFileName(paths[i]);
+                    if (zip != null)
+                    {
+                        System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zip, paths[i], name);
+                    }
+                    else
+                    {
+                        System.IO.File.Copy(paths[i], System.IO.Path.Combine(folder, name), true);
+                    }
+                    Progress = (i + 1) * 100 / paths.Count;
+                }
+            }
         }
     }
 }

@@ -53,6 +53,42 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
 
         [Import(AllowDefault = true)]
+        public ShellViewModel Shell { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IActivationDialogView ActivationDialog { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IPreferencesView PreferencesDialog { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IAboutDialogView AboutDialog { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IMediaExportView ExportDialog { get; set; }
+
+        /// <summary>
+        /// Shows the dialog named: Activation, Preferences, About or Export.
+        /// </summary>
+        public ICommand ShowDialogCommand
+        {
+            get
+            {
+                return new DelegateCommand(name =>
+                {
+                    IDialogView dialog = (string)name == "Activation" ? ActivationDialog
+                        : (string)name == "Preferences" ? PreferencesDialog
+                        : (string)name == "About" ? AboutDialog
+                        : (IDialogView)ExportDialog;
+                    if (dialog != null)
+                    {
+                        Shell?.ShowDialog(dialog);
+                    }
+                });
+            }
+        }
+
+        [Import(AllowDefault = true)]
         public SlideShowViewModel SlideShow { get; set; }
 
         [Import(AllowDefault = true)]
@@ -666,6 +702,17 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public ActivationDialogViewModel(IActivationDialogView view) : base(view)
         {
+            ActivateCommand = new DelegateCommand(key => Message = Activate(key as string) ? "Activated" : "The key was not accepted.");
+        }
+
+        private string _message;
+
+        public ICommand ActivateCommand { get; }
+
+        public string Message
+        {
+            get { return _message; }
+            private set { SetProperty(ref _message, value); }
         }
 
         public int CurrentStep

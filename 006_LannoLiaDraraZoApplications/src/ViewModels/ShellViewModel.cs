@@ -21,6 +21,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public object StatusBarView { get; }
 
+        /// <summary>
+        /// The dialog shown over the main page; it stays shown while the main page is disabled.
+        /// </summary>
+        public IDialogView Dialog { get; private set; }
+
+        public void ShowDialog(IDialogView dialog)
+        {
+            var mainPage = (System.Windows.UIElement)MainView;
+            Dialog = dialog;
+            RaisePropertyChanged(nameof(Dialog));
+            dialog.SetParent(mainPage);
+            mainPage.IsEnabled = false;
+            dialog.ShowDialog();
+        }
+
         public void Show()
         {
             ViewCore.Show();
