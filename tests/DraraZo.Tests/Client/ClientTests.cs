@@ -199,6 +199,8 @@ namespace DraraZo.Tests.Client
             ServiceFixture.WaitUntil(() => faces.FaceGroups.SelectMany(group => group.Faces).Any(face => face.FaceId == 8001), "The faces did not come.");
             Assert.Empty(media.Faces);
 
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(media.Medias[0].MediaId).MediaDuplicates.Count == 1, "The duplicate was not found.");
             media.FindDuplicates(media.Medias[0].MediaId);
             ServiceFixture.WaitUntil(() => media.BarMedias.Count == 1 && media.BarMedias[0].MediaId == media.Medias[1].MediaId, "The duplicates did not come.");
         }
