@@ -341,7 +341,20 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public FacesViewModel(IFacesView view) : base(view)
         {
+            NameCommand = new DelegateCommand(() =>
+            {
+                if (SelectedFace != null && !string.IsNullOrWhiteSpace(NewName))
+                {
+                    NameFace(SelectedFace, NewName);
+                }
+            });
         }
+
+        public FaceItemElement SelectedFace { get; set; }
+
+        public string NewName { get; set; }
+
+        public ICommand NameCommand { get; }
 
         public ObservableCollection<FaceGroup> FaceGroups { get; } = new ObservableCollection<FaceGroup>();
 
@@ -628,7 +641,37 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public SearchViewModel(ISearchView view) : base(view)
         {
+            IncludeCommand = new DelegateCommand(tag => AddTerm(((TagItemElement)tag).TagId, DataModels.SearchOperation.Include));
+            ClarifyCommand = new DelegateCommand(tag => AddTerm(((TagItemElement)tag).TagId, DataModels.SearchOperation.Clarify));
+            ExcludeCommand = new DelegateCommand(tag => AddTerm(((TagItemElement)tag).TagId, DataModels.SearchOperation.Exclude));
+            SearchCommand = new DelegateCommand(Search);
+            ClearCommand = new DelegateCommand(() => Terms.Clear());
+            CreateSmartAlbumCommand = new DelegateCommand(name =>
+            {
+                if (!string.IsNullOrWhiteSpace(name as string))
+                {
+                    CreateSmartAlbum((string)name);
+                }
+            });
         }
+
+        /// <summary>
+        /// The tags to choose from: the tagging panel's.
+        /// </summary>
+        [Import(AllowDefault = true)]
+        public TagsViewModel Tags { get; set; }
+
+        public ICommand IncludeCommand { get; }
+
+        public ICommand ClarifyCommand { get; }
+
+        public ICommand ExcludeCommand { get; }
+
+        public ICommand SearchCommand { get; }
+
+        public ICommand ClearCommand { get; }
+
+        public ICommand CreateSmartAlbumCommand { get; }
 
         public ObservableCollection<SearchItemElement> Terms { get; } = new ObservableCollection<SearchItemElement>();
 
