@@ -15,6 +15,10 @@ namespace LannoLia.DraraZo.Applications.Controllers
     public class ApplicationController
     {
         private readonly ShellViewModel _shell;
+        private readonly MainViewModel _main;
+
+        [Import(AllowDefault = true)]
+        public AutoUpdaterViewModel AutoUpdater { get; set; }
 
         [ImportingConstructor]
         public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
@@ -22,6 +26,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
             MediaMapViewModel mediaMap, MediaTimelineViewModel timeline)
         {
             _shell = shell;
+            _main = main;
             ZZToolsCallback callback = ZZToolsClient.Instance.Callback;
             callback.Main = main;
             callback.AlbumsList = albumsList;
@@ -37,14 +42,28 @@ namespace LannoLia.DraraZo.Applications.Controllers
         public void Run()
         {
             _shell.Show();
+            CheckForUpdates();
             try
             {
                 ZZToolsClient.Instance.ApplicationOn();
                 ZZToolsClient.Instance.SynchronizationRequest();
+                _main.ShowPage("Albums");
+                _main.CheckPhotoThisDay();
             }
             catch (Exception ex)
             {
                 EventLogs.WriteLog(ex, ELS.NetServices);
+            }
+        }
+
+        /// <summary>
+        /// Shows the update window when the update server offers a newer version.
+        /// </summary>
+        public void CheckForUpdates()
+        {
+            if (AutoUpdater != null && AutoUpdater.CheckForUpdates())
+            {
+                ((Views.IAutoUpdaterView)AutoUpdater.View).Show();
             }
         }
 

@@ -210,12 +210,23 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             ZZToolsClient.Instance.CheckPhotoThisDay();
         }
 
+        [Import(AllowDefault = true)]
+        public ILastYearView LastYearDialog { get; set; }
+
+        /// <summary>
+        /// Shows the photos taken on this day in earlier years, if there are any.
+        /// </summary>
         public void ShowPhotosThisDay(IEnumerable<Domain.Media> medias)
         {
             PhotosThisDay.Clear();
             foreach (Domain.Media media in medias)
             {
                 PhotosThisDay.Add(media);
+            }
+            if (PhotosThisDay.Count > 0 && LastYearDialog != null)
+            {
+                LastYearDialog.DataContext = this;
+                Shell?.ShowDialog(LastYearDialog);
             }
         }
 
