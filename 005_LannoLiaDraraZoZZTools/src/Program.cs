@@ -42,20 +42,8 @@ namespace LannoLia.DraraZo.ZZTools
         public static ServiceHost CreateHost(IZZToolsService service, string address)
         {
             var host = new ServiceHost(service);
-            host.AddServiceEndpoint(typeof(IZZToolsService), Binding(), address);
+            host.AddServiceEndpoint(typeof(IZZToolsService), ZZToolsClient.Binding(), address);
             return host;
-        }
-
-        /// <summary>
-        /// The duplex net.tcp binding that the service and its clients use.
-        /// </summary>
-        public static NetTcpBinding Binding()
-        {
-            return new NetTcpBinding(SecurityMode.None)
-            {
-                MaxReceivedMessageSize = int.MaxValue,
-                ReceiveTimeout = TimeSpan.MaxValue
-            };
         }
 
         public static void WriteLog(Exception exception)

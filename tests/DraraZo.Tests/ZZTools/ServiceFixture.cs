@@ -52,7 +52,7 @@ namespace DraraZo.Tests.ZZTools
             _host.Open();
 
             Callback = new RecordingCallback();
-            _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), Program.Binding(), Address);
+            _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), ZZToolsClient.Binding(), Address);
             Client = _factory.CreateChannel();
             Client.InitializeChannel();
             // The tests load the machine; the scan must not pause for it.

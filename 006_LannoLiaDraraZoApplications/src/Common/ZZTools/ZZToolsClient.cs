@@ -38,7 +38,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public ZZToolsCallback Callback { get; } = new ZZToolsCallback();
 
         /// <summary>
-        /// The binding the service listens with.
+        /// The duplex net.tcp binding of the service and its clients.
         /// </summary>
         public static NetTcpBinding Binding()
         {
