@@ -20,6 +20,35 @@ namespace LannoLia.DraraZo.Applications.Controllers
         [Import(AllowDefault = true)]
         public AutoUpdaterViewModel AutoUpdater { get; set; }
 
+        // The view models that nothing else asks for; importing them creates them, and each sets
+        // itself as the DataContext of its view.
+        [Import(AllowDefault = true)]
+        public SearchViewModel Search { get; set; }
+
+        [Import(AllowDefault = true)]
+        public MediaImportViewModel MediaImport { get; set; }
+
+        [Import(AllowDefault = true)]
+        public MediaFavoritesViewModel MediaFavorites { get; set; }
+
+        [Import(AllowDefault = true)]
+        public ActivationDialogViewModel Activation { get; set; }
+
+        [Import(AllowDefault = true)]
+        public PreferencesViewModel Preferences { get; set; }
+
+        [Import(AllowDefault = true)]
+        public MediaExportViewModel MediaExport { get; set; }
+
+        [Import(AllowDefault = true)]
+        public HelpLayerViewModel HelpLayer { get; set; }
+
+        [Import(AllowDefault = true)]
+        public MessageBoxShellViewModel MessageBox { get; set; }
+
+        [Import(AllowDefault = true)]
+        public FacebookAuthorizationViewModel FacebookAuthorization { get; set; }
+
         [ImportingConstructor]
         public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
             SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags,
