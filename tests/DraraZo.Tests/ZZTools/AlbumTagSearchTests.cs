@@ -59,7 +59,7 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Cover", "first.jpg", Color.Coral);
             _service.Picture("Cover", "second.jpg", Color.Navy);
             AlbumItemElement album = _service.Import("Cover", 2);
-            int cover = _service.Media(album.AlbumId).Single(media => media.MediaItems.Name == "second.jpg").MediaId;
+            int cover = _service.MediaIds(album.AlbumId)["second.jpg"];
 
             _service.Client.SetAlbumChangeToZZTools(new AlbumItemChange
             {
@@ -164,7 +164,7 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Search", "s2.jpg", Color.Green);
             _service.Picture("Search", "s3.jpg", Color.Blue);
             AlbumItemElement album = _service.Import("Search", 3);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
             int sea = NewTag("Sea");
             int sun = NewTag("Sun");
             Tag(sea, media["s1.jpg"], media["s2.jpg"]);
@@ -182,7 +182,7 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Smart", "m1.jpg", Color.Orange);
             _service.Picture("Smart", "m2.jpg", Color.Purple);
             AlbumItemElement album = _service.Import("Smart", 2);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
             int cats = NewTag("Cats");
             int dogs = NewTag("Dogs");
             Tag(cats, media["m1.jpg"], media["m2.jpg"]);

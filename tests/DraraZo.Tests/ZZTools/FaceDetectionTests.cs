@@ -52,7 +52,7 @@ namespace DraraZo.Tests.ZZTools
             File.Copy(Messi, Path.Combine(folder, "messi.jpg"));
             _service.Picture("Match", "plain.jpg", Color.DarkGreen, 320, 240);
             AlbumItemElement album = _service.Import("Match", 2);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
 
             ServiceFixture.WaitUntil(() => Stored(album.AlbumId, "messi.jpg").ScanLevel == 1 && Stored(album.AlbumId, "plain.jpg").ScanLevel == 1, "The detector did not look at the pictures.");
             FaceItemElement face = FacesOf(media["messi.jpg"]).Single();
@@ -81,7 +81,7 @@ namespace DraraZo.Tests.ZZTools
                 File.Copy(Messi, Path.Combine(folder, "player" + i + ".jpg"));
             }
             AlbumItemElement album = _service.Import("Team", 6);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
             ServiceFixture.WaitUntil(() => media.Values.All(id => FacesOf(id).Count == 1), "The faces were not found.");
             int[] faces = Enumerable.Range(1, 6).Select(i => FacesOf(media["player" + i + ".jpg"]).Single().FaceId).ToArray();
 

@@ -49,7 +49,7 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Private", "secret.jpg", Color.Black);
             _service.Picture("Private", "open.jpg", Color.White);
             AlbumItemElement album = _service.Import("Private", 2);
-            int secret = _service.Media(album.AlbumId).Single(media => media.MediaItems.Name == "secret.jpg").MediaId;
+            int secret = _service.MediaIds(album.AlbumId)["secret.jpg"];
 
             Guid id = Guid.NewGuid();
             _service.Client.PrivateMedias(id, new List<int> { secret }, MediaAlbumTag.Media, true, false);
@@ -69,7 +69,7 @@ namespace DraraZo.Tests.ZZTools
             string kept = _service.Picture("Delete", "kept.jpg", Color.Maroon);
             string erased = _service.Picture("Delete", "erased.jpg", Color.Lime);
             AlbumItemElement album = _service.Import("Delete", 2);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
 
             _service.Client.DeleteMedias(Guid.NewGuid(), new List<int> { media["kept.jpg"] }, MediaAlbumTag.Media, false, false);
             _service.Client.DeleteMedias(Guid.NewGuid(), new List<int> { media["erased.jpg"] }, MediaAlbumTag.Media, true, false);
@@ -118,7 +118,7 @@ namespace DraraZo.Tests.ZZTools
             File.Copy(original, Path.Combine(Path.GetDirectoryName(original), "copy.jpg"));
             _service.Picture("Twins", "different.jpg", Color.Khaki);
             AlbumItemElement album = _service.Import("Twins", 3);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
 
             _service.Client.RefreshDuplicate();
             _service.Callback.Wait("SendDuplicateToClient", args => (int)args[0] == Math.Max(media["original.jpg"], media["copy.jpg"]) && (bool)args[1]);
@@ -167,7 +167,7 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Faces", "portrait.jpg", Color.Beige);
             _service.Picture("Faces", "group.jpg", Color.Brown);
             AlbumItemElement album = _service.Import("Faces", 2);
-            Dictionary<string, int> media = _service.Media(album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
             // The detector hands each face it finds to the catalogue.
             var common = _service.Part<IZZToolsCommonService>();
             common.AddFaceItemElements(new Face { Id = 7001, MediaId = media["portrait.jpg"], FaceIdString = "face-7001" });

@@ -163,6 +163,14 @@ namespace DraraZo.Tests.ZZTools
             return (List<MediaItemElement>)Callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == id)[1];
         }
 
+        /// <summary>
+        /// The ids of an album's visible media by file name.
+        /// </summary>
+        public Dictionary<string, int> MediaIds(int albumId)
+        {
+            return Media(albumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
+        }
+
         public void Dispose()
         {
             try
