@@ -6,6 +6,7 @@ using System.Linq;
 using System.Waf.Applications;
 using System.Windows.Input;
 using LannoLia.DraraZo.Applications.Common;
+using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.DataModels;
 using LannoLia.DraraZo.Applications.Views;
@@ -46,11 +47,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void ShowMedias(IEnumerable<MediaItemElement> mediaItemElements)
         {
-            Medias.Clear();
-            foreach (MediaItemElement element in mediaItemElements)
-            {
-                Medias.Add(new MediaItemViewModel(element));
-            }
+            Medias.ReplaceWith(mediaItemElements.Select(element => new MediaItemViewModel(element)));
             _oldFirstVisibleIndex = -1;
             _oldLastVisibleIndex = -1;
         }
@@ -168,20 +165,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void ShowDuplicates(IEnumerable<MediaItemElement> mediaItemElements)
         {
-            BarMedias.Clear();
-            foreach (MediaItemElement element in mediaItemElements)
-            {
-                BarMedias.Add(new MediaItemViewModel(element));
-            }
+            BarMedias.ReplaceWith(mediaItemElements.Select(element => new MediaItemViewModel(element)));
         }
 
         public void ShowFaces(IEnumerable<FaceItemElement> faces)
         {
-            Faces.Clear();
-            foreach (FaceItemElement face in faces)
-            {
-                Faces.Add(face);
-            }
+            Faces.ReplaceWith(faces);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Waf.Applications;
 using System.Windows.Input;
 using System.Windows.Media;
+using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
 using LannoLia.DraraZo.Applications.Services;
@@ -218,11 +219,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void ShowPhotosThisDay(IEnumerable<Domain.Media> medias)
         {
-            PhotosThisDay.Clear();
-            foreach (Domain.Media media in medias)
-            {
-                PhotosThisDay.Add(media);
-            }
+            PhotosThisDay.ReplaceWith(medias);
             if (PhotosThisDay.Count > 0 && LastYearDialog != null)
             {
                 LastYearDialog.DataContext = this;
@@ -335,11 +332,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         private static void Show(ObservableCollection<AlbumItemViewModel> list, IEnumerable<AlbumItemElement> albums)
         {
-            list.Clear();
-            foreach (AlbumItemElement album in albums)
-            {
-                list.Add(new AlbumItemViewModel(album));
-            }
+            list.ReplaceWith(albums.Select(album => new AlbumItemViewModel(album)));
         }
     }
 
@@ -586,11 +579,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public void ShowCategories(IEnumerable<CategoryItemElement> categories)
         {
-            Categories.Clear();
-            foreach (CategoryItemElement category in categories)
-            {
-                Categories.Add(category);
-            }
+            Categories.ReplaceWith(categories);
             RaisePropertyChanged(nameof(TagCategories));
             RaisePropertyChanged(nameof(FaceCategories));
             RaisePropertyChanged(nameof(PlaceCategories));
@@ -618,12 +607,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void FillSearchDropDownByKeywords(string keywords)
         {
-            SearchDropDown.Clear();
-            foreach (string name in Categories.SelectMany(category => category.CategoryWithTag).Select(tag => tag.Name)
-                         .Where(name => name != null && name.IndexOf(keywords, StringComparison.CurrentCultureIgnoreCase) >= 0).Distinct())
-            {
-                SearchDropDown.Add(name);
-            }
+            SearchDropDown.ReplaceWith(Categories.SelectMany(category => category.CategoryWithTag).Select(tag => tag.Name)
+                .Where(name => name != null && name.IndexOf(keywords, StringComparison.CurrentCultureIgnoreCase) >= 0).Distinct());
         }
 
         /// <summary>
