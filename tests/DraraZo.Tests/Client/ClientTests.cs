@@ -27,7 +27,7 @@ namespace DraraZo.Tests.Client
         public ClientTests(ServiceFixture service)
         {
             _service = service;
-            _client = new ZZToolsClient(service.Address);
+            _client = ServiceFixture.Connect(() => new ZZToolsClient(service.Address), client => client.InitializeChannel());
             ZZToolsClient.Instance = _client;
         }
 

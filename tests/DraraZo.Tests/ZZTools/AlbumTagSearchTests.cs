@@ -108,7 +108,8 @@ namespace DraraZo.Tests.ZZTools
             _service.Client.ChangeTag(rename, new TagItemChange(tagId, TagItemChangeState.Rename, (Tag)null) { ChangeName = "Vacation" });
             var renamed = (TagItemChange)_service.Callback.Wait("SendTagChangeToClient", args => (Guid)args[0] == rename)[1];
             Assert.Equal(TagItemChangeState.Rename, renamed.TagItemChangeState);
-            Assert.Equal("Vacation", entityService.RetriveAllNormalTags().Single(tag => tag.Tag.Id == tagId).Tag.Name);
+            // The service tells the client before it stores the new name.
+            ServiceFixture.WaitUntil(() => entityService.RetriveAllNormalTags().Single(tag => tag.Tag.Id == tagId).Tag.Name == "Vacation", "The new name was not stored.");
 
             Guid clash = Guid.NewGuid();
             _service.Client.ChangeTag(clash, new TagItemChange(tagId, TagItemChangeState.Rename, (Tag)null) { ChangeName = "Family" });

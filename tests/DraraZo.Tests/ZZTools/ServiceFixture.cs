@@ -10,6 +10,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.ServiceModel;
+using System.Threading.Tasks;
 using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.Settings;
@@ -29,7 +30,6 @@ namespace DraraZo.Tests.ZZTools
     {
         private readonly CompositionContainer _container;
         private readonly ServiceHost _host;
-        private readonly DuplexChannelFactory<IZZToolsService> _factory;
 
         public ServiceFixture()
         {
@@ -52,9 +52,8 @@ namespace DraraZo.Tests.ZZTools
             _host.Open();
 
             Callback = new RecordingCallback();
-            _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), ZZToolsClient.Binding(), Address);
-            Client = _factory.CreateChannel();
-            Client.InitializeChannel();
+            Client = Connect(() => new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), ZZToolsClient.Binding(), Address).CreateChannel(),
+                channel => channel.InitializeChannel());
             // The tests load the machine; the scan must not pause for it.
             Client.SetScanLoadPerformance(LoadPerformance.NoPause);
             Client.ApplicationOn();
@@ -150,6 +149,24 @@ namespace DraraZo.Tests.ZZTools
             {
                 Assert.True(DateTime.Now < end, what);
                 System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// Makes a connection and runs its first call. Mono's net.tcp listener now and then loses a
+        /// connection that comes while it turns to accept the next one, and the client waits for
+        /// its answer for ever; such a connection is left and a new one made.
+        /// </summary>
+        public static T Connect<T>(Func<T> create, Action<T> open)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                T connection = create();
+                if (Task.Run(() => open(connection)).Wait(TimeSpan.FromSeconds(10)))
+                {
+                    return connection;
+                }
+                Assert.True(attempt < 3, "The service did not accept the connection.");
             }
         }
 
