@@ -26,6 +26,20 @@ namespace LannoLia.DraraZo.Applications.Common.Exif
             "ImageWidth", "ImageHeight", "CreateDate", "GPSPosition", "Orientation", "Make", "Model"
         };
 
+        private ExifHelper()
+        {
+            // ExifTool keeps reading until it is told to stop, even after the program is gone.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                if (_exifTool != null && !_exifTool.HasExited)
+                {
+                    _input.WriteLine("-stay_open");
+                    _input.WriteLine("False");
+                    _input.Flush();
+                }
+            };
+        }
+
         public static ExifHelper Instance
         {
             get { return _instance.Value; }
