@@ -731,6 +731,14 @@ namespace LannoLia.DraraZo.ZZTools
             }
             , ts => _notificationZzToolsCallback.MediaPriavteCollectionToClient(idTransaction, temp));
         }
+
+        public void GetFavoritesMediaCollection(Guid idTransaction)
+        {
+            CheckChannel();
+            List<MediaItemElement> temp = new List<MediaItemElement>();
+            _workMedia.QueueUserTask(() => temp = _zzToolsCommonService.GetFavoritesMediaItemElements(),
+                ts => _notificationZzToolsCallback.MediaFavoritesCollectionToClient(idTransaction, temp));
+        }
         #endregion
 
         #region Media_MediaGeoCollection

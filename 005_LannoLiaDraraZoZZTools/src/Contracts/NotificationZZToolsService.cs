@@ -181,6 +181,24 @@ namespace LannoLia.DraraZo.ZZTools.Contracts
 					Program.WriteLog(ex);
 				}
 		}
+		public void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+		{
+			if (NotificationObject != null)
+				try
+				{
+					NotificationObject.MediaFavoritesCollectionToClient(idTransaction, mediaItemElements);
+				}
+				catch (CommunicationException ex)
+				{
+					NotificationObject = null;
+					Program.WriteLog(ex);
+				}
+				catch (Exception ex)
+				{
+					NotificationObject = null;
+					Program.WriteLog(ex);
+				}
+		}
 		public void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
 		{
 			if (NotificationObject != null)

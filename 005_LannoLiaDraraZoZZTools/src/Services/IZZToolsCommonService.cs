@@ -40,6 +40,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
         List<MediaItemElement> GetMediaItemElementsByAlbumId(int albumId);
         List<MediaItemElement> GetAllMediaItemElementsByAlbumId(int albumId);
         List<MediaItemElement> GetPrivateMediaItemElements();
+        List<MediaItemElement> GetFavoritesMediaItemElements();
         List<MediaItemElement> GetGeoMediaItemElements();
         List<MediaItemElement> GetMediaItemElementsByMediaIds(List<int> mediaId);
         List<MediaItemElement> GetAllMediaByPartPath(DirectoryInfo curentDirectory);

@@ -572,6 +572,17 @@ namespace LannoLia.DraraZo.ZZTools.Services
             }
         }
 
+        /// <summary>
+        /// The favourites that albums show: deleted and private media are left out.
+        /// </summary>
+        public List<MediaItemElement> GetFavoritesMediaItemElements()
+        {
+            lock (MediasItemElements)
+            {
+                return MediasItemElements.Where(item => item.MediaItems.IsFavorite && !item.IsHide).ToList();
+            }
+        }
+
         public List<MediaItemElement> GetGeoMediaItemElements()
         {
             lock (MediasItemElements)

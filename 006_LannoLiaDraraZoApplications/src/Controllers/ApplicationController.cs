@@ -29,9 +29,6 @@ namespace LannoLia.DraraZo.Applications.Controllers
         public MediaImportViewModel MediaImport { get; set; }
 
         [Import(AllowDefault = true)]
-        public MediaFavoritesViewModel MediaFavorites { get; set; }
-
-        [Import(AllowDefault = true)]
         public ActivationDialogViewModel Activation { get; set; }
 
         [Import(AllowDefault = true)]
@@ -52,7 +49,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
         [ImportingConstructor]
         public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
             SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags,
-            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline)
+            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline, MediaFavoritesViewModel mediaFavorites)
         {
             _shell = shell;
             _main = main;
@@ -66,6 +63,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
             callback.Tags = tags;
             callback.MediaMap = mediaMap;
             callback.Timeline = timeline;
+            callback.MediaFavorites = mediaFavorites;
         }
 
         public void Run()

@@ -26,9 +26,61 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         protected MediaCollectionViewModel(TView view) : base(view)
         {
+            PrivateCommand = new DelegateCommand(mark => MakeSelectedPrivate(bool.Parse((string)mark)));
+            FavoriteCommand = new DelegateCommand(mark => MakeSelectedFavorite(bool.Parse((string)mark)));
         }
 
         public ObservableCollection<MediaItemViewModel> Medias { get; } = new ObservableCollection<MediaItemViewModel>();
+
+        /// <summary>
+        /// Marks the selected media private (parameter "True") or takes the mark off ("False").
+        /// </summary>
+        public ICommand PrivateCommand { get; }
+
+        /// <summary>
+        /// Marks the selected media as favourites (parameter "True") or takes the mark off ("False").
+        /// </summary>
+        public ICommand FavoriteCommand { get; }
+
+        public List<MediaItemViewModel> SelectedMedias
+        {
+            get { return Medias.Where(media => media.IsSelected).ToList(); }
+        }
+
+        public List<int> SelectedMediaIds
+        {
+            get { return SelectedMedias.Select(media => media.MediaId).ToList(); }
+        }
+
+        /// <summary>
+        /// Media whose mark is taken off leave the page, which lists the marked ones.
+        /// </summary>
+        public void MakeSelectedPrivate(bool isPrivate)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.PrivateMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, isPrivate, false);
+            if (!isPrivate) SelectedMedias.ForEach(media => Medias.Remove(media));
+        }
+
+        public void MakeSelectedFavorite(bool isFavorite)
+        {
+            foreach (MediaItemViewModel media in SelectedMedias)
+            {
+                media.MediaItemElement.MediaItems.IsFavorite = isFavorite;
+                SendMediaChange(media);
+                if (!isFavorite) Medias.Remove(media);
+            }
+        }
+
+        /// <summary>
+        /// Sends the service the changes made to the client's copy of the media.
+        /// </summary>
+        protected static void SendMediaChange(MediaItemViewModel media)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.SetMediaChangeToZZTools(new MediaItemChange
+            {
+                MediaItemChangeState = MediaItemChangeState.Update, MediaId = media.MediaId, MediaItem = media.MediaItemElement.MediaItems
+            });
+        }
 
         public bool IsMagicChecked
         {
@@ -82,22 +134,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
 
-        public List<int> SelectedMediaIds
-        {
-            get { return Medias.Where(media => media.IsSelected).Select(media => media.MediaId).ToList(); }
-        }
-
         /// <summary>
         /// Deletes the selected media from the catalogue, and with fromDisk their files too.
         /// </summary>
         public void DeleteSelected(bool fromDisk)
         {
             Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
-        }
-
-        public List<MediaItemViewModel> SelectedMedias
-        {
-            get { return Medias.Where(media => media.IsSelected).ToList(); }
         }
 
         /// <summary>
@@ -109,10 +151,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 Domain.Media item = media.MediaItemElement.MediaItems;
                 item.Exif_OrientationOfCamera = ((item.Exif_OrientationOfCamera ?? 0) + 90) % 360;
-                Common.ZZTools.ZZToolsClient.Instance.SetMediaChangeToZZTools(new MediaItemChange
-                {
-                    MediaItemChangeState = MediaItemChangeState.Update, MediaId = media.MediaId, MediaItem = item
-                });
+                SendMediaChange(media);
             }
         }
 
@@ -140,11 +179,6 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void FindDuplicates(int mediaId)
         {
             Common.ZZTools.ZZToolsClient.Instance.GetMediaDuplicateCollection(Guid.NewGuid(), mediaId);
-        }
-
-        public void MakeSelectedPrivate(bool isPrivate)
-        {
-            Common.ZZTools.ZZToolsClient.Instance.PrivateMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, isPrivate, false);
         }
 
         public ObservableCollection<FaceItemElement> Faces { get; } = new ObservableCollection<FaceItemElement>();

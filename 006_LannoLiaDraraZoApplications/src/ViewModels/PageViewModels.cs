@@ -32,7 +32,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public MainViewModel(IMainView view, ITagsView tagsView, ISearchView searchView, IAlbumsListView albumsView, IMediaListView mediaView,
             IMediaImportView importView, ISearchMediaListView searchListView, IFacesView facesView, IMediaTimelineView timelineView,
-            IMediaMapView mapView, IMediaPrivateView privateView) : base(view)
+            IMediaMapView mapView, IMediaPrivateView privateView, IMediaFavoritesView favoritesView) : base(view)
         {
             TagsView = tagsView;
             SearchView = searchView;
@@ -44,6 +44,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             TimelineView = timelineView;
             MapView = mapView;
             PrivateView = privateView;
+            FavoritesView = favoritesView;
             ShowPageCommand = new DelegateCommand(page => ShowPage((string)page));
             DeleteCommand = new DelegateCommand(() => MediaList?.DeleteSelected(false));
             RotateCommand = new DelegateCommand(() => MediaList?.RotateSelected());
@@ -130,10 +131,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public object PrivateView { get; }
 
+        public object FavoritesView { get; }
+
         public ICommand ShowPageCommand { get; }
 
         /// <summary>
-        /// The page shown: Albums, Media, Timeline, Faces, Map, Private, Import or SearchList.
+        /// The page shown: Albums, Media, Timeline, Faces, Map, Private, Favorites, Import or SearchList.
         /// </summary>
         public string CurrentPage
         {
@@ -141,7 +144,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             private set
             {
                 _currentPage = value;
-                foreach (string page in new[] { "Albums", "Media", "Timeline", "Faces", "Map", "Private", "Import", "SearchList" })
+                foreach (string page in new[] { "Albums", "Media", "Timeline", "Faces", "Map", "Private", "Favorites", "Import", "SearchList" })
                 {
                     RaisePropertyChanged("Is" + page + "Page");
                 }
@@ -159,6 +162,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public bool IsMapPage => CurrentPage == "Map";
 
         public bool IsPrivatePage => CurrentPage == "Private";
+
+        public bool IsFavoritesPage => CurrentPage == "Favorites";
 
         public bool IsImportPage => CurrentPage == "Import";
 
@@ -183,6 +188,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                     break;
                 case "Private":
                     ZZToolsClient.Instance.GetPrivateMediaCollection(Guid.NewGuid());
+                    break;
+                case "Favorites":
+                    ZZToolsClient.Instance.GetFavoritesMediaCollection(Guid.NewGuid());
                     break;
             }
         }

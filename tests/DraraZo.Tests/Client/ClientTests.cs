@@ -39,7 +39,7 @@ namespace DraraZo.Tests.Client
             _service.Client.InitializeChannel();
         }
 
-        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView
+        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView, IMediaFavoritesView, IMediaPrivateView
         {
             public object DataContext { get; set; }
         }
@@ -149,7 +149,7 @@ namespace DraraZo.Tests.Client
         public void TheSelectedMediaAreMadePrivateAndDeletedFromTheList()
         {
             MediaListViewModel media = ShowFolder("ClientDelete", Color.Sienna, Color.Orchid);
-            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null);
+            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null, null);
             _client.Callback.Main = main;
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             int first = media.Medias[0].MediaId, second = media.Medias[1].MediaId;
@@ -157,6 +157,14 @@ namespace DraraZo.Tests.Client
             media.Medias[0].IsSelected = true;
             media.MakeSelectedPrivate(true);
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(first).IsPrivate, "The media was not made private.");
+            var secret = new MediaPrivateViewModel(new View());
+            _client.Callback.MediaPrivate = secret;
+            main.ShowPage("Private");
+            ServiceFixture.WaitUntil(() => secret.Medias.Any(item => item.MediaId == first), "The private page did not get the media.");
+            secret.Medias.Single(item => item.MediaId == first).IsSelected = true;
+            secret.PrivateCommand.Execute("False");
+            Assert.DoesNotContain(secret.Medias, item => item.MediaId == first);
+            ServiceFixture.WaitUntil(() => !common.GetMediaItemElementByMediaId(first).IsPrivate, "The media was not made public again.");
 
             media.Medias[0].IsSelected = false;
             media.Medias[1].IsSelected = true;
@@ -165,6 +173,30 @@ namespace DraraZo.Tests.Client
             ServiceFixture.WaitUntil(() => main.DeleteState == string.Empty, "The end of the delete was not shown.");
         }
     
+
+        [Fact]
+        public void AFavouriteFromTheMediaListIsShownOnTheFavouritesPageUntilItsMarkIsTakenOff()
+        {
+            MediaListViewModel media = ShowFolder("ClientFavorites", Color.Gold, Color.Teal);
+            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null, new View());
+            var favorites = new MediaFavoritesViewModel(new View());
+            _client.Callback.MediaFavorites = favorites;
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            int favorite = media.Medias[1].MediaId;
+
+            media.Medias[1].IsSelected = true;
+            media.FavoriteCommand.Execute("True");
+            int albumId = media.Medias[1].MediaItemElement.AlbumId;
+            ServiceFixture.WaitUntil(() => new LannoLia.DraraZo.Applications.Services.EntityService().RetrieveMediaByAlbumId(albumId).Single(item => item.Id == favorite).IsFavorite, "The favourite mark was not stored.");
+            main.ShowPage("Favorites");
+            ServiceFixture.WaitUntil(() => favorites.Medias.Count == 1 && favorites.Medias[0].MediaId == favorite, "The favourites page did not get the media.");
+            Assert.True(main.IsFavoritesPage);
+
+            favorites.Medias.Single(item => item.MediaId == favorite).IsSelected = true;
+            favorites.FavoriteCommand.Execute("False");
+            Assert.Empty(favorites.Medias);
+            ServiceFixture.WaitUntil(() => !common.GetMediaItemElementByMediaId(favorite).MediaItems.IsFavorite, "The favourite mark was not taken off.");
+        }
 
         [Fact]
         public void AnAlbumOpensFromTheTopLevelDownToItsMedia()

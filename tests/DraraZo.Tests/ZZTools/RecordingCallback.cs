@@ -68,6 +68,7 @@ namespace DraraZo.Tests.ZZTools
         public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements) => Add(nameof(MediaDuplicateCollectionToClient), idTransaction, mediaItemElements);
         public void FaceHypothesisToClient(Guid idTransaction, List<FaceItemElement> faceItemElements, Dictionary<int, double> faceItemHypothesis) => Add(nameof(FaceHypothesisToClient), idTransaction, faceItemElements, faceItemHypothesis);
         public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements) => Add(nameof(MediaPriavteCollectionToClient), idTransaction, mediaItemElements);
+        public void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements) => Add(nameof(MediaFavoritesCollectionToClient), idTransaction, mediaItemElements);
         public void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements) => Add(nameof(MediaGeoCollectionToClient), idTransaction, mediaItemElements);
         public void MediaSearchCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements) => Add(nameof(MediaSearchCollectionToClient), idTransaction, mediaItemElements);
         public void SendMediaChangeToClient(Guid idTransaction, MediaItemChange mediaItemChange) => Add(nameof(SendMediaChangeToClient), idTransaction, mediaItemChange);

@@ -129,11 +129,12 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
         }
 
         /// <summary>
-        /// Takes the orientation the client set on its copy of the media.
+        /// Takes the orientation and the favourite mark the client set on its copy of the media.
         /// </summary>
         public void RotateMediaItem(Media media, IEntityService entityService)
         {
             MediaItems.Exif_OrientationOfCamera = media.Exif_OrientationOfCamera;
+            MediaItems.IsFavorite = media.IsFavorite;
             entityService.UpdateMedia(MediaItems);
         }
 

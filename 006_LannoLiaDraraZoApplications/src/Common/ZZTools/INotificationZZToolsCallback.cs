@@ -35,6 +35,9 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
 
         [OperationContract(IsOneWay = true)]
+        void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
+
+        [OperationContract(IsOneWay = true)]
         void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
 
         [OperationContract(IsOneWay = true)]

@@ -21,6 +21,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
         void FaceHypothesisToClient(Guid idTransaction, List<FaceItemElement> faceItemElements, Dictionary<int, double> faceItemHypothesis);
         void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
+        void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
         void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
         void MediaSearchCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements);
         void SendMediaChangeToClient(Guid idTransaction, MediaItemChange mediaItemChange);

@@ -64,6 +64,9 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         void GetPrivateMediaCollection(Guid idTransaction);
 
         [OperationContract(IsOneWay = true)]
+        void GetFavoritesMediaCollection(Guid idTransaction);
+
+        [OperationContract(IsOneWay = true)]
         void GetGeoMediaCollection(Guid idTransaction);
 
         [OperationContract(IsOneWay = true)]

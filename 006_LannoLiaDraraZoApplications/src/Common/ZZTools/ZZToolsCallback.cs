@@ -25,6 +25,8 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public MediaPrivateViewModel MediaPrivate { get; set; }
 
+        public MediaFavoritesViewModel MediaFavorites { get; set; }
+
         public MediaMapViewModel MediaMap { get; set; }
 
         public FacesViewModel Faces { get; set; }
@@ -70,6 +72,11 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
             MediaPrivate?.ShowMedias(mediaItemElements);
+        }
+
+        public void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
+        {
+            MediaFavorites?.ShowMedias(mediaItemElements);
         }
 
         public void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)

@@ -156,6 +156,11 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             Channel.GetPrivateMediaCollection(idTransaction);
         }
 
+        public void GetFavoritesMediaCollection(Guid idTransaction)
+        {
+            Channel.GetFavoritesMediaCollection(idTransaction);
+        }
+
         public void GetGeoMediaCollection(Guid idTransaction)
         {
             Channel.GetGeoMediaCollection(idTransaction);
