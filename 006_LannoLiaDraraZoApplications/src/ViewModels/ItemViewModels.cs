@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Waf.Foundation;
 using System.Windows.Input;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
@@ -81,6 +83,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     /// </summary>
     public class AlbumItemViewModel : Model
     {
+        private string _thumbnail;
+
         public AlbumItemViewModel(AlbumItemElement albumItemElement)
         {
             AlbumItemElement = albumItemElement;
@@ -106,6 +110,20 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public Album Album
         {
             get { return AlbumItemElement.AlbumItem; }
+        }
+
+        /// <summary>
+        /// The path of the cover: the preview the service sent, else the album's cover media, else
+        /// its first media.
+        /// </summary>
+        public string Thumbnail
+        {
+            get
+            {
+                Dictionary<int, string> medias = AlbumItemElement.AlbumWithMedia;
+                return _thumbnail ?? (medias.TryGetValue(Album?.PreviewId ?? 0, out string cover) ? cover : medias.Values.FirstOrDefault());
+            }
+            set { SetProperty(ref _thumbnail, value); }
         }
     }
 

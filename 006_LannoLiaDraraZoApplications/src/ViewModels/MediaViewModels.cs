@@ -130,7 +130,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public MediaListViewModel(IMediaListView view) : base(view)
         {
+            DuplicatesCommand = new DelegateCommand(() => FindDuplicates(SelectedMediaIds.FirstOrDefault()));
         }
+
+        /// <summary>
+        /// The bar shows the duplicates of the first selected media.
+        /// </summary>
+        public ICommand DuplicatesCommand { get; }
 
         public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
 

@@ -338,6 +338,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             }
         }
 
+        /// <summary>
+        /// Shows the preview the service found for the album it was asked about.
+        /// </summary>
+        public void ShowAlbumPreview(AlbumItemChange change)
+        {
+            string path = change.IdAndPathPreview.Values.FirstOrDefault();
+            AlbumItemViewModel album = (change.AlbumViewLevel == Common.AlbumViewLevel.TopLevel ? TopAlbums : Albums).FirstOrDefault(item =>
+                item.SmartAlbumType == change.SmartAlbumType && item.AlbumItemElement.AlbumId == change.AlbumId
+                && item.AlbumItemElement.SmartAlbumId == change.SmartAlbumId && item.AlbumItemElement.TagId == change.TagId);
+            if (album != null && path != null)
+            {
+                album.Thumbnail = path;
+            }
+        }
+
         private static void Show(ObservableCollection<AlbumItemViewModel> list, IEnumerable<AlbumItemElement> albums)
         {
             list.ReplaceWith(albums.Select(album => new AlbumItemViewModel(album)));

@@ -208,10 +208,13 @@ namespace DraraZo.Tests.Client
             _client.Callback.MediaList = media;
             _client.GetTopAlbumCollection(Guid.NewGuid());
             ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The top albums did not come.");
+            albums.GenerateThumbnailsForVisibleItems(0, albums.TopAlbums.Count - 1);
+            ServiceFixture.WaitUntil(() => File.Exists(albums.TopAlbums.First(album => album.SmartAlbumType == SmartAlbumType.Folders).Thumbnail), "The cover of the folders did not come.");
 
             albums.OpenAlbumCommand.Execute(albums.TopAlbums.First(album => album.SmartAlbumType == SmartAlbumType.Folders));
             ServiceFixture.WaitUntil(() => albums.Albums.Any(album => album.Name == "ClientAlbum"), "The folder albums did not come.");
             Assert.Equal(LannoLia.DraraZo.Applications.Common.AlbumViewLevel.SecondLevel, albums.CurrentAlbumViewLevel);
+            Assert.Contains(Path.GetFileName(albums.Albums.First(album => album.Name == "ClientAlbum").Thumbnail), new[] { "p0.jpg", "p1.jpg" });
 
             media.Medias.Clear();
             albums.OpenAlbum(albums.Albums.First(album => album.Name == "ClientAlbum"));
@@ -233,7 +236,8 @@ namespace DraraZo.Tests.Client
 
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(media.Medias[0].MediaId).MediaDuplicates.Count == 1, "The duplicate was not found.");
-            media.FindDuplicates(media.Medias[0].MediaId);
+            media.Medias[0].IsSelected = true;
+            media.DuplicatesCommand.Execute(null);
             ServiceFixture.WaitUntil(() => media.BarMedias.Count == 1 && media.BarMedias[0].MediaId == media.Medias[1].MediaId, "The duplicates did not come.");
         }
     }

@@ -13,7 +13,8 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
     [DataContract]
     public class MediaItemElement : IDisposable
     {
-        /// <param name="isLoading">True while the catalogue is loaded from the database.</param>
+        /// <param name="isLoading">True while the catalogue is loaded from the database, which
+        /// adds the media to their albums all at once; a media found later joins its album here.</param>
         public MediaItemElement(Media media, int albumId, bool isLoading)
         {
             MediaItems = media;
@@ -23,6 +24,10 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
             MediaWithFaces = new List<int>();
             MediaDuplicates = new List<int>();
             ZZEvent.Instance.Register(this);
+            if (!isLoading && !IsHide)
+            {
+                ZZEvent.Instance.SyncMediasToAlbum(albumId, ZZTools.CountState.Path, new Dictionary<int, string> { { MediaId, MediaPath } });
+            }
         }
 
         [DataMember]

@@ -112,6 +112,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendAlbumChangeToClient(AlbumItemChange albumItemChange)
         {
+            AlbumsList?.ShowAlbumPreview(albumItemChange);
         }
 
         public void SyncChangeAlbumCollectionToClient(AlbumItemElement albumItemElement, SmartAlbumType smartAlbumType, CountState isAttend)
