@@ -39,7 +39,7 @@ namespace DraraZo.Tests.Client
             _service.Client.InitializeChannel();
         }
 
-        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView, IMediaFavoritesView, IMediaPrivateView
+        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView, IMediaFavoritesView, IMediaPrivateView, IMediaMapView
         {
             public object DataContext { get; set; }
         }
@@ -196,6 +196,68 @@ namespace DraraZo.Tests.Client
             favorites.FavoriteCommand.Execute("False");
             Assert.Empty(favorites.Medias);
             ServiceFixture.WaitUntil(() => !common.GetMediaItemElementByMediaId(favorite).MediaItems.IsFavorite, "The favourite mark was not taken off.");
+        }
+
+        [Fact]
+        public void TheMapGetsTheGeotaggedMediaAndTheMainPageThePhotosTakenOnThisDay()
+        {
+            string there = _service.Picture("ClientMap", "there.jpg", Color.Khaki);
+            string nowhere = _service.Picture("ClientMap", "nowhere.jpg", Color.Ivory);
+            ServiceFixture.ExifTool("-overwrite_original", "-GPSLatitude=48.8566", "-GPSLatitudeRef=N", "-GPSLongitude=2.3522", "-GPSLongitudeRef=E",
+                "-CreateDate=" + DateTime.Today.AddYears(-2).ToString("yyyy:MM:dd") + " 09:00:00", there);
+            _client.ZZToolsScan(ScanState.LocateFolder, ImageSizeFilter.All, new List<string> { Path.GetDirectoryName(there) });
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByPath(there) != null && common.GetMediaItemElementByPath(nowhere) != null, "The folder was not imported.");
+            var map = new MediaMapViewModel(new View());
+            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View(), new View(), null, new View(), null, null);
+            _client.Callback.MediaMap = map;
+            _client.Callback.Main = main;
+
+            main.ShowPage("Map");
+            ServiceFixture.WaitUntil(() => map.Medias.Any(media => media.Name == "there.jpg"), "The geotagged media did not reach the map.");
+            Assert.DoesNotContain(map.Medias, media => media.Name == "nowhere.jpg");
+            main.CheckPhotoThisDay();
+            ServiceFixture.WaitUntil(() => main.PhotosThisDay.Any(media => media.Name == "there.jpg"), "The photos of this day did not reach the main page.");
+        }
+
+        [Fact]
+        public void AnErrorReportIsMailedWithTheErrorInItsSubjectAndBody()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var mail = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var connection = listener.AcceptTcpClient())
+                using (var reader = new StreamReader(connection.GetStream()))
+                using (var writer = new StreamWriter(connection.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                {
+                    var received = new System.Text.StringBuilder();
+                    writer.WriteLine("220 localhost");
+                    bool data = false;
+                    for (string line; (line = reader.ReadLine()) != null && !line.StartsWith("QUIT"); )
+                    {
+                        received.AppendLine(line);
+                        if (data && line != ".") continue;
+                        data = line.StartsWith("DATA");
+                        writer.WriteLine(data ? "354 go on" : "250 ok");
+                    }
+                    writer.WriteLine("221 bye");
+                    return received.ToString();
+                }
+            });
+            var sender = new LannoLia.DraraZo.Applications.Common.Helpers.EmailSender
+            {
+                FromEmail = "client@example.org", ToEmail = "developers@example.org", SmtpHost = "localhost",
+                Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port, ApplicationTitle = "DraraZo", ApplicationVersion = "1.0"
+            };
+
+            sender.SendEmail(new LannoLia.DraraZo.Applications.Common.Helpers.ExceptionReportEntity(new InvalidOperationException("The album is gone.")));
+
+            Assert.True(mail.Wait(TimeSpan.FromSeconds(30)), "The mail server got no mail.");
+            listener.Stop();
+            Assert.Contains("Subject: DraraZo 1.0: The album is gone.", mail.Result);
+            Assert.Contains("System.InvalidOperationException: The album is gone.", mail.Result);
+            Assert.Contains("RCPT TO:<developers@example.org>", mail.Result);
         }
 
         [Fact]
