@@ -69,8 +69,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [Import(AllowDefault = true)]
         public IMediaExportView ExportDialog { get; set; }
 
+        [Import(AllowDefault = true)]
+        public IHelpLayerView HelpLayer { get; set; }
+
         /// <summary>
-        /// Shows the dialog named: Activation, Preferences, About or Export.
+        /// Shows the dialog named: Activation, Preferences, About, Help or Export.
         /// </summary>
         public ICommand ShowDialogCommand
         {
@@ -81,6 +84,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                     IDialogView dialog = (string)name == "Activation" ? ActivationDialog
                         : (string)name == "Preferences" ? PreferencesDialog
                         : (string)name == "About" ? AboutDialog
+                        : (string)name == "Help" ? HelpLayer
                         : (IDialogView)ExportDialog;
                     if (dialog != null)
                     {
