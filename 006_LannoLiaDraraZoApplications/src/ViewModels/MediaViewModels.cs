@@ -53,7 +53,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
 
         /// <summary>
-        /// Media whose mark is taken off leave the page, which lists the marked ones.
+        /// Media whose private or favourite mark is taken off leave the page, which lists the marked
+        /// ones.
         /// </summary>
         public void MakeSelectedPrivate(bool isPrivate)
         {
@@ -67,8 +68,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 media.MediaItemElement.MediaItems.IsFavorite = isFavorite;
                 SendMediaChange(media);
-                if (!isFavorite) Medias.Remove(media);
             }
+            if (!isFavorite) SelectedMedias.ForEach(media => Medias.Remove(media));
         }
 
         /// <summary>

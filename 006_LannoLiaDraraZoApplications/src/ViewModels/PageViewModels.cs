@@ -414,13 +414,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public void ShowFaces(IEnumerable<FaceItemElement> faces)
         {
-            FaceGroups.Clear();
             var group = new FaceGroup("?");
-            foreach (FaceItemElement face in faces)
-            {
-                group.Faces.Add(face);
-            }
-            FaceGroups.Add(group);
+            group.Faces.ReplaceWith(faces);
+            FaceGroups.ReplaceWith(new[] { group });
         }
 
         public class FaceGroup
