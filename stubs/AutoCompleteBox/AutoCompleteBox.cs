@@ -1,7 +1,7 @@
 // Stand-in for the WPF Toolkit's AutoCompleteBox (System.Windows.Controls.Input.Toolkit), which no
 // package registry serves here: a text box whose drop-down offers the items of ItemsSource that
-// start with the typed text; picking one puts it into the box. Its text box is the template part
-// named "Text".
+// start with the typed text; picking one puts it into the box and makes it the selected item. Its
+// text box is the template part named "Text".
 using System.Collections;
 using System.Linq;
 using System.Windows.Controls.Primitives;
@@ -52,6 +52,13 @@ namespace System.Windows.Controls
             set { SetValue(ItemsSourceProperty, value); }
         }
 
+        /// <summary>
+        /// The item last picked from the drop-down.
+        /// </summary>
+        public object SelectedItem { get; private set; }
+
+        public event SelectionChangedEventHandler SelectionChanged;
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
@@ -86,8 +93,12 @@ namespace System.Windows.Controls
         {
             if (_suggestions.SelectedItem != null)
             {
-                Text = _suggestions.SelectedItem.ToString();
+                object removed = SelectedItem;
+                SelectedItem = _suggestions.SelectedItem;
+                Text = SelectedItem.ToString();
                 _dropDown.IsOpen = false;
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent,
+                    removed == null ? new object[0] : new[] { removed }, new[] { SelectedItem }));
             }
         }
     }

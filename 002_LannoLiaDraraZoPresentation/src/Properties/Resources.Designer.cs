@@ -3282,6 +3282,24 @@ namespace LannoLia.DraraZo.Presentation.Properties {
             }
         }
         
+        public static string ActivationKeyRefusedText {
+            get {
+                return ResourceManager.GetString("ActivationKeyRefusedText", resourceCulture);
+            }
+        }
+        
+        public static string NotFacesText {
+            get {
+                return ResourceManager.GetString("NotFacesText", resourceCulture);
+            }
+        }
+        
+        public static string RemoveFromFavoritesContextMenuItemText {
+            get {
+                return ResourceManager.GetString("RemoveFromFavoritesContextMenuItemText", resourceCulture);
+            }
+        }
+        
         public static string DraraZoTermsUseUri {
             get {
                 return ResourceManager.GetString("DraraZoTermsUseUri", resourceCulture);

@@ -65,14 +65,14 @@ namespace LannoLia.DraraZo.Presentation.Views
             {
                 ZZToolsClient.Instance.ZZToolsScan (
                     ScanState.RunningSingleFile,
-                    ImageSizeFilter.MOBILE_PHONE,
+                    Settings.Default.ImageSizeFilter,
                     imageFiles);
             }
             if (imageDirectories.Count != 0)
             {
                 ZZToolsClient.Instance.ZZToolsScan (
                     ScanState.RunningMultipleFile,
-                    ImageSizeFilter.MOBILE_PHONE,
+                    Settings.Default.ImageSizeFilter,
                     imageDirectories);
             }
         }
@@ -99,6 +99,20 @@ namespace LannoLia.DraraZo.Presentation.Views
                         flag = true;
                         break; //如果存在就退出循環
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Scans the folder the user picks.
+        /// </summary>
+        private void UploadFromFolderButton_Click (object sender, RoutedEventArgs e)
+        {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog ())
+            {
+                if (dialog.ShowDialog () == System.Windows.Forms.DialogResult.OK)
+                {
+                    ViewModel.Scan (ScanState.PartialScan, new List<string> { dialog.SelectedPath });
                 }
             }
         }

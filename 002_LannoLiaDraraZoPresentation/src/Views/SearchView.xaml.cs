@@ -38,6 +38,14 @@ public partial class SearchView : ISearchView
     }
 
     /// <summary>
+    /// A tag picked by its name in the search box becomes a term of the search.
+    /// </summary>
+    private void SearchAutoCompleteBoxInTag_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        this.ViewModel?.AddTerm(this.SearchAutoCompleteBoxInTag.SelectedItem as string);
+    }
+
+    /// <summary>
     /// Expanding one list collapses the other two, so at most one is open; their Collapsed events
     /// then shrink their rows back to Auto.
     /// </summary>

@@ -53,6 +53,12 @@ namespace LannoLia.DraraZo.Presentation.Views
       this._parent.IsEnabled = true;
     }
 
+    private void OkButton_Click(object sender, RoutedEventArgs e)
+    {
+      this.DResult = true;
+      Close();
+    }
+
     public string GetResourceStringByName(string resourceName, params object[] args)
     {
       string text = string.Empty;

@@ -26,9 +26,6 @@ namespace LannoLia.DraraZo.Applications.Controllers
         public SearchViewModel Search { get; set; }
 
         [Import(AllowDefault = true)]
-        public MediaImportViewModel MediaImport { get; set; }
-
-        [Import(AllowDefault = true)]
         public ActivationDialogViewModel Activation { get; set; }
 
         [Import(AllowDefault = true)]
@@ -49,7 +46,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
         [ImportingConstructor]
         public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
             SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags,
-            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline, MediaFavoritesViewModel mediaFavorites)
+            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline, MediaFavoritesViewModel mediaFavorites, MediaImportViewModel mediaImport)
         {
             _shell = shell;
             _main = main;
@@ -64,6 +61,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
             callback.MediaMap = mediaMap;
             callback.Timeline = timeline;
             callback.MediaFavorites = mediaFavorites;
+            callback.MediaImport = mediaImport;
         }
 
         public void Run()

@@ -4,7 +4,7 @@ using System.Globalization;
 namespace LannoLia.DraraZo.Applications.Properties
 {
     /// <summary>
-    /// The client's settings: the user's language, the service's address, and the mail account
+    /// The client's settings: the user's language and import size filter, the service's address, and the mail account
     /// that error reports are sent through (its values come from the program's config file).
     /// </summary>
     public sealed class Settings : ApplicationSettingsBase
@@ -17,6 +17,17 @@ namespace LannoLia.DraraZo.Applications.Properties
         {
             get { return (CultureInfo)this["Language"]; }
             set { this["Language"] = value; }
+        }
+
+        /// <summary>
+        /// Which pictures the client's imports take.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("All")]
+        public Common.CrawlerService.ImageSizeFilter ImageSizeFilter
+        {
+            get { return (Common.CrawlerService.ImageSizeFilter)this["ImageSizeFilter"]; }
+            set { this["ImageSizeFilter"] = value; }
         }
 
         [ApplicationScopedSetting]

@@ -14,10 +14,77 @@ using LannoLia.DraraZo.Applications.Views;
 namespace LannoLia.DraraZo.Applications.ViewModels
 {
     /// <summary>
+    /// A page that lists media. The main page's toolbar acts on the media selected on the page
+    /// shown.
+    /// </summary>
+    public interface IMediaPage
+    {
+        IEnumerable<MediaItemViewModel> Medias { get; }
+
+        List<MediaItemViewModel> SelectedMedias { get; }
+    }
+
+    /// <summary>
+    /// What the toolbar does with the media selected on a page.
+    /// </summary>
+    public static class MediaPageActions
+    {
+        /// <summary>
+        /// Deletes the selected media from the catalogue, and with fromDisk their files too.
+        /// </summary>
+        public static void DeleteSelected(this IMediaPage page, bool fromDisk)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), page.SelectedMedias.Select(media => media.MediaId).ToList(), Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
+        }
+
+        /// <summary>
+        /// Turns the selected media a quarter clockwise.
+        /// </summary>
+        public static void RotateSelected(this IMediaPage page)
+        {
+            foreach (MediaItemViewModel media in page.SelectedMedias)
+            {
+                Domain.Media item = media.MediaItemElement.MediaItems;
+                item.Exif_OrientationOfCamera = ((item.Exif_OrientationOfCamera ?? 0) + 90) % 360;
+                SendMediaChange(media);
+            }
+        }
+
+        /// <summary>
+        /// Makes the selected media the cover of its album.
+        /// </summary>
+        public static void SetSelectedAsCover(this IMediaPage page)
+        {
+            MediaItemViewModel media = page.SelectedMedias.FirstOrDefault();
+            if (media != null)
+            {
+                Common.ZZTools.ZZToolsClient.Instance.SetAlbumChangeToZZTools(new AlbumItemChange
+                {
+                    AlbumId = media.MediaItemElement.AlbumId,
+                    MediaId = media.MediaId,
+                    AlbumItemChangeState = AlbumItemChangeState.ChangeStateCover,
+                    AlbumViewLevel = Common.AlbumViewLevel.SecondLevel
+                });
+            }
+        }
+
+        /// <summary>
+        /// Sends the service the changes made to the client's copy of the media.
+        /// </summary>
+        internal static void SendMediaChange(MediaItemViewModel media)
+        {
+            Common.ZZTools.ZZToolsClient.Instance.SetMediaChangeToZZTools(new MediaItemChange
+            {
+                MediaItemChangeState = MediaItemChangeState.Update, MediaId = media.MediaId, MediaItem = media.MediaItemElement.MediaItems
+            });
+        }
+    }
+
+    /// <summary>
     /// A view that lists media with thumbnails made for the items in view. The view remembers in
     /// _oldFirstVisibleIndex and _oldLastVisibleIndex the range it last asked for.
     /// </summary>
-    public abstract class MediaCollectionViewModel<TView> : ViewModel<TView> where TView : IView
+    public abstract class MediaCollectionViewModel<TView> : ViewModel<TView>, IMediaPage where TView : IView
     {
         public int _oldFirstVisibleIndex = -1;
         public int _oldLastVisibleIndex = -1;
@@ -31,6 +98,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
 
         public ObservableCollection<MediaItemViewModel> Medias { get; } = new ObservableCollection<MediaItemViewModel>();
+
+        IEnumerable<MediaItemViewModel> IMediaPage.Medias => Medias;
 
         /// <summary>
         /// Marks the selected media private (parameter "True") or takes the mark off ("False").
@@ -67,20 +136,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             foreach (MediaItemViewModel media in SelectedMedias)
             {
                 media.MediaItemElement.MediaItems.IsFavorite = isFavorite;
-                SendMediaChange(media);
+                MediaPageActions.SendMediaChange(media);
             }
             if (!isFavorite) SelectedMedias.ForEach(media => Medias.Remove(media));
-        }
-
-        /// <summary>
-        /// Sends the service the changes made to the client's copy of the media.
-        /// </summary>
-        protected static void SendMediaChange(MediaItemViewModel media)
-        {
-            Common.ZZTools.ZZToolsClient.Instance.SetMediaChangeToZZTools(new MediaItemChange
-            {
-                MediaItemChangeState = MediaItemChangeState.Update, MediaId = media.MediaId, MediaItem = media.MediaItemElement.MediaItems
-            });
         }
 
         public bool IsMagicChecked
@@ -140,45 +198,6 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public ICommand DuplicatesCommand { get; }
 
         public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
-
-        /// <summary>
-        /// Deletes the selected media from the catalogue, and with fromDisk their files too.
-        /// </summary>
-        public void DeleteSelected(bool fromDisk)
-        {
-            Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
-        }
-
-        /// <summary>
-        /// Turns the selected media a quarter clockwise.
-        /// </summary>
-        public void RotateSelected()
-        {
-            foreach (MediaItemViewModel media in SelectedMedias)
-            {
-                Domain.Media item = media.MediaItemElement.MediaItems;
-                item.Exif_OrientationOfCamera = ((item.Exif_OrientationOfCamera ?? 0) + 90) % 360;
-                SendMediaChange(media);
-            }
-        }
-
-        /// <summary>
-        /// Makes the selected media the cover of its album.
-        /// </summary>
-        public void SetSelectedAsCover()
-        {
-            MediaItemViewModel media = SelectedMedias.FirstOrDefault();
-            if (media != null)
-            {
-                Common.ZZTools.ZZToolsClient.Instance.SetAlbumChangeToZZTools(new AlbumItemChange
-                {
-                    AlbumId = media.MediaItemElement.AlbumId,
-                    MediaId = media.MediaId,
-                    AlbumItemChangeState = AlbumItemChangeState.ChangeStateCover,
-                    AlbumViewLevel = Common.AlbumViewLevel.SecondLevel
-                });
-            }
-        }
 
         /// <summary>
         /// The bar shows the other media with the same content as the media.
@@ -270,6 +289,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public BigPreviewViewModel(IBigPreviewView view) : base(view)
         {
+            // The window is hidden, not closed, so that it can be shown again.
+            view.Closing += (sender, e) =>
+            {
+                e.Cancel = true;
+                view.Hide();
+            };
         }
 
         /// <summary>
@@ -319,7 +344,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     /// The timeline: one group of media a day.
     /// </summary>
     [Export]
-    public class MediaTimelineViewModel : ViewModel<IMediaTimelineView>
+    public class MediaTimelineViewModel : ViewModel<IMediaTimelineView>, IMediaPage
     {
         private TimelineGroupDataModel _newSelectedGroup;
         private MediaItemViewModel _selectedMedia;
@@ -333,6 +358,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public ObservableCollection<TimelineGroupDataModel> Days { get; } = new ObservableCollection<TimelineGroupDataModel>();
 
         public ICollection<MediaItemViewModel> SelectedMedias { get; } = new ObservableCollection<MediaItemViewModel>();
+
+        IEnumerable<MediaItemViewModel> IMediaPage.Medias => Days.SelectMany(day => day.Medias);
+
+        List<MediaItemViewModel> IMediaPage.SelectedMedias => SelectedMedias.ToList();
 
         public bool IsMagicChecked { get; set; }
 
@@ -440,7 +469,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             System.IO.Directory.CreateDirectory(folder);
             System.IO.Compression.ZipArchive zip = IsZip
-                ? System.IO.Compression.ZipFile.Open(System.IO.Path.Combine(folder, "DraraZo.zip"), System.IO.Compression.ZipArchiveMode.Create)
+                ? new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "DraraZo.zip")), System.IO.Compression.ZipArchiveMode.Create)
                 : null;
             using (zip)
             {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Waf.Applications;
 using System.Windows.Input;
 using System.Windows.Media;
+using LannoLia.DraraZo.Applications.Common.CrawlerService;
 using LannoLia.DraraZo.Applications.Common.Helpers;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
@@ -46,12 +47,19 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             PrivateView = privateView;
             FavoritesView = favoritesView;
             ShowPageCommand = new DelegateCommand(page => ShowPage((string)page));
-            DeleteCommand = new DelegateCommand(() => MediaList?.DeleteSelected(false));
-            RotateCommand = new DelegateCommand(() => MediaList?.RotateSelected());
-            AlbumCoverCommand = new DelegateCommand(() => MediaList?.SetSelectedAsCover());
-            SlideShowCommand = new DelegateCommand(() => SlideShow?.Start(MediaList.Medias.Select(media => media.MediaItemElement).ToList()));
-            PreviewCommand = new DelegateCommand(() => BigPreview?.Open(MediaList.Medias.Select(media => media.MediaItemElement).ToList(),
-                MediaList.SelectedMedias.Select(media => media.MediaId).FirstOrDefault()));
+            DeleteCommand = new DelegateCommand(() => ShownPage?.DeleteSelected(false));
+            RotateCommand = new DelegateCommand(() => ShownPage?.RotateSelected());
+            AlbumCoverCommand = new DelegateCommand(() => ShownPage?.SetSelectedAsCover());
+            SlideShowCommand = new DelegateCommand(() =>
+            {
+                IMediaPage page = ShownPage;
+                if (page != null) SlideShow?.Start(page.Medias.Select(media => media.MediaItemElement).ToList());
+            });
+            PreviewCommand = new DelegateCommand(() =>
+            {
+                IMediaPage page = ShownPage;
+                if (page != null) BigPreview?.Open(page.Medias.Select(media => media.MediaItemElement).ToList(), page.SelectedMedias.Select(media => media.MediaId).FirstOrDefault());
+            });
         }
 
         [Import(AllowDefault = true)]
@@ -61,7 +69,15 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public IActivationDialogView ActivationDialog { get; set; }
 
         [Import(AllowDefault = true)]
-        public IPreferencesView PreferencesDialog { get; set; }
+        public PreferencesViewModel Preferences { get; set; }
+
+        /// <summary>
+        /// The view that the preferences' view model set up; the view is made anew for each import.
+        /// </summary>
+        public IPreferencesView PreferencesDialog
+        {
+            get { return (IPreferencesView)Preferences?.View; }
+        }
 
         [Import(AllowDefault = true)]
         public IAboutDialogView AboutDialog { get; set; }
@@ -110,9 +126,17 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public ICommand PreviewCommand { get; }
 
-        private MediaListViewModel MediaList
+        /// <summary>
+        /// The page shown, when it lists media.
+        /// </summary>
+        private IMediaPage ShownPage
         {
-            get { return (MediaView as IView)?.GetViewModel<MediaListViewModel>(); }
+            get
+            {
+                object view = IsMediaPage ? MediaView : IsFavoritesPage ? FavoritesView : IsPrivatePage ? PrivateView
+                    : IsSearchListPage ? SearchListView : IsTimelinePage ? TimelineView : IsMapPage ? MapView : null;
+                return (view as IView)?.GetViewModel<IMediaPage>();
+            }
         }
 
         public object TagsView { get; }
@@ -665,6 +689,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             ExcludeCommand = new DelegateCommand(tag => AddTerm(((TagItemElement)tag).TagId, DataModels.SearchOperation.Exclude));
             SearchCommand = new DelegateCommand(Search);
             ClearCommand = new DelegateCommand(() => Terms.Clear());
+            RemoveTermCommand = new DelegateCommand(term => Terms.Remove((SearchItemElement)term));
             CreateSmartAlbumCommand = new DelegateCommand(name =>
             {
                 if (!string.IsNullOrWhiteSpace(name as string))
@@ -690,13 +715,36 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public ICommand ClearCommand { get; }
 
+        public ICommand RemoveTermCommand { get; }
+
         public ICommand CreateSmartAlbumCommand { get; }
 
         public ObservableCollection<SearchItemElement> Terms { get; } = new ObservableCollection<SearchItemElement>();
 
+        /// <summary>
+        /// What a tag picked by its name does in the search.
+        /// </summary>
+        public DataModels.SearchOperation TermOperation { get; set; } = DataModels.SearchOperation.Include;
+
         public void AddTerm(int tagId, DataModels.SearchOperation searchOperation)
         {
-            Terms.Add(new SearchItemElement { TagId = tagId, SearchItemOperation = searchOperation, SearchItemObject = Common.SearchModule.SearchObject.TagObject });
+            Terms.Add(new SearchItemElement
+            {
+                TagId = tagId, SearchItemOperation = searchOperation, SearchItemObject = Common.SearchModule.SearchObject.TagObject,
+                Name = Tags?.Categories.SelectMany(category => category.CategoryWithTag).FirstOrDefault(tag => tag.TagId == tagId)?.Name
+            });
+        }
+
+        /// <summary>
+        /// Adds the tag of that name, picked in the search box, with the operation chosen.
+        /// </summary>
+        public void AddTerm(string name)
+        {
+            TagItemElement tag = Tags?.Categories.SelectMany(category => category.CategoryWithTag).FirstOrDefault(item => item.Name == name);
+            if (tag != null)
+            {
+                AddTerm(tag.TagId, TermOperation);
+            }
         }
 
         public void Search()
@@ -730,16 +778,105 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
     /// <summary>
     /// The import page; its drop zone's border changes colour while something is dragged over it.
+    /// It scans the whole computer, a folder or the files dropped, with the size filter chosen,
+    /// and imports from a social network, showing that network's view.
     /// </summary>
     [Export]
     public class MediaImportViewModel : ViewModel<IMediaImportView>
     {
         private Brush _dragDropColorBorder;
+        private IDialogView _socialNetworkDialog;
 
         [ImportingConstructor]
         public MediaImportViewModel(IMediaImportView view) : base(view)
         {
             _dragDropColorBorder = DragDropColorFirst;
+            FindAllCommand = new DelegateCommand(() => Scan(ScanState.FullScan, new List<string>()));
+            SocialNetworkCommand = new DelegateCommand(network => ImportFrom((SocialNetwork)Enum.Parse(typeof(SocialNetwork), (string)network)));
+            CloseCommand = new DelegateCommand(() => _socialNetworkDialog?.Close());
+        }
+
+        public ICommand FindAllCommand { get; }
+
+        /// <summary>
+        /// Imports from the social network named: Facebook, Instagram or Flickr.
+        /// </summary>
+        public ICommand SocialNetworkCommand { get; }
+
+        public ICommand CloseCommand { get; }
+
+        [Import(AllowDefault = true)]
+        public ShellViewModel Shell { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IFacebookView FacebookView { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IFlickrView FlickrView { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IInstagramView InstagramView { get; set; }
+
+        /// <summary>
+        /// The Instagram view, shown on the page while it imports from Instagram.
+        /// </summary>
+        public object ShownInstagramView { get; private set; }
+
+        /// <summary>
+        /// Scans the files or folders, or with FullScan the whole computer, with the size filter
+        /// chosen in the preferences.
+        /// </summary>
+        public void Scan(ScanState scanState, List<string> paths)
+        {
+            ZZToolsClient.Instance.ZZToolsScan(scanState, Properties.Settings.Default.ImageSizeFilter, paths);
+        }
+
+        public SocialNetwork? ImportingFrom { get; private set; }
+
+        public bool IsImporting { get; private set; }
+
+        /// <summary>
+        /// The import from the social network ended with nothing imported.
+        /// </summary>
+        public bool IsNothingImported { get; private set; }
+
+        /// <summary>
+        /// Shows the social network's view and asks the service to import from it.
+        /// </summary>
+        public void ImportFrom(SocialNetwork socialNetwork)
+        {
+            ImportingFrom = socialNetwork;
+            IsImporting = true;
+            IsNothingImported = false;
+            RaisePropertyChanged(nameof(ImportingFrom));
+            RaisePropertyChanged(nameof(IsNothingImported));
+            _socialNetworkDialog = socialNetwork == SocialNetwork.Facebook ? FacebookView : socialNetwork == SocialNetwork.Flickr ? (IDialogView)FlickrView : null;
+            ShownInstagramView = socialNetwork == SocialNetwork.Instagram ? InstagramView : null;
+            RaisePropertyChanged(nameof(ShownInstagramView));
+            if (_socialNetworkDialog != null)
+            {
+                _socialNetworkDialog.DataContext = this;
+                Shell?.ShowDialog(_socialNetworkDialog);
+            }
+            ZZToolsClient.Instance.SocialNetworkScan(socialNetwork);
+        }
+
+        public void ShowSocialNetworkState(SocialNetwork socialNetwork, bool isImporting)
+        {
+            if (socialNetwork == ImportingFrom)
+            {
+                IsImporting = isImporting;
+                RaisePropertyChanged(nameof(IsImporting));
+            }
+        }
+
+        public void SocialNetworkScanComplete(SocialNetwork socialNetwork)
+        {
+            if (socialNetwork == ImportingFrom)
+            {
+                IsNothingImported = !IsImporting;
+                RaisePropertyChanged(nameof(IsNothingImported));
+            }
         }
 
         public Brush DragDropColorFirst { get; } = Brushes.Gray;
@@ -754,7 +891,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     }
 
     /// <summary>
-    /// The activation dialog: step 0 enters a key, step 1 buys one.
+    /// The activation dialog: step 0 buys a key, step 1 enters one.
     /// </summary>
     [Export]
     public class ActivationDialogViewModel : ViewModel<IActivationDialogView>
@@ -764,18 +901,18 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public ActivationDialogViewModel(IActivationDialogView view) : base(view)
         {
-            ActivateCommand = new DelegateCommand(key => Message = Activate(key as string) ? "Activated" : "The key was not accepted.");
+            ActivateCommand = new DelegateCommand(key => Activate(key as string));
+            CloseCommand = new DelegateCommand(() => ViewCore.Close());
         }
-
-        private string _message;
 
         public ICommand ActivateCommand { get; }
 
-        public string Message
-        {
-            get { return _message; }
-            private set { SetProperty(ref _message, value); }
-        }
+        public ICommand CloseCommand { get; }
+
+        /// <summary>
+        /// The licence server refused the last key.
+        /// </summary>
+        public bool IsRefused { get; private set; }
 
         public int CurrentStep
         {
@@ -791,7 +928,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public bool Activate(string key)
         {
             IsActivated = LicenseServer.LicenseServerClient.Activate(key);
+            IsRefused = !IsActivated;
             RaisePropertyChanged(nameof(IsActivated));
+            RaisePropertyChanged(nameof(IsRefused));
             return IsActivated;
         }
     }
@@ -824,7 +963,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     }
 
     /// <summary>
-    /// The preferences: the language of the program.
+    /// The preferences: the language of the program and the size of the pictures imported.
     /// </summary>
     [Export]
     public class PreferencesViewModel : ViewModel<IPreferencesView>
@@ -843,6 +982,20 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             set
             {
                 Properties.Settings.Default.Language = value;
+                Properties.Settings.Default.Save();
+                RaisePropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Only pictures larger than 800 pixels are imported.
+        /// </summary>
+        public bool IsBigImagesOnly
+        {
+            get { return Properties.Settings.Default.ImageSizeFilter == ImageSizeFilter.GreaterThan800; }
+            set
+            {
+                Properties.Settings.Default.ImageSizeFilter = value ? ImageSizeFilter.GreaterThan800 : ImageSizeFilter.All;
                 Properties.Settings.Default.Save();
                 RaisePropertyChanged();
             }
@@ -884,6 +1037,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public SlideShowViewModel(ISlideShowView view) : base(view)
         {
+            // The window is hidden, not closed, so that it can be shown again.
+            view.Closing += (sender, e) =>
+            {
+                e.Cancel = true;
+                _timer?.Stop();
+                view.Hide();
+            };
         }
 
         public event EventHandler StartSlideShow;
@@ -913,7 +1073,6 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             _timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(4) };
             _timer.Tick += (sender, e) => Next();
             _timer.Start();
-            ViewCore.Closed += (sender, e) => _timer.Stop();
         }
 
         public void Next()

@@ -176,7 +176,11 @@ namespace LannoLia.DraraZo.Applications.Views
     /// </summary>
     public interface IBigPreviewView : IView
     {
+        event CancelEventHandler Closing;
+
         void Show();
+
+        void Hide();
     }
 
     /// <summary>

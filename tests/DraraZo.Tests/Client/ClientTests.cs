@@ -39,11 +39,6 @@ namespace DraraZo.Tests.Client
             _service.Client.InitializeChannel();
         }
 
-        private class View : IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView, IMediaFavoritesView, IMediaPrivateView, IMediaMapView
-        {
-            public object DataContext { get; set; }
-        }
-
         [Fact]
         public void TheTopAlbumsReachTheAlbumsList()
         {
@@ -109,7 +104,7 @@ namespace DraraZo.Tests.Client
         }
 
         [Fact]
-        public void TheSearchPanelFindsTheTaggedMediaAndKeepsASmartAlbum()
+        public void TheSearchPanelFindsTheMediaOfATagPickedByNameAndKeepsASmartAlbum()
         {
             MediaListViewModel media = ShowFolder("ClientSearch", Color.Navy, Color.Salmon);
             var tags = new TagsViewModel(new View(), media);
@@ -118,11 +113,17 @@ namespace DraraZo.Tests.Client
             tags.AddTag("Harbour");
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             ServiceFixture.WaitUntil(() => common.GetTagItemElementByTagItemElement("Harbour")?.GetMediaId().Count == 1, "The media was not tagged.");
+            _client.GetCategoryCollection(Guid.NewGuid());
+            _client.GetTagCollection(Guid.NewGuid());
+            ServiceFixture.WaitUntil(() => tags.TagNames.Contains("Harbour"), "The new tag did not reach the tags panel.");
 
-            var search = new SearchViewModel(new View());
+            var search = new SearchViewModel(new View()) { Tags = tags };
             var results = new SearchMediaListViewModel(new View());
             _client.Callback.SearchMediaList = results;
-            search.AddTerm(common.GetTagItemElementByTagItemElement("Harbour").TagId, LannoLia.DraraZo.Applications.DataModels.SearchOperation.Include);
+            search.AddTerm("Harbour");
+            search.AddTerm("Family");
+            search.RemoveTermCommand.Execute(search.Terms.Single(term => term.Name == "Family"));
+            Assert.Equal(LannoLia.DraraZo.Applications.DataModels.SearchOperation.Include, search.Terms.Single().SearchItemOperation);
             search.Search();
             ServiceFixture.WaitUntil(() => results.Medias.Count == 1 && results.Medias[0].MediaId == media.Medias[1].MediaId, "The search results did not come back.");
 
@@ -175,6 +176,59 @@ namespace DraraZo.Tests.Client
     
 
         [Fact]
+        public void TheToolbarActsOnTheSelectionOfThePageShownAndItsWindowsOpenAgainAfterTheyClosed()
+        {
+            MediaListViewModel media = ShowFolder("ClientToolbar", Color.Firebrick, Color.Lavender);
+            var main = new MainViewModel(new View(), new View(), new View(), new View(), (View)media.View, null, new View(), new View(), null, null, null, new View());
+            var favorites = new MediaFavoritesViewModel((View)main.FavoritesView);
+            _client.Callback.MediaFavorites = favorites;
+            var slideView = new View();
+            main.SlideShow = new SlideShowViewModel(slideView);
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            int hidden = media.Medias[0].MediaId, shown = media.Medias[1].MediaId;
+            media.Medias[1].IsSelected = true;
+            media.FavoriteCommand.Execute("True");
+            main.ShowPage("Favorites");
+            ServiceFixture.WaitUntil(() => favorites.Medias.Any(item => item.MediaId == shown), "The favourites page did not get the media.");
+            media.Medias[1].IsSelected = false;
+            media.Medias[0].IsSelected = true;
+            favorites.Medias.Single(item => item.MediaId == shown).IsSelected = true;
+
+            main.RotateCommand.Execute(null);
+            main.SlideShowCommand.Execute(null);
+
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(shown).MediaItems.Exif_OrientationOfCamera == 90, "The media of the page shown was not rotated.");
+            Assert.Null(common.GetMediaItemElementByMediaId(hidden).MediaItems.Exif_OrientationOfCamera);
+            Assert.Equal(common.GetMediaItemElementByMediaId(shown).MediaPath, main.SlideShow.CurrentPicture);
+            slideView.Close();
+            main.SlideShowCommand.Execute(null);
+            Assert.True(slideView.IsShown);
+        }
+
+        [Fact]
+        public void TheImportPageScansWithThePreferredSizeFilterAndShowsThatASocialNetworkImportedNothing()
+        {
+            string folder = Path.GetDirectoryName(_service.Picture("ClientImport", "imported.jpg", Color.Coral));
+            var preferences = new PreferencesViewModel(new View());
+            var import = new MediaImportViewModel(new View()) { InstagramView = new View() };
+            _client.Callback.MediaImport = import;
+            var scanCore = _service.Part<LannoLia.DraraZo.ZZTools.Core.IScanCore>();
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+
+            preferences.IsBigImagesOnly = true;
+            import.Scan(ScanState.PartialScan, new List<string> { folder });
+            ServiceFixture.WaitUntil(() => common.GetMediaItemElementByPath(Path.Combine(folder, "imported.jpg")) != null, "The folder was not imported.");
+            Assert.True(scanCore.IsCheckedForSize);
+            preferences.IsBigImagesOnly = false;
+            import.Scan(ScanState.PartialScan, new List<string> { folder });
+            ServiceFixture.WaitUntil(() => !scanCore.IsCheckedForSize, "The size filter was not taken off.");
+
+            import.SocialNetworkCommand.Execute("Instagram");
+            Assert.Same(import.InstagramView, import.ShownInstagramView);
+            ServiceFixture.WaitUntil(() => import.IsNothingImported, "The import from Instagram did not end.");
+        }
+
+        [Fact]
         public void AFavouriteFromTheMediaListIsShownOnTheFavouritesPageUntilItsMarkIsTakenOff()
         {
             MediaListViewModel media = ShowFolder("ClientFavorites", Color.Gold, Color.Teal);
@@ -189,12 +243,12 @@ namespace DraraZo.Tests.Client
             int albumId = media.Medias[1].MediaItemElement.AlbumId;
             ServiceFixture.WaitUntil(() => new LannoLia.DraraZo.Applications.Services.EntityService().RetrieveMediaByAlbumId(albumId).Single(item => item.Id == favorite).IsFavorite, "The favourite mark was not stored.");
             main.ShowPage("Favorites");
-            ServiceFixture.WaitUntil(() => favorites.Medias.Count == 1 && favorites.Medias[0].MediaId == favorite, "The favourites page did not get the media.");
+            ServiceFixture.WaitUntil(() => favorites.Medias.Any(item => item.MediaId == favorite), "The favourites page did not get the media.");
             Assert.True(main.IsFavoritesPage);
 
             favorites.Medias.Single(item => item.MediaId == favorite).IsSelected = true;
             favorites.FavoriteCommand.Execute("False");
-            Assert.Empty(favorites.Medias);
+            Assert.DoesNotContain(favorites.Medias, item => item.MediaId == favorite);
             ServiceFixture.WaitUntil(() => !common.GetMediaItemElementByMediaId(favorite).MediaItems.IsFavorite, "The favourite mark was not taken off.");
         }
 

@@ -20,6 +20,11 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
 
         [DataMember]
         public int TagId { get; set; }
+
+        /// <summary>
+        /// The tag's name, as the search panel shows the term; the service does not need it.
+        /// </summary>
+        public string Name { get; set; }
     }
 
     /// <summary>

@@ -35,6 +35,8 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public MediaTimelineViewModel Timeline { get; set; }
 
+        public MediaImportViewModel MediaImport { get; set; }
+
         public void SynchronizationComplete()
         {
         }
@@ -145,10 +147,12 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendSocialNetworkScanCompleteToClient(SocialNetwork socialNetwork)
         {
+            MediaImport?.SocialNetworkScanComplete(socialNetwork);
         }
 
         public void SendSocialNetworkStateToClient(SocialNetwork socialNetwork, bool isImporting)
         {
+            MediaImport?.ShowSocialNetworkState(socialNetwork, isImporting);
         }
 
         public void SendCategoryItemElementCollectionToClient(Guid idTransaction, List<CategoryItemElement> categoryItemElements)
