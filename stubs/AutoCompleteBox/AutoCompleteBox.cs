@@ -14,7 +14,11 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
             "Text", typeof(string), typeof(AutoCompleteBox),
-            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (box, e) => ((AutoCompleteBox)box).Filter()));
+            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (box, e) =>
+            {
+                ((AutoCompleteBox)box).TextChanged?.Invoke(box, new RoutedEventArgs());
+                ((AutoCompleteBox)box).Filter();
+            }));
 
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(AutoCompleteBox), new PropertyMetadata(null));
@@ -58,6 +62,8 @@ namespace System.Windows.Controls
         public object SelectedItem { get; private set; }
 
         public event SelectionChangedEventHandler SelectionChanged;
+
+        public event RoutedEventHandler TextChanged;
 
         public override void OnApplyTemplate()
         {

@@ -1,6 +1,8 @@
 // Stand-in for WPF's MessageBox (PresentationFramework), which Mono does not have: the test run
 // loads it in place of WPF, so that view-model code that shows a message can run. The message
-// goes to the standard error stream; nobody is there to answer it.
+// goes to the standard error stream; nobody is there to answer it. The two controls that the
+// client's view models name as property types are empty classes here, so that the view models
+// load.
 using System;
 
 namespace System.Windows
@@ -18,5 +20,16 @@ namespace System.Windows
             Console.Error.WriteLine(messageBoxText);
             return MessageBoxResult.OK;
         }
+    }
+}
+
+namespace System.Windows.Controls
+{
+    public class ContentControl
+    {
+    }
+
+    public class WebBrowser
+    {
     }
 }

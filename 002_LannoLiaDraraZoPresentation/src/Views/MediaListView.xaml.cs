@@ -103,6 +103,7 @@ namespace LannoLia.DraraZo.Presentation.Views
 
         private void MediaListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            ViewModel?.NotifySelectionChanged();
         }
 
         private void HandleMediaScrollChanged(object sender, ScrollChangedEventArgs e)

@@ -53,6 +53,13 @@ namespace LannoLia.DraraZo.Presentation.Views
             if (ViewModel != null)
             {
                 var c = new ObjectForScriptingHelperGeoMap(this, ViewModel);
+                // The map page calls the helper with the place the user picks.
+                ViewModel.PlaceaBrowser = (WebBrowser)sender;
+                ViewModel.PlaceaBrowser.ObjectForScripting = c;
+                using (var page = new System.IO.StreamReader(typeof(TagsListView).Assembly.GetManifestResourceStream("PlaceMap.html")))
+                {
+                    ViewModel.PlaceaBrowser.NavigateToString(page.ReadToEnd());
+                }
             }
         }
 

@@ -38,6 +38,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public bool IsDuplicate
         {
             get { return MediaItemElement.MediaItems.IsDuplicate; }
+            set
+            {
+                MediaItemElement.MediaItems.IsDuplicate = value;
+                RaisePropertyChanged();
+            }
         }
 
         public bool IsVisible
@@ -95,6 +100,18 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public string Name
         {
             get { return AlbumItemElement.AlbumName; }
+        }
+
+        /// <summary>
+        /// Media found by a scan join the album; the first gives it its cover.
+        /// </summary>
+        public void AddMedias(Dictionary<int, string> medias)
+        {
+            foreach (var media in medias)
+            {
+                AlbumItemElement.AlbumWithMedia[media.Key] = media.Value;
+            }
+            RaisePropertyChanged(nameof(Thumbnail));
         }
 
         public SmartAlbumType SmartAlbumType

@@ -34,7 +34,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public static void DeleteSelected(this IMediaPage page, bool fromDisk)
         {
-            Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(Guid.NewGuid(), page.SelectedMedias.Select(media => media.MediaId).ToList(), Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
+            var idTransaction = Guid.NewGuid();
+            List<int> mediaIds = page.SelectedMedias.Select(media => media.MediaId).ToList();
+            Common.ZZTools.ZZToolsClient.Instance.Callback.Deleting(idTransaction, mediaIds);
+            Common.ZZTools.ZZToolsClient.Instance.DeleteMedias(idTransaction, mediaIds, Common.ZZTools.MediaAlbumTag.Media, fromDisk, false);
+        }
+
+        /// <summary>
+        /// An item of the page; a double click on it opens the large preview over the page's media
+        /// at this one.
+        /// </summary>
+        public static MediaItemViewModel NewItem(this IMediaPage page, MediaItemElement element, BigPreviewViewModel preview)
+        {
+            var item = new MediaItemViewModel(element);
+            item.MediaDoubleClickCommand = new DelegateCommand(() => preview?.Open(page.Medias.Select(media => media.MediaItemElement).ToList(), item.MediaId));
+            return item;
         }
 
         /// <summary>
@@ -101,6 +115,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         IEnumerable<MediaItemViewModel> IMediaPage.Medias => Medias;
 
+        [Import(AllowDefault = true)]
+        public BigPreviewViewModel BigPreview { get; set; }
+
         /// <summary>
         /// Marks the selected media private (parameter "True") or takes the mark off ("False").
         /// </summary>
@@ -158,9 +175,17 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void ShowMedias(IEnumerable<MediaItemElement> mediaItemElements)
         {
-            Medias.ReplaceWith(mediaItemElements.Select(element => new MediaItemViewModel(element)));
+            Medias.ReplaceWith(mediaItemElements.Select(element => this.NewItem(element, BigPreview)));
             _oldFirstVisibleIndex = -1;
             _oldLastVisibleIndex = -1;
+        }
+
+        /// <summary>
+        /// The media are gone from the catalogue.
+        /// </summary>
+        public void RemoveMedias(ICollection<int> mediaIds)
+        {
+            Medias.Where(media => mediaIds.Contains(media.MediaId)).ToList().ForEach(media => Medias.Remove(media));
         }
 
         public void GenerateThumbnailsForVisibleItems(int first, int last)
@@ -190,6 +215,27 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public MediaListViewModel(IMediaListView view) : base(view)
         {
             DuplicatesCommand = new DelegateCommand(() => FindDuplicates(SelectedMediaIds.FirstOrDefault()));
+            FacesCommand = new DelegateCommand(ShowFacesOfSelected);
+        }
+
+        /// <summary>
+        /// The view tells its selection changed.
+        /// </summary>
+        public event EventHandler SelectionChanged;
+
+        public void NotifySelectionChanged()
+        {
+            SelectionChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The face bar shows the faces of the selected media.
+        /// </summary>
+        public ICommand FacesCommand { get; }
+
+        public void ShowFacesOfSelected()
+        {
+            Common.ZZTools.ZZToolsClient.Instance.GetFaceInfoForMedia(Guid.NewGuid(), SelectedMediaIds, Common.ZZTools.MediaAlbumTag.Media, false);
         }
 
         /// <summary>
@@ -357,6 +403,63 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public ObservableCollection<TimelineGroupDataModel> Days { get; } = new ObservableCollection<TimelineGroupDataModel>();
 
+        [Import(AllowDefault = true)]
+        public BigPreviewViewModel BigPreview { get; set; }
+
+        private Guid _albumsRequest;
+        private readonly HashSet<Guid> _mediaRequests = new HashSet<Guid>();
+        private readonly List<MediaItemElement> _medias = new List<MediaItemElement>();
+
+        /// <summary>
+        /// Asks for the catalogue's folder albums, then for the media of each.
+        /// </summary>
+        public void Refresh()
+        {
+            _albumsRequest = Guid.NewGuid();
+            _mediaRequests.Clear();
+            _medias.Clear();
+            ShowMedias(_medias);
+            Common.ZZTools.ZZToolsClient.Instance.GetAlbumCollection(_albumsRequest, SmartAlbumType.Folder);
+        }
+
+        /// <summary>
+        /// Takes the albums it asked for; false for another request's.
+        /// </summary>
+        public bool ShowAlbums(Guid idTransaction, IEnumerable<AlbumItemElement> albums)
+        {
+            if (idTransaction != _albumsRequest)
+            {
+                return false;
+            }
+            foreach (AlbumItemElement album in albums)
+            {
+                var request = Guid.NewGuid();
+                _mediaRequests.Add(request);
+                Common.ZZTools.ZZToolsClient.Instance.GetMediaCollection(request, album.AlbumId);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Adds the media of an album it asked for; false for another request's.
+        /// </summary>
+        public bool AddMedias(Guid idTransaction, IEnumerable<MediaItemElement> mediaItemElements)
+        {
+            if (!_mediaRequests.Remove(idTransaction))
+            {
+                return false;
+            }
+            _medias.AddRange(mediaItemElements);
+            ShowMedias(_medias);
+            return true;
+        }
+
+        public void RemoveMedias(ICollection<int> mediaIds)
+        {
+            _medias.RemoveAll(media => mediaIds.Contains(media.MediaId));
+            ShowMedias(_medias);
+        }
+
         public ICollection<MediaItemViewModel> SelectedMedias { get; } = new ObservableCollection<MediaItemViewModel>();
 
         IEnumerable<MediaItemViewModel> IMediaPage.Medias => Days.SelectMany(day => day.Medias);
@@ -389,12 +492,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void ShowMedias(IEnumerable<MediaItemElement> mediaItemElements)
         {
             Days.Clear();
+            SelectedMedias.Clear();
             foreach (var day in mediaItemElements.GroupBy(media => (media.MediaItems.Exif_CreationDate ?? media.MediaItems.CreationDate).Date).OrderByDescending(day => day.Key))
             {
                 var group = new TimelineGroupDataModel(day.Key);
                 foreach (MediaItemElement media in day)
                 {
-                    var item = new MediaItemViewModel(media);
+                    MediaItemViewModel item = this.NewItem(media, BigPreview);
                     item.LoadThumbnail(false);
                     group.Medias.Add(item);
                 }

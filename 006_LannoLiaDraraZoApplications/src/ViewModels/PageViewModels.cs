@@ -211,6 +211,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 case "Faces":
                     (FacesView as IView)?.GetViewModel<FacesViewModel>()?.Refresh(50);
                     break;
+                case "Timeline":
+                    (TimelineView as IView)?.GetViewModel<MediaTimelineViewModel>()?.Refresh();
+                    break;
                 case "Map":
                     ZZToolsClient.Instance.GetGeoMediaCollection(Guid.NewGuid());
                     break;
@@ -234,12 +237,80 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public string DeleteState { get; private set; }
 
+        /// <summary>
+        /// The same in percent.
+        /// </summary>
+        public int DeleteProgress { get; private set; }
+
+        /// <summary>
+        /// Asks the service to stop the delete or private change under way.
+        /// </summary>
+        public ICommand DeleteCancelCommand { get; } = new DelegateCommand(() => ZZToolsClient.Instance.DeleteCancel());
+
+        [Import(AllowDefault = true)]
+        public IProgressMessageDialogView ProgressDialog { get; set; }
+
+        private bool _isProgressShown;
+
         public ObservableCollection<Domain.Media> PhotosThisDay { get; } = new ObservableCollection<Domain.Media>();
 
+        /// <summary>
+        /// Shows the progress in its dialog while the change runs, and closes the dialog at its end.
+        /// </summary>
         public void ShowDeleteState(int countMedia, int countMediaCurent, bool close)
         {
             DeleteState = close ? string.Empty : countMediaCurent + "/" + countMedia;
+            DeleteProgress = countMedia == 0 ? 0 : countMediaCurent * 100 / countMedia;
             RaisePropertyChanged(nameof(DeleteState));
+            RaisePropertyChanged(nameof(DeleteProgress));
+            if (ProgressDialog != null && close == _isProgressShown)
+            {
+                _isProgressShown = !close;
+                if (close)
+                {
+                    ProgressDialog.Hide();
+                }
+                else
+                {
+                    ProgressDialog.DataContext = this;
+                    Shell?.ShowDialog(ProgressDialog);
+                }
+            }
+        }
+
+        private string _scanPath;
+        private bool _isScanning;
+        private bool _isCpuLoaded;
+        private bool _isHddLoaded;
+
+        /// <summary>
+        /// The file the service is scanning.
+        /// </summary>
+        public string ScanPath
+        {
+            get { return _scanPath; }
+            set { SetProperty(ref _scanPath, value); }
+        }
+
+        public bool IsScanning
+        {
+            get { return _isScanning; }
+            set { SetProperty(ref _isScanning, value); }
+        }
+
+        /// <summary>
+        /// The service's scan waits while the processor or the disk is busy.
+        /// </summary>
+        public bool IsCpuLoaded
+        {
+            get { return _isCpuLoaded; }
+            set { SetProperty(ref _isCpuLoaded, value); }
+        }
+
+        public bool IsHddLoaded
+        {
+            get { return _isHddLoaded; }
+            set { SetProperty(ref _isHddLoaded, value); }
         }
 
         public void CheckPhotoThisDay()
@@ -381,6 +452,17 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             }
         }
 
+        /// <summary>
+        /// Media found by a scan join the album shown.
+        /// </summary>
+        public void AddMediasToAlbum(int albumId, Dictionary<int, string> medias)
+        {
+            foreach (AlbumItemViewModel album in TopAlbums.Concat(Albums).Where(item => item.AlbumItemElement.AlbumId == albumId && albumId != 0))
+            {
+                album.AddMedias(medias);
+            }
+        }
+
         private static void Show(ObservableCollection<AlbumItemViewModel> list, IEnumerable<AlbumItemElement> albums)
         {
             list.ReplaceWith(albums.Select(album => new AlbumItemViewModel(album)));
@@ -388,11 +470,16 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     }
 
     /// <summary>
-    /// The faces that still need a name, grouped by the person the service guesses.
+    /// The faces that still need a name, grouped by the person the service guesses: first the
+    /// faces it has no guess for ("?"), then a group for each named person with the faces that
+    /// may show that person, the likeliest first.
     /// </summary>
     [Export]
     public class FacesViewModel : ViewModel<IFacesView>
     {
+        private readonly Dictionary<Guid, int> _hypothesisRequests = new Dictionary<Guid, int>();
+        private List<FaceItemElement> _unknownFaces = new List<FaceItemElement>();
+
         [ImportingConstructor]
         public FacesViewModel(IFacesView view) : base(view)
         {
@@ -404,6 +491,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 }
             });
         }
+
+        /// <summary>
+        /// The named persons: the tagging panel's face tags.
+        /// </summary>
+        [Import(AllowDefault = true)]
+        public TagsViewModel Tags { get; set; }
 
         public FaceItemElement SelectedFace { get; set; }
 
@@ -418,14 +511,41 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public Guid RequestId { get; private set; }
 
+        private IEnumerable<TagItemElement> Persons
+        {
+            get { return Tags?.FaceCategories.SelectMany(category => category.CategoryWithTag).GroupBy(tag => tag.TagId).Select(tag => tag.First()) ?? Enumerable.Empty<TagItemElement>(); }
+        }
+
         /// <summary>
-        /// Asks for up to count faces that still need a name, the likely persons first.
+        /// Asks for up to count faces that still need a name, the likely persons first, and for
+        /// the faces that may show each named person.
         /// </summary>
         public void Refresh(int count)
         {
             RequestId = Guid.NewGuid();
             List<int> shown = FaceGroups.SelectMany(group => group.Faces).Select(face => face.FaceId).ToList();
             ZZToolsClient.Instance.RefreshFaceBundle(RequestId, shown, count, FaceRefreshState.FaceRefreshLastFaceItemElement);
+            foreach (TagItemElement person in Persons)
+            {
+                RefreshHypotheses(person.TagId);
+            }
+        }
+
+        /// <summary>
+        /// Asks again for the faces that may show the person, once the page has asked for faces.
+        /// </summary>
+        public void RefreshHypotheses(int personId)
+        {
+            if (RequestId == Guid.Empty)
+            {
+                return;
+            }
+            var request = Guid.NewGuid();
+            lock (_hypothesisRequests)
+            {
+                _hypothesisRequests[request] = personId;
+            }
+            ZZToolsClient.Instance.GetHypothesisCollectionByPerson(request, personId);
         }
 
         /// <summary>
@@ -436,11 +556,66 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             ZZToolsClient.Instance.AddNewFace(Guid.NewGuid(), name, face.FaceId, face.FaceItem?.PreviewImage ?? new byte[0]);
         }
 
+        /// <summary>
+        /// The faces that still need a name; those guessed to be a person stand in that person's
+        /// group.
+        /// </summary>
         public void ShowFaces(IEnumerable<FaceItemElement> faces)
         {
-            var group = new FaceGroup("?");
-            group.Faces.ReplaceWith(faces);
-            FaceGroups.ReplaceWith(new[] { group });
+            _unknownFaces = faces.ToList();
+            ShowGroup(0, "?", _unknownFaces);
+        }
+
+        /// <summary>
+        /// The faces the service guesses to be the person asked about, the likeliest first.
+        /// </summary>
+        public void ShowHypotheses(Guid idTransaction, IEnumerable<FaceItemElement> faces, Dictionary<int, double> hypothesis)
+        {
+            int personId;
+            lock (_hypothesisRequests)
+            {
+                if (!_hypothesisRequests.TryGetValue(idTransaction, out personId))
+                {
+                    return;
+                }
+                _hypothesisRequests.Remove(idTransaction);
+            }
+            string name = Persons.FirstOrDefault(person => person.TagId == personId)?.Name;
+            ShowGroup(personId, name, faces.OrderByDescending(face => hypothesis.TryGetValue(face.FaceId, out double probability) ? probability : 0).ToList());
+            ShowGroup(0, "?", _unknownFaces);
+        }
+
+        /// <summary>
+        /// The face has its person; it leaves the page.
+        /// </summary>
+        public void FaceNamed(int faceId)
+        {
+            _unknownFaces.RemoveAll(face => face.FaceId == faceId);
+            foreach (FaceGroup group in FaceGroups)
+            {
+                group.Faces.Where(face => face.FaceId == faceId).ToList().ForEach(face => group.Faces.Remove(face));
+            }
+        }
+
+        private void ShowGroup(int personId, string name, List<FaceItemElement> faces)
+        {
+            FaceGroup group = FaceGroups.FirstOrDefault(item => item.PersonId == personId);
+            if (personId == 0)
+            {
+                List<int> guessed = FaceGroups.Where(item => item.PersonId != 0).SelectMany(item => item.Faces).Select(face => face.FaceId).ToList();
+                faces = faces.Where(face => !guessed.Contains(face.FaceId)).ToList();
+            }
+            if (group == null && (personId == 0 || faces.Count > 0))
+            {
+                group = new FaceGroup(name) { PersonId = personId };
+                FaceGroups.Insert(personId == 0 ? 0 : FaceGroups.Count, group);
+            }
+            else if (group != null && personId != 0 && faces.Count == 0)
+            {
+                FaceGroups.Remove(group);
+                return;
+            }
+            group?.Faces.ReplaceWith(faces);
         }
 
         public class FaceGroup
@@ -451,6 +626,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             }
 
             public string Name { get; }
+
+            /// <summary>
+            /// The person the group's faces may show; 0 for the faces with no guess.
+            /// </summary>
+            public int PersonId { get; set; }
 
             public ObservableCollection<FaceItemElement> Faces { get; } = new ObservableCollection<FaceItemElement>();
         }
@@ -480,11 +660,43 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 }
             });
             TagSelectedCommand = new DelegateCommand(tag => TagSelectedMedia(((TagItemElement)tag).TagId, true));
+            RenameCommand = new DelegateCommand(tag => RenameTag(((TagItemElement)tag).TagId, ((TagItemElement)tag).Name));
+            PlaceCommand = new DelegateCommand(PushAddOrTaggingGeoTag);
+            mediaList.SelectionChanged += (sender, e) => RefreshTagStates();
         }
 
         public ICommand AddTagCommand { get; }
 
         public ICommand TagSelectedCommand { get; }
+
+        /// <summary>
+        /// Gives the tag the name edited in the panel's edit mode.
+        /// </summary>
+        public ICommand RenameCommand { get; }
+
+        /// <summary>
+        /// Tags the selection with the place typed, at the position picked on the map.
+        /// </summary>
+        public ICommand PlaceCommand { get; }
+
+        private bool _isEditMode;
+
+        /// <summary>
+        /// The panel shows the tags' names for editing.
+        /// </summary>
+        public bool IsEditMode
+        {
+            get { return _isEditMode; }
+            set { SetProperty(ref _isEditMode, value); }
+        }
+
+        /// <summary>
+        /// Asks the service for the tags again, after one was made or its change refused.
+        /// </summary>
+        public void RefreshTags()
+        {
+            ZZToolsClient.Instance.GetTagCollection(Guid.NewGuid());
+        }
 
         public IEnumerable<CategoryItemElement> TagCategories
         {
@@ -578,7 +790,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (change.TagItemChangeState == TagItemChangeState.SomethingWrong)
             {
                 Message = change.Message;
+                RefreshTags();
                 return;
+            }
+            if (change.TagItemChangeState == TagItemChangeState.PeopleWait)
+            {
+                RefreshTags();
             }
             if (change.TagItemChangeState == TagItemChangeState.Rename && change.TagItem != null)
             {
@@ -610,7 +827,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             set { _placeaBrowser = value; }
         }
 
-        public IManagementTaggingAndSearchService ManagementTASS { get; set; }
+        public IManagementTaggingAndSearchService ManagementTASS { get; set; } = new ManagementTaggingAndSearchService();
 
         public string AutoSearchText
         {

@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using DraraZo.Tests.ZZTools;
 using LannoLia.DraraZo.Applications.Common.CrawlerService;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
+using LannoLia.DraraZo.Applications.Controllers;
 using LannoLia.DraraZo.Applications.ViewModels;
 using LannoLia.DraraZo.Applications.Views;
 using LannoLia.DraraZo.ZZTools;
@@ -51,16 +55,57 @@ namespace DraraZo.Tests.Client
             Assert.Equal(LannoLia.DraraZo.Applications.Common.AlbumViewLevel.TopLevel, albums.CurrentAlbumViewLevel);
         }
 
+        /// <summary>
+        /// The client's views, where WPF is not: one for each view contract, as the views the
+        /// Presentation assembly exports.
+        /// </summary>
+        private class ViewExports : ExportProvider
+        {
+            private readonly Dictionary<string, View> _views = new Dictionary<string, View>();
+
+            protected override IEnumerable<Export> GetExportsCore(ImportDefinition definition, AtomicComposition atomicComposition)
+            {
+                Type contract = typeof(IMainView).Assembly.GetType(definition.ContractName);
+                if (contract == null || !contract.IsInterface || !contract.IsAssignableFrom(typeof(View)))
+                {
+                    return Enumerable.Empty<Export>();
+                }
+                var metadata = new Dictionary<string, object> { { CompositionConstants.ExportTypeIdentityMetadataName, definition.ContractName } };
+                return new[] { new Export(definition.ContractName, metadata, () => _views.TryGetValue(definition.ContractName, out View view) ? view : _views[definition.ContractName] = new View()) };
+            }
+        }
+
+        [Fact]
+        public void TheClientStartsFromItsCompositionAndShowsTheAlbumsPageWithTheServicesAlbums()
+        {
+            using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
+            {
+                var controller = container.GetExportedValue<ApplicationController>();
+
+                controller.Run();
+
+                MainViewModel main = container.GetExportedValue<MainViewModel>();
+                AlbumsListViewModel albums = container.GetExportedValue<AlbumsListViewModel>();
+                ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The albums page did not get the top albums.");
+                Assert.True(main.IsAlbumsPage);
+                Assert.NotNull(main.PreferencesDialog);
+                Assert.NotNull(container.GetExportedValue<MediaTimelineViewModel>().BigPreview);
+            }
+        }
+
         [Fact]
         public void DroppedFilesAreImportedAndTheirAlbumShowsThem()
         {
             string dropped = _service.Picture("Dropped", "dropped.jpg", Color.Crimson);
             var media = new MediaListViewModel(new View());
             _client.Callback.MediaList = media;
+            var main = new MainViewModel(new View(), null, null, null, null, null, null, null, null, null, null, null);
+            _client.Callback.Main = main;
 
             _client.ZZToolsScan(ScanState.RunningSingleFile, ImageSizeFilter.MOBILE_PHONE, new List<string> { dropped });
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByPath(dropped) != null, "The dropped file was not imported.");
+            ServiceFixture.WaitUntil(() => main.ScanPath == dropped, "The status bar did not show the file scanned.");
             _client.GetMediaCollection(Guid.NewGuid(), common.GetMediaItemElementByPath(dropped).AlbumId);
 
             ServiceFixture.WaitUntil(() => media.Medias.Count == 1, "The album's media did not reach the list.");
@@ -72,7 +117,14 @@ namespace DraraZo.Tests.Client
 
         private MediaListViewModel ShowFolder(string folder, params Color[] colors)
         {
-            var paths = colors.Select((color, i) => _service.Picture(folder, "p" + i + ".jpg", color)).ToList();
+            return ShowPictures(colors.Select((color, i) => _service.Picture(folder, "p" + i + ".jpg", color)).ToList());
+        }
+
+        /// <summary>
+        /// Scans the pictures' folder and lists its media as the album opened shows them.
+        /// </summary>
+        private MediaListViewModel ShowPictures(List<string> paths)
+        {
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             _client.ZZToolsScan(ScanState.LocateFolder, ImageSizeFilter.All, new List<string> { Path.GetDirectoryName(paths[0]) });
             ServiceFixture.WaitUntil(() => paths.All(path => common.GetMediaItemElementByPath(path) != null), "The folder was not imported.");
@@ -83,38 +135,66 @@ namespace DraraZo.Tests.Client
             return media;
         }
 
-        [Fact]
-        public void ANewTagFromTheTagsPanelTagsTheSelectedMediaAndTheirTagStateComesBack()
+        private TagsViewModel TagsPanel(MediaListViewModel media)
         {
-            MediaListViewModel media = ShowFolder("ClientTags", Color.Aqua, Color.Olive);
             var tags = new TagsViewModel(new View(), media);
             _client.Callback.Tags = tags;
+            _client.GetCategoryCollection(Guid.NewGuid());
+            ServiceFixture.WaitUntil(() => tags.Categories.Count > 0, "The categories did not reach the tags panel.");
+            return tags;
+        }
+
+        [Fact]
+        public void ANewTagIsListedInTheTagsPanelTagsTheSelectionShowsItsStateAndARefusedRenameIsUndone()
+        {
+            MediaListViewModel media = ShowFolder("ClientTags", Color.Aqua, Color.Olive);
+            TagsViewModel tags = TagsPanel(media);
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             media.Medias[0].IsSelected = true;
 
-            tags.AddTag("Picnic");
+            tags.AddTagCommand.Execute("Picnic");
 
-            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
-            ServiceFixture.WaitUntil(() => common.GetTagItemElementByTagItemElement("Picnic")?.GetMediaId().Contains(media.Medias[0].MediaId) == true, "The selected media was not tagged.");
-            int tagId = common.GetTagItemElementByTagItemElement("Picnic").TagId;
-            tags.RefreshTagStates();
-            ServiceFixture.WaitUntil(() => tags.TagStates.TryGetValue(tagId, out var state) && state.ToString().EndsWith("ertainlyActive"), "The tag state did not come back.");
+            ServiceFixture.WaitUntil(() => tags.TagNames.Contains("Picnic"), "The new tag was not listed.");
+            ServiceFixture.WaitUntil(() => common.GetTagItemElementByTagItemElement("Picnic").GetMediaId().Contains(media.Medias[0].MediaId), "The selected media was not tagged.");
+            TagItemElement picnic = tags.Categories.SelectMany(category => category.CategoryWithTag).First(tag => tag.Name == "Picnic");
+            media.NotifySelectionChanged();
+            ServiceFixture.WaitUntil(() => tags.TagStates.TryGetValue(picnic.TagId, out var state) && state == StateControls.СertainlyActive, "The tag state did not come back.");
 
-            tags.RenameTag(tagId, "Family");
+            tags.IsEditMode = true;
+            picnic.Name = "Family";
+            tags.RenameCommand.Execute(picnic);
             ServiceFixture.WaitUntil(() => tags.Message == "existTag", "The refused rename was not reported.");
+            ServiceFixture.WaitUntil(() => tags.Categories.SelectMany(category => category.CategoryWithTag).Any(tag => tag.TagId == picnic.TagId && tag.Name == "Picnic"), "The refused name was not undone.");
+        }
+
+        [Fact]
+        public void APlaceTypedForThePositionPickedOnTheMapIsListedAndTagsTheSelection()
+        {
+            MediaListViewModel media = ShowFolder("ClientPlace", Color.Wheat);
+            TagsViewModel tags = TagsPanel(media);
+            var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
+            media.Medias[0].IsSelected = true;
+
+            tags.ManagementTASS.CurentLatitude = 48.8556;
+            tags.ManagementTASS.CurentLongitude = 2.2986;
+            tags.AutoSearchText = "Champ de Mars";
+            tags.PlaceCommand.Execute(null);
+
+            ServiceFixture.WaitUntil(() => tags.TagNames.Contains("Champ de Mars"), "The new place was not listed.");
+            TagItemElement place = common.GetTagItemElementByTagItemElement("Champ de Mars");
+            Assert.Equal(48.8556, place.TagItemItem.Latitude);
+            ServiceFixture.WaitUntil(() => place.GetMediaId().Contains(media.Medias[0].MediaId), "The selection was not tagged with the place.");
         }
 
         [Fact]
         public void TheSearchPanelFindsTheMediaOfATagPickedByNameAndKeepsASmartAlbum()
         {
             MediaListViewModel media = ShowFolder("ClientSearch", Color.Navy, Color.Salmon);
-            var tags = new TagsViewModel(new View(), media);
-            _client.Callback.Tags = tags;
+            TagsViewModel tags = TagsPanel(media);
             media.Medias[1].IsSelected = true;
             tags.AddTag("Harbour");
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             ServiceFixture.WaitUntil(() => common.GetTagItemElementByTagItemElement("Harbour")?.GetMediaId().Count == 1, "The media was not tagged.");
-            _client.GetCategoryCollection(Guid.NewGuid());
-            _client.GetTagCollection(Guid.NewGuid());
             ServiceFixture.WaitUntil(() => tags.TagNames.Contains("Harbour"), "The new tag did not reach the tags panel.");
 
             var search = new SearchViewModel(new View()) { Tags = tags };
@@ -150,7 +230,11 @@ namespace DraraZo.Tests.Client
         public void TheSelectedMediaAreMadePrivateAndDeletedFromTheList()
         {
             MediaListViewModel media = ShowFolder("ClientDelete", Color.Sienna, Color.Orchid);
-            var main = new MainViewModel(new View(), new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null, null);
+            var mainPage = new View();
+            var main = new MainViewModel(mainPage, new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null, null);
+            main.Shell = new ShellViewModel(new View(), mainPage, new View());
+            var progress = new View();
+            main.ProgressDialog = progress;
             _client.Callback.Main = main;
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             int first = media.Medias[0].MediaId, second = media.Medias[1].MediaId;
@@ -171,7 +255,9 @@ namespace DraraZo.Tests.Client
             media.Medias[1].IsSelected = true;
             media.DeleteSelected(false);
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(second).IsDelete, "The media was not deleted.");
-            ServiceFixture.WaitUntil(() => main.DeleteState == string.Empty, "The end of the delete was not shown.");
+            ServiceFixture.WaitUntil(() => media.Medias.All(item => item.MediaId != second) && main.DeleteState == string.Empty && !progress.IsShown, "The deleted media did not leave the list.");
+            Assert.Same(progress, main.Shell.Dialog);
+            Assert.True(mainPage.IsEnabled);
         }
     
 
@@ -338,23 +424,74 @@ namespace DraraZo.Tests.Client
         }
 
         [Fact]
-        public void TheFacesPageGetsTheFacesItAskedForAndTheMediaBarItsDuplicates()
+        public void TheTimelineShowsTheCatalogueByDayAndADoubleClickOpensTheLargePreview()
         {
-            MediaListViewModel media = ShowFolder("ClientFaces", Color.Tomato, Color.Tomato);
-            _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>().AddFaceItemElements(
-                new LannoLia.DraraZo.Domain.Face { Id = 8001, MediaId = media.Medias[0].MediaId, FaceIdString = "face-8001" });
-            var faces = new FacesViewModel(new View());
+            MediaListViewModel media = ShowFolder("ClientTimeline", Color.Beige, Color.Maroon);
+            var timelineView = new View();
+            var timeline = new MediaTimelineViewModel(timelineView) { BigPreview = new BigPreviewViewModel(new View()) };
+            _client.Callback.Timeline = timeline;
+            var main = new MainViewModel(new View(), null, null, null, null, null, null, null, timelineView, null, null, null);
+            _client.Callback.Main = main;
+            List<int> ids = media.Medias.Select(item => item.MediaId).ToList();
+
+            main.ShowPage("Timeline");
+
+            ServiceFixture.WaitUntil(() => timeline.Days.SelectMany(day => day.Medias).Count(item => ids.Contains(item.MediaId)) == 2, "The timeline did not get the catalogue.");
+            Assert.True(main.IsTimelinePage);
+            MediaItemViewModel second = timeline.Days.SelectMany(day => day.Medias).Single(item => item.MediaId == ids[1]);
+            second.MediaDoubleClickCommand.Execute(null);
+            Assert.Equal(ids[1], timeline.BigPreview.SelectedMedia.MediaId);
+            Assert.True(((View)timeline.BigPreview.View).IsShown);
+        }
+
+        [Fact]
+        public void NamedFacesLeaveTheFacesPageForThePersonsListAndTheFacesGuessedToBeThatPersonStandInItsGroup()
+        {
+            string folder = Path.Combine(_service.Root, "ClientFaces");
+            Directory.CreateDirectory(folder);
+            List<string> paths = Enumerable.Range(0, 6).Select(i => Path.Combine(folder, "m" + i + ".jpg")).ToList();
+            paths.ForEach(path => File.Copy(FaceDetectionTests.Messi, path));
+            MediaListViewModel media = ShowPictures(paths);
+            List<int> ids = media.Medias.OrderBy(item => item.Name).Select(item => item.MediaId).ToList();
+            TagsViewModel tags = TagsPanel(media);
+            var faces = new FacesViewModel(new View()) { Tags = tags };
             _client.Callback.Faces = faces;
+            Func<List<FaceItemElement>> shown = () => faces.FaceGroups.SelectMany(group => group.Faces).Where(face => ids.Contains(face.MediaId)).ToList();
+            ServiceFixture.WaitUntil(() =>
+            {
+                faces.Refresh(50);
+                System.Threading.Thread.Sleep(200);
+                return shown().Count == 6;
+            }, "The faces page did not get the faces.");
 
-            faces.Refresh(50);
-            ServiceFixture.WaitUntil(() => faces.FaceGroups.SelectMany(group => group.Faces).Any(face => face.FaceId == 8001), "The faces did not come.");
-            Assert.Empty(media.Faces);
+            foreach (int mediaId in ids.Take(5))
+            {
+                faces.SelectedFace = shown().Single(face => face.MediaId == mediaId);
+                faces.NewName = "Leo";
+                faces.NameCommand.Execute(null);
+                ServiceFixture.WaitUntil(() => shown().All(face => face.MediaId != mediaId), "The named face did not leave the page.");
+            }
 
+            ServiceFixture.WaitUntil(() => tags.TagNames.Contains("Leo"), "The person was not listed in the tags panel.");
+            ServiceFixture.WaitUntil(() => faces.FaceGroups.Any(group => group.Name == "Leo" && group.Faces.Any(face => face.MediaId == ids[5])), "The face guessed to be the person did not stand in its group.");
+            media.Medias.Single(item => item.MediaId == ids[5]).IsSelected = true;
+            media.FacesCommand.Execute(null);
+            ServiceFixture.WaitUntil(() => media.Faces.Any(face => face.MediaId == ids[5]), "The face bar did not get the faces of the selection.");
+        }
+
+        [Fact]
+        public void TheMediaBarGetsTheDuplicatesAndTheListShowsTheServicesMark()
+        {
+            MediaListViewModel media = ShowFolder("ClientDuplicates", Color.Tomato, Color.Tomato);
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(media.Medias[0].MediaId).MediaDuplicates.Count == 1, "The duplicate was not found.");
-            media.Medias[0].IsSelected = true;
+            MediaItemViewModel original = media.Medias.First(item => !common.GetMediaItemElementByMediaId(item.MediaId).MediaItems.IsDuplicate);
+            original.IsSelected = true;
+
             media.DuplicatesCommand.Execute(null);
-            ServiceFixture.WaitUntil(() => media.BarMedias.Count == 1 && media.BarMedias[0].MediaId == media.Medias[1].MediaId, "The duplicates did not come.");
+            ServiceFixture.WaitUntil(() => media.BarMedias.Count == 1 && media.BarMedias[0].MediaId != original.MediaId, "The duplicates did not come.");
+            _client.IsCheckDuplicate(original.MediaId, true);
+            ServiceFixture.WaitUntil(() => original.IsDuplicate, "The list did not show the service's mark.");
         }
     }
 }

@@ -11,7 +11,9 @@ namespace DraraZo.Tests.Client
     /// </summary>
     internal class View : UIElement, IAlbumsListView, IMediaListView, ITagsView, ISearchView, ISearchMediaListView, IMainView, IFacesView,
         IMediaFavoritesView, IMediaPrivateView, IMediaMapView, IMediaTimelineView, IMediaImportView, IInstagramView, IStatusBarView, IShellView,
-        IPreferencesView, IActivationDialogView, IMediaExportView, ISlideShowView, IBigPreviewView
+        IPreferencesView, IActivationDialogView, IMediaExportView, IProgressMessageDialogView, ISlideShowView, IBigPreviewView, IAutoUpdaterView,
+        IAboutDialogView, IAchievementView, IFaceInfoDialogView, IFacebookAuthorizationView, IFacebookView, IFlickrView, IHelpLayerView,
+        IInitializationWindowView, ILastYearView, IMediaDuplicateView, IMessageBoxShellView, IStartWizardView, IUSBConnectView
     {
         private UIElement _parent;
         private bool _isClosed;

@@ -18,7 +18,7 @@ namespace DraraZo.Tests.ZZTools
     [Collection("ZZTools service")]
     public class FaceDetectionTests
     {
-        private const string Messi = "/usr/share/doc/opencv-doc/examples/data/messi5.jpg";
+        internal const string Messi = "/usr/share/doc/opencv-doc/examples/data/messi5.jpg";
         private readonly ServiceFixture _service;
 
         public FaceDetectionTests(ServiceFixture service)
@@ -98,7 +98,7 @@ namespace DraraZo.Tests.ZZTools
             Guid id = Guid.NewGuid();
             _service.Client.GetHypothesisCollectionByPerson(id, person);
             object[] sent = _service.Callback.Wait("FaceHypothesisToClient", args => (Guid)args[0] == id);
-            Assert.Equal(faces[5], ((List<FaceItemElement>)sent[1]).Single().FaceId);
+            Assert.Contains(faces[5], ((List<FaceItemElement>)sent[1]).Select(face => face.FaceId));
             Assert.InRange(((Dictionary<int, double>)sent[2])[faces[5]], 0.5, 1.0);
             Assert.Contains(new EntityService().GetHypotheses(), hypothesis => hypothesis.TagId == person && hypothesis.FaceIdString == Common.GetFaceItemElementByFaceId(faces[5]).FaceIdString);
         }

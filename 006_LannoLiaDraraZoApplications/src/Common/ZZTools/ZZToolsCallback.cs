@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ServiceModel;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.ViewModels;
@@ -48,17 +49,20 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void AlbumCollectionToClient(Guid idTransaction, List<AlbumItemElement> albumItemElements)
         {
-            AlbumsList?.ShowAlbums(albumItemElements);
+            if (Timeline?.ShowAlbums(idTransaction, albumItemElements) != true)
+            {
+                AlbumsList?.ShowAlbums(albumItemElements);
+            }
         }
 
         public void MediaCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            MediaList?.ShowMedias(mediaItemElements);
-            Timeline?.ShowMedias(mediaItemElements);
-            if (Main != null && !Main.IsTimelinePage)
+            if (Timeline?.AddMedias(idTransaction, mediaItemElements) == true)
             {
-                Main.ShowPage("Media");
+                return;
             }
+            MediaList?.ShowMedias(mediaItemElements);
+            Main?.ShowPage("Media");
         }
 
         public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
@@ -68,7 +72,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void FaceHypothesisToClient(Guid idTransaction, List<FaceItemElement> faceItemElements, Dictionary<int, double> faceItemHypothesis)
         {
-            Faces?.ShowFaces(faceItemElements);
+            Faces?.ShowHypotheses(idTransaction, faceItemElements, faceItemHypothesis);
         }
 
         public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
@@ -106,6 +110,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SyncMediasToAlbumToClient(int albumId, CountState isDoState, Dictionary<int, string> mediasCollection)
         {
+            AlbumsList?.AddMediasToAlbum(albumId, mediasCollection);
         }
 
         public void SyncMediasCountInAlbumToClient(AlbumItemElement albumItemElement, SmartAlbumType smartAlbumType, CountState isAttend)
@@ -131,14 +136,27 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendScanPathToClient(string scanPath)
         {
+            if (Main != null)
+            {
+                Main.ScanPath = scanPath;
+            }
         }
 
         public void SendCpuAndHddStateToClient(bool cpu, bool hdd)
         {
+            if (Main != null)
+            {
+                Main.IsCpuLoaded = cpu;
+                Main.IsHddLoaded = hdd;
+            }
         }
 
         public void SendCoreScanStateToClient(bool state)
         {
+            if (Main != null)
+            {
+                Main.IsScanning = state;
+            }
         }
 
         public void SendSocialNetworkCurentFindFileAndFindFileCountToClient(SocialNetwork socialNetwork, int curentFile, int findFileCount)
@@ -173,6 +191,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void SendTagChangeToClient(Guid idTransaction, TagItemChange tagItemChange)
         {
             Tags?.TagChanged(tagItemChange);
+            if (tagItemChange.TagItemChangeState == TagItemChangeState.PeopleWait)
+            {
+                Faces?.FaceNamed(tagItemChange.FaceId);
+            }
         }
 
         public void FromTagCountToMediaToClient(int mediaId, int tagId, TagTypeState tagType, TagWorkState tagWorkState)
@@ -185,6 +207,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void FromTagToMedia(int tagId, int mediaId, TagWorkState tagState)
         {
+            if (MediaList != null && MediaList.SelectedMediaIds.Contains(mediaId))
+            {
+                Tags?.RefreshTagStates();
+            }
         }
 
         public void FaceCollectionToClient(Guid idTransaction, List<FaceItemElement> faceItemElements)
@@ -202,10 +228,43 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void SendTagForTaggingCuentMediaToClient(Guid idTransaction, int tagId)
         {
             Tags?.TagSelectedMedia(tagId, true);
+            Tags?.RefreshTags();
+        }
+
+        /// <summary>
+        /// The media each delete asked for; as the service reports them done, in their order,
+        /// they leave every list.
+        /// </summary>
+        private readonly Dictionary<Guid, List<int>> _deletes = new Dictionary<Guid, List<int>>();
+
+        public void Deleting(Guid idTransaction, List<int> mediaIds)
+        {
+            lock (_deletes)
+            {
+                _deletes[idTransaction] = mediaIds;
+            }
         }
 
         public void SendDeleteStateToClient(Guid idTransaction, int countAlbum, int countMedia, int countAlbumCurent, int countMediaCurent, bool close, string albumMessage, string mediaMessage)
         {
+            List<int> mediaIds;
+            lock (_deletes)
+            {
+                if (_deletes.TryGetValue(idTransaction, out mediaIds) && close)
+                {
+                    _deletes.Remove(idTransaction);
+                }
+            }
+            if (mediaIds != null)
+            {
+                List<int> done = mediaIds.Take(countMediaCurent).ToList();
+                MediaList?.RemoveMedias(done);
+                SearchMediaList?.RemoveMedias(done);
+                MediaPrivate?.RemoveMedias(done);
+                MediaFavorites?.RemoveMedias(done);
+                MediaMap?.RemoveMedias(done);
+                Timeline?.RemoveMedias(done);
+            }
             Main?.ShowDeleteState(countMedia, countMediaCurent, close);
         }
 
@@ -219,10 +278,12 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendHypothesisCountToClent(int tagId, int hypothesisCount)
         {
+            Faces?.RefreshHypotheses(tagId);
         }
 
         public void SendDuplicateToClient(int mediaId, bool isDuplicate)
         {
+            MediaList?.Medias.Where(media => media.MediaId == mediaId).ToList().ForEach(media => media.IsDuplicate = isDuplicate);
         }
 
         public void PhotosThisDayToClient(List<Media> PhotosThisDayToClient)
