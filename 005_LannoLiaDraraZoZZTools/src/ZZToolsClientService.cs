@@ -419,8 +419,8 @@ namespace LannoLia.DraraZo.ZZTools
 
         /// <summary>
         /// Pushes the current top albums, media count with pending task count, and categories to
-        /// the client, then re-sends tags through the refresh. A fresh Guid is used because no
-        /// request transaction exists here.
+        /// the client, then re-sends tags through the refresh, and tells the client the sync is
+        /// complete. A fresh Guid is used because no request transaction exists here.
         /// </summary>
         public void SynchronizationRequest()
         {
@@ -432,6 +432,7 @@ namespace LannoLia.DraraZo.ZZTools
             _notificationZzToolsCallback.SendCategoryItemElementCollectionToClient(
                 _zzToolsCommonService.CategoryGuid, _zzToolsCommonService.CategoryItemElements);
             _zzToolsCommonService.TagItemElementRefresh();
+            _notificationZzToolsCallback.SynchronizationComplete();
         }
 
         /// <summary>

@@ -31,6 +31,18 @@ namespace LannoLia.DraraZo.Presentation.Views
          return s;
       }
       /// <summary>
+      /// Scans the folder the user picks.
+      /// </summary>
+      private void FolderButton_Click(object sender,RoutedEventArgs e)
+      {
+         using(var dialog=new System.Windows.Forms.FolderBrowserDialog())
+         {
+            if(dialog.ShowDialog()==System.Windows.Forms.DialogResult.OK)
+               (DataContext as Applications.ViewModels.StartWizardViewModel)?.Scan(Applications.Common.CrawlerService.ScanState.PartialScan,new System.Collections.Generic.List<string>{dialog.SelectedPath});
+         }
+      }
+
+      /// <summary>
       /// Shared by text and password boxes; other senders are ignored.
       /// </summary>
       private void Control_OnMouseDoubleClick(object sender,MouseButtonEventArgs e)

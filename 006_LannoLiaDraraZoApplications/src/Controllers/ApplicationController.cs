@@ -46,7 +46,8 @@ namespace LannoLia.DraraZo.Applications.Controllers
         [ImportingConstructor]
         public ApplicationController(ShellViewModel shell, MainViewModel main, AlbumsListViewModel albumsList, MediaListViewModel mediaList,
             SearchMediaListViewModel searchMediaList, MediaPrivateViewModel mediaPrivate, FacesViewModel faces, TagsViewModel tags,
-            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline, MediaFavoritesViewModel mediaFavorites, MediaImportViewModel mediaImport)
+            MediaMapViewModel mediaMap, MediaTimelineViewModel timeline, MediaFavoritesViewModel mediaFavorites, MediaImportViewModel mediaImport,
+            MediaDuplicateViewModel mediaDuplicates, AchievementViewModel achievements)
         {
             _shell = shell;
             _main = main;
@@ -62,6 +63,8 @@ namespace LannoLia.DraraZo.Applications.Controllers
             callback.Timeline = timeline;
             callback.MediaFavorites = mediaFavorites;
             callback.MediaImport = mediaImport;
+            callback.MediaDuplicates = mediaDuplicates;
+            callback.Achievements = achievements;
         }
 
         public void Run()
@@ -70,6 +73,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
             CheckForUpdates();
             try
             {
+                _main.Connecting();
                 ZZToolsClient.Instance.ApplicationOn();
                 ZZToolsClient.Instance.SynchronizationRequest();
                 _main.ShowPage("Albums");
@@ -78,6 +82,7 @@ namespace LannoLia.DraraZo.Applications.Controllers
             catch (Exception ex)
             {
                 EventLogs.WriteLog(ex, ELS.NetServices);
+                _main.InitializationDialog?.Close();
             }
         }
 

@@ -4,7 +4,8 @@ using System.Globalization;
 namespace LannoLia.DraraZo.Applications.Properties
 {
     /// <summary>
-    /// The client's settings: the user's language and import size filter, the service's address, and the mail account
+    /// The client's settings: the user's language, import size filter, start wizard and achievements,
+    /// the service's address, and the mail account
     /// that error reports are sent through (its values come from the program's config file).
     /// </summary>
     public sealed class Settings : ApplicationSettingsBase
@@ -28,6 +29,29 @@ namespace LannoLia.DraraZo.Applications.Properties
         {
             get { return (Common.CrawlerService.ImageSizeFilter)this["ImageSizeFilter"]; }
             set { this["ImageSizeFilter"] = value; }
+        }
+
+        /// <summary>
+        /// The start wizard is shown when the client starts.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool ShowMasterAtStartUp
+        {
+            get { return (bool)this["ShowMasterAtStartUp"]; }
+            set { this["ShowMasterAtStartUp"] = value; }
+        }
+
+        /// <summary>
+        /// The achievements reached, by the names of their texts, comma-separated; each is shown
+        /// once.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string Achievements
+        {
+            get { return (string)this["Achievements"]; }
+            set { this["Achievements"] = value; }
         }
 
         [ApplicationScopedSetting]

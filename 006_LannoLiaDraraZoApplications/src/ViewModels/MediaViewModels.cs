@@ -214,7 +214,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         [ImportingConstructor]
         public MediaListViewModel(IMediaListView view) : base(view)
         {
-            DuplicatesCommand = new DelegateCommand(() => FindDuplicates(SelectedMediaIds.FirstOrDefault()));
+            DuplicatesCommand = new DelegateCommand(() =>
+            {
+                if (SelectedMedias.Count > 0)
+                {
+                    Duplicates?.Open(SelectedMedias[0]);
+                }
+            });
             FacesCommand = new DelegateCommand(ShowFacesOfSelected);
         }
 
@@ -239,19 +245,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
 
         /// <summary>
-        /// The bar shows the duplicates of the first selected media.
+        /// The duplicates dialog shows the duplicates of the first selected media.
         /// </summary>
         public ICommand DuplicatesCommand { get; }
 
-        public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
+        [Import(AllowDefault = true)]
+        public MediaDuplicateViewModel Duplicates { get; set; }
 
-        /// <summary>
-        /// The bar shows the other media with the same content as the media.
-        /// </summary>
-        public void FindDuplicates(int mediaId)
-        {
-            Common.ZZTools.ZZToolsClient.Instance.GetMediaDuplicateCollection(Guid.NewGuid(), mediaId);
-        }
+        public ObservableCollection<MediaItemViewModel> BarMedias { get; } = new ObservableCollection<MediaItemViewModel>();
 
         public ObservableCollection<FaceItemElement> Faces { get; } = new ObservableCollection<FaceItemElement>();
 
@@ -264,14 +265,6 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void GenerateThumbnailsForVisibleItemsForBar(int first, int last)
         {
             LoadThumbnails(BarMedias, first, last, false);
-        }
-
-        /// <summary>
-        /// The bar shows the duplicates of the media asked about.
-        /// </summary>
-        public void ShowDuplicates(IEnumerable<MediaItemElement> mediaItemElements)
-        {
-            BarMedias.ReplaceWith(mediaItemElements.Select(element => new MediaItemViewModel(element)));
         }
 
         public void ShowFaces(IEnumerable<FaceItemElement> faces)
@@ -372,12 +365,35 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
     }
 
+    /// <summary>
+    /// The Facebook sign-in: it asks the user to sign in, and says so when Facebook refused.
+    /// </summary>
     [Export]
     public class FacebookAuthorizationViewModel : MediaCollectionViewModel<IFacebookAuthorizationView>
     {
+        private bool _isRefused;
+
         [ImportingConstructor]
         public FacebookAuthorizationViewModel(IFacebookAuthorizationView view) : base(view)
         {
+        }
+
+        public bool IsRefused
+        {
+            get { return _isRefused; }
+            set
+            {
+                SetProperty(ref _isRefused, value);
+                RaisePropertyChanged(nameof(Message));
+            }
+        }
+
+        /// <summary>
+        /// The name of the text shown.
+        /// </summary>
+        public string Message
+        {
+            get { return IsRefused ? "FacebookAutorization_unlog" : "FacebookAutorization_body"; }
         }
 
         public void GenerateThumbnailsForVisibleItemsForBar(int first, int last)

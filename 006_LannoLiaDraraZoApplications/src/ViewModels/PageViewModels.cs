@@ -47,7 +47,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             PrivateView = privateView;
             FavoritesView = favoritesView;
             ShowPageCommand = new DelegateCommand(page => ShowPage((string)page));
-            DeleteCommand = new DelegateCommand(() => ShownPage?.DeleteSelected(false));
+            DeleteCommand = new DelegateCommand(() =>
+            {
+                IMediaPage page = ShownPage;
+                if (page != null && page.SelectedMedias.Count > 0)
+                {
+                    MessageBox.Confirm("DeleteMediaConfirmationString", () => page.DeleteSelected(false));
+                }
+            });
             RotateCommand = new DelegateCommand(() => ShownPage?.RotateSelected());
             AlbumCoverCommand = new DelegateCommand(() => ShownPage?.SetSelectedAsCover());
             SlideShowCommand = new DelegateCommand(() =>
@@ -107,6 +114,39 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                         Shell?.ShowDialog(dialog);
                     }
                 });
+            }
+        }
+
+        [Import(AllowDefault = true)]
+        public MessageBoxShellViewModel MessageBox { get; set; }
+
+        [Import(AllowDefault = true)]
+        public IInitializationWindowView InitializationDialog { get; set; }
+
+        [Import(AllowDefault = true)]
+        public StartWizardViewModel StartWizard { get; set; }
+
+        /// <summary>
+        /// Shown while the client connects to the service and the catalogue's first sync comes.
+        /// </summary>
+        public void Connecting()
+        {
+            if (InitializationDialog != null)
+            {
+                InitializationDialog.DataContext = this;
+                Shell?.ShowDialog(InitializationDialog);
+            }
+        }
+
+        /// <summary>
+        /// The first sync has come; the start wizard follows when the preferences ask for it.
+        /// </summary>
+        public void Synchronized()
+        {
+            InitializationDialog?.Close();
+            if (StartWizard != null && Properties.Settings.Default.ShowMasterAtStartUp)
+            {
+                StartWizard.IsShown = true;
             }
         }
 
@@ -490,6 +530,18 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                     NameFace(SelectedFace, NewName);
                 }
             });
+            InfoCommand = new DelegateCommand(group =>
+            {
+                TagItemElement person = Persons.FirstOrDefault(item => item.TagId == (group as FaceGroup)?.PersonId);
+                if (person != null)
+                {
+                    FaceInfo?.OpenPerson(person);
+                }
+                else if (SelectedFace != null)
+                {
+                    FaceInfo?.OpenFace(SelectedFace);
+                }
+            });
         }
 
         /// <summary>
@@ -503,6 +555,15 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public string NewName { get; set; }
 
         public ICommand NameCommand { get; }
+
+        [Import(AllowDefault = true)]
+        public FaceInfoDialogViewModel FaceInfo { get; set; }
+
+        /// <summary>
+        /// Opens the person's details: those of the group's person, or a new person for the face
+        /// chosen.
+        /// </summary>
+        public ICommand InfoCommand { get; }
 
         public ObservableCollection<FaceGroup> FaceGroups { get; } = new ObservableCollection<FaceGroup>();
 
@@ -711,6 +772,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public IEnumerable<CategoryItemElement> PlaceCategories
         {
             get { return CategoriesOf(Common.DestinationType.GeoT); }
+        }
+
+        /// <summary>
+        /// How many media carry a tag of the tag categories.
+        /// </summary>
+        public int TaggedMediaCount
+        {
+            get { return TagCategories.SelectMany(category => category.CategoryWithTag).SelectMany(tag => tag.TagWithMedia).Distinct().Count(); }
         }
 
         public IEnumerable<string> TagNames
@@ -978,19 +1047,72 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         }
     }
 
+    /// <summary>
+    /// The message box over the main page: a text of the client's resources, by its name, and the
+    /// buttons that answer it.
+    /// </summary>
     [Export]
     public class MessageBoxShellViewModel : ViewModel<IMessageBoxShellView>
     {
+        private Action<ZZMessageBoxButton> _answered;
+
         [ImportingConstructor]
         public MessageBoxShellViewModel(IMessageBoxShellView view) : base(view)
         {
+            AnswerCommand = new DelegateCommand(button => Answer(((ButtonInfo)button).ButtonText));
         }
+
+        [Import(AllowDefault = true)]
+        public ShellViewModel Shell { get; set; }
 
         public string Message { get; set; }
 
         public MessageBoxType MessageBoxType { get; set; }
 
         public ObservableCollection<ButtonInfo> Buttons { get; } = new ObservableCollection<ButtonInfo>();
+
+        public ICommand AnswerCommand { get; }
+
+        public void Show(string message, MessageBoxType messageBoxType, Action<ZZMessageBoxButton> answered, params ZZMessageBoxButton[] buttons)
+        {
+            Message = message;
+            MessageBoxType = messageBoxType;
+            RaisePropertyChanged(nameof(Message));
+            RaisePropertyChanged(nameof(MessageBoxType));
+            Buttons.ReplaceWith(buttons.Select(button => new ButtonInfo(button)));
+            _answered = answered;
+            Shell?.ShowMessage(ViewCore);
+        }
+
+        public void Answer(ZZMessageBoxButton button)
+        {
+            Shell?.CloseMessage();
+            Action<ZZMessageBoxButton> answered = _answered;
+            _answered = null;
+            answered?.Invoke(button);
+        }
+    }
+
+    public static class MessageBoxShell
+    {
+        /// <summary>
+        /// Asks for a confirmation in the message box, where there is one; the action runs on OK.
+        /// </summary>
+        public static void Confirm(this MessageBoxShellViewModel messageBox, string message, Action action)
+        {
+            if (messageBox == null)
+            {
+                action();
+                return;
+            }
+            messageBox.Show(message, MessageBoxType.Info, button =>
+            {
+                if (button == ZZMessageBoxButton.OK)
+                {
+                    action();
+                }
+            }, ZZMessageBoxButton.OK, ZZMessageBoxButton.Cancel);
+        }
     }
 
     /// <summary>
@@ -1045,8 +1167,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void Scan(ScanState scanState, List<string> paths)
         {
+            if (scanState == ScanState.FullScan)
+            {
+                Achievements?.FullScanStarted();
+            }
             ZZToolsClient.Instance.ZZToolsScan(scanState, Properties.Settings.Default.ImageSizeFilter, paths);
         }
+
+        [Import(AllowDefault = true)]
+        public AchievementViewModel Achievements { get; set; }
+
+        /// <summary>
+        /// The Facebook sign-in, shown in the Facebook view.
+        /// </summary>
+        [Import(AllowDefault = true)]
+        public FacebookAuthorizationViewModel FacebookAuthorization { get; set; }
 
         public SocialNetwork? ImportingFrom { get; private set; }
 
@@ -1070,6 +1205,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             _socialNetworkDialog = socialNetwork == SocialNetwork.Facebook ? FacebookView : socialNetwork == SocialNetwork.Flickr ? (IDialogView)FlickrView : null;
             ShownInstagramView = socialNetwork == SocialNetwork.Instagram ? InstagramView : null;
             RaisePropertyChanged(nameof(ShownInstagramView));
+            if (socialNetwork == SocialNetwork.Facebook && FacebookAuthorization != null)
+            {
+                FacebookAuthorization.IsRefused = false;
+            }
             if (_socialNetworkDialog != null)
             {
                 _socialNetworkDialog.DataContext = this;
@@ -1093,6 +1232,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 IsNothingImported = !IsImporting;
                 RaisePropertyChanged(nameof(IsNothingImported));
+                if (socialNetwork == SocialNetwork.Facebook && FacebookAuthorization != null)
+                {
+                    FacebookAuthorization.IsRefused = IsNothingImported;
+                }
             }
         }
 
@@ -1199,6 +1342,20 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             set
             {
                 Properties.Settings.Default.Language = value;
+                Properties.Settings.Default.Save();
+                RaisePropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// The start wizard is shown when the client starts.
+        /// </summary>
+        public bool IsShowMasterAtStartUp
+        {
+            get { return Properties.Settings.Default.ShowMasterAtStartUp; }
+            set
+            {
+                Properties.Settings.Default.ShowMasterAtStartUp = value;
                 Properties.Settings.Default.Save();
                 RaisePropertyChanged();
             }

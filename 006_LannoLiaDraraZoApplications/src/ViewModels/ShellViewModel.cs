@@ -36,6 +36,35 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             dialog.ShowDialog();
         }
 
+        /// <summary>
+        /// The message shown over the main page and its dialog.
+        /// </summary>
+        public IDialogView MessageView { get; private set; }
+
+        private bool _wasEnabled;
+
+        public void ShowMessage(IDialogView message)
+        {
+            var mainPage = (System.Windows.UIElement)MainView;
+            _wasEnabled = mainPage.IsEnabled;
+            MessageView = message;
+            RaisePropertyChanged(nameof(MessageView));
+            message.SetParent(mainPage);
+            mainPage.IsEnabled = false;
+            message.ShowDialog();
+        }
+
+        /// <summary>
+        /// Closes the message; a dialog shown under it stays.
+        /// </summary>
+        public void CloseMessage()
+        {
+            MessageView?.Close();
+            ((System.Windows.UIElement)MainView).IsEnabled = _wasEnabled;
+            MessageView = null;
+            RaisePropertyChanged(nameof(MessageView));
+        }
+
         public void Show()
         {
             ViewCore.Show();

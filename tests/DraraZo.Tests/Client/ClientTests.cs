@@ -88,6 +88,8 @@ namespace DraraZo.Tests.Client
                 AlbumsListViewModel albums = container.GetExportedValue<AlbumsListViewModel>();
                 ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The albums page did not get the top albums.");
                 Assert.True(main.IsAlbumsPage);
+                ServiceFixture.WaitUntil(() => main.StartWizard.IsShown, "The start wizard did not follow the first sync.");
+                Assert.False(((View)main.InitializationDialog).IsShown);
                 Assert.NotNull(main.PreferencesDialog);
                 Assert.NotNull(container.GetExportedValue<MediaTimelineViewModel>().BigPreview);
             }
@@ -231,11 +233,15 @@ namespace DraraZo.Tests.Client
         {
             MediaListViewModel media = ShowFolder("ClientDelete", Color.Sienna, Color.Orchid);
             var mainPage = new View();
-            var main = new MainViewModel(mainPage, new View(), new View(), new View(), new View(), null, new View(), new View(), null, null, null, null);
+            var main = new MainViewModel(mainPage, new View(), new View(), new View(), (View)media.View, null, new View(), new View(), null, null, null, null);
             main.Shell = new ShellViewModel(new View(), mainPage, new View());
             var progress = new View();
             main.ProgressDialog = progress;
+            main.MessageBox = new MessageBoxShellViewModel(new View()) { Shell = main.Shell };
+            var achievements = new AchievementViewModel(new View()) { Shell = main.Shell };
+            LannoLia.DraraZo.Applications.Properties.Settings.Default.Achievements = string.Empty;
             _client.Callback.Main = main;
+            _client.Callback.Achievements = achievements;
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             int first = media.Medias[0].MediaId, second = media.Medias[1].MediaId;
 
@@ -246,6 +252,8 @@ namespace DraraZo.Tests.Client
             _client.Callback.MediaPrivate = secret;
             main.ShowPage("Private");
             ServiceFixture.WaitUntil(() => secret.Medias.Any(item => item.MediaId == first), "The private page did not get the media.");
+            Assert.Equal("Achievements_PrivatePhotos_percent", achievements.Achievement);
+            Assert.InRange(achievements.Percent, 1, 100);
             secret.Medias.Single(item => item.MediaId == first).IsSelected = true;
             secret.PrivateCommand.Execute("False");
             Assert.DoesNotContain(secret.Medias, item => item.MediaId == first);
@@ -253,7 +261,11 @@ namespace DraraZo.Tests.Client
 
             media.Medias[0].IsSelected = false;
             media.Medias[1].IsSelected = true;
-            media.DeleteSelected(false);
+            main.ShowPage("Media");
+            main.DeleteCommand.Execute(null);
+            Assert.Equal("DeleteMediaConfirmationString", main.MessageBox.Message);
+            Assert.False(common.GetMediaItemElementByMediaId(second).IsDelete);
+            main.MessageBox.AnswerCommand.Execute(main.MessageBox.Buttons.Single(button => button.ButtonText == ZZMessageBoxButton.OK));
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(second).IsDelete, "The media was not deleted.");
             ServiceFixture.WaitUntil(() => media.Medias.All(item => item.MediaId != second) && main.DeleteState == string.Empty && !progress.IsShown, "The deleted media did not leave the list.");
             Assert.Same(progress, main.Shell.Dialog);
@@ -312,6 +324,9 @@ namespace DraraZo.Tests.Client
             import.SocialNetworkCommand.Execute("Instagram");
             Assert.Same(import.InstagramView, import.ShownInstagramView);
             ServiceFixture.WaitUntil(() => import.IsNothingImported, "The import from Instagram did not end.");
+            import.FacebookAuthorization = new FacebookAuthorizationViewModel(new View());
+            import.SocialNetworkCommand.Execute("Facebook");
+            ServiceFixture.WaitUntil(() => import.FacebookAuthorization.Message == "FacebookAutorization_unlog", "The Facebook sign-in did not say it was refused.");
         }
 
         [Fact]
@@ -424,6 +439,21 @@ namespace DraraZo.Tests.Client
         }
 
         [Fact]
+        public void TheStartWizardScansTheFolderChosenAndTellsHowManyPhotosItFound()
+        {
+            string folder = Path.GetDirectoryName(_service.Picture("ClientWizard", "w1.jpg", Color.Gold));
+            _service.Picture("ClientWizard", "w2.jpg", Color.Coral);
+            var wizard = new StartWizardViewModel(new View()) { MediaImport = new MediaImportViewModel(new View()), IsShown = true };
+            _client.Callback.Main = new MainViewModel(new View(), null, null, null, null, null, null, null, null, null, null, null) { StartWizard = wizard };
+
+            wizard.Scan(ScanState.PartialScan, new List<string> { folder });
+
+            ServiceFixture.WaitUntil(() => wizard.Found == 2, "The wizard did not tell what it found.");
+            wizard.ReviewCommand.Execute(null);
+            Assert.False(wizard.IsShown);
+        }
+
+        [Fact]
         public void TheTimelineShowsTheCatalogueByDayAndADoubleClickOpensTheLargePreview()
         {
             MediaListViewModel media = ShowFolder("ClientTimeline", Color.Beige, Color.Maroon);
@@ -474,24 +504,39 @@ namespace DraraZo.Tests.Client
 
             ServiceFixture.WaitUntil(() => tags.TagNames.Contains("Leo"), "The person was not listed in the tags panel.");
             ServiceFixture.WaitUntil(() => faces.FaceGroups.Any(group => group.Name == "Leo" && group.Faces.Any(face => face.MediaId == ids[5])), "The face guessed to be the person did not stand in its group.");
+            faces.FaceInfo = new FaceInfoDialogViewModel(new View());
+            faces.InfoCommand.Execute(faces.FaceGroups.First(group => group.Name == "Leo"));
+            faces.FaceInfo.Email = "leo@example.org";
+            faces.FaceInfo.PersonBirdthDay = new DateTime(1987, 6, 24);
+            faces.FaceInfo.SaveCommand.Execute(null);
+            ServiceFixture.WaitUntil(() => new LannoLia.DraraZo.Applications.Services.EntityService().RetriveAllFaceTags().Single(tag => tag.Tag.Name == "Leo").Tag.PersonBirdthDay == new DateTime(1987, 6, 24), "The person's details were not kept.");
             media.Medias.Single(item => item.MediaId == ids[5]).IsSelected = true;
             media.FacesCommand.Execute(null);
             ServiceFixture.WaitUntil(() => media.Faces.Any(face => face.MediaId == ids[5]), "The face bar did not get the faces of the selection.");
         }
 
         [Fact]
-        public void TheMediaBarGetsTheDuplicatesAndTheListShowsTheServicesMark()
+        public void TheDuplicatesDialogDeletesTheCopiesChosenAndTheMediaKeptIsNoLongerADuplicate()
         {
             MediaListViewModel media = ShowFolder("ClientDuplicates", Color.Tomato, Color.Tomato);
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(media.Medias[0].MediaId).MediaDuplicates.Count == 1, "The duplicate was not found.");
-            MediaItemViewModel original = media.Medias.First(item => !common.GetMediaItemElementByMediaId(item.MediaId).MediaItems.IsDuplicate);
-            original.IsSelected = true;
+            MediaItemViewModel copy = media.Medias.Single(item => common.GetMediaItemElementByMediaId(item.MediaId).MediaItems.IsDuplicate);
+            MediaItemViewModel original = media.Medias.Single(item => item != copy);
+            var duplicates = new MediaDuplicateViewModel(new View());
+            media.Duplicates = duplicates;
+            _client.Callback.MediaDuplicates = duplicates;
+            copy.IsSelected = true;
 
             media.DuplicatesCommand.Execute(null);
-            ServiceFixture.WaitUntil(() => media.BarMedias.Count == 1 && media.BarMedias[0].MediaId != original.MediaId, "The duplicates did not come.");
-            _client.IsCheckDuplicate(original.MediaId, true);
-            ServiceFixture.WaitUntil(() => original.IsDuplicate, "The list did not show the service's mark.");
+            ServiceFixture.WaitUntil(() => duplicates.Medias.Count == 2, "The duplicates did not come.");
+            Assert.Equal(new[] { copy.MediaId, original.MediaId }, duplicates.Medias.Select(item => item.MediaId));
+            duplicates.Medias[1].IsSelected = true;
+            duplicates.DeleteCommand.Execute(null);
+
+            ServiceFixture.WaitUntil(() => duplicates.Medias.Count == 1 && media.Medias.Count == 1, "The copy deleted did not leave the dialog and the list.");
+            Assert.True(common.GetMediaItemElementByMediaId(original.MediaId).IsDelete);
+            ServiceFixture.WaitUntil(() => !copy.IsDuplicate && !common.GetMediaItemElementByMediaId(copy.MediaId).MediaItems.IsDuplicate, "The media kept is still a duplicate.");
         }
     }
 }

@@ -38,8 +38,13 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public MediaImportViewModel MediaImport { get; set; }
 
+        public MediaDuplicateViewModel MediaDuplicates { get; set; }
+
+        public AchievementViewModel Achievements { get; set; }
+
         public void SynchronizationComplete()
         {
+            Main?.Synchronized();
         }
 
         public void AlbumTopCollectionToClient(Guid idTransaction, List<AlbumItemElement> albumItemElements)
@@ -67,7 +72,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            MediaList?.ShowDuplicates(mediaItemElements);
+            if (MediaDuplicates != null && MediaDuplicates.RequestId == idTransaction)
+            {
+                MediaDuplicates.ShowDuplicates(mediaItemElements);
+            }
         }
 
         public void FaceHypothesisToClient(Guid idTransaction, List<FaceItemElement> faceItemElements, Dictionary<int, double> faceItemHypothesis)
@@ -78,6 +86,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
             MediaPrivate?.ShowMedias(mediaItemElements);
+            Achievements?.Shared("Achievements_PrivatePhotos_percent", mediaItemElements.Count, Main?.MediaCount ?? 0);
         }
 
         public void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
@@ -132,6 +141,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             {
                 Main.MediaCount = mediaCount;
             }
+            Achievements?.MediaCount(mediaCount);
         }
 
         public void SendScanPathToClient(string scanPath)
@@ -157,6 +167,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             {
                 Main.IsScanning = state;
             }
+            Achievements?.ScanState(state);
         }
 
         public void SendSocialNetworkCurentFindFileAndFindFileCountToClient(SocialNetwork socialNetwork, int curentFile, int findFileCount)
@@ -181,6 +192,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void SendTagItemElementCollectionToClient(Guid idTransaction, int categoryId, List<TagItemElement> tagItemElements)
         {
             Tags?.ShowTags(categoryId, tagItemElements);
+            Achievements?.Shared("Achievements_PhotoTags_percent", Tags?.TaggedMediaCount ?? 0, Main?.MediaCount ?? 0);
         }
 
         public void SendTagStateToClient(Guid idTransaction, StateTagControl stateTagControl)
@@ -264,12 +276,14 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
                 MediaFavorites?.RemoveMedias(done);
                 MediaMap?.RemoveMedias(done);
                 Timeline?.RemoveMedias(done);
+                MediaDuplicates?.RemoveMedias(done);
             }
             Main?.ShowDeleteState(countMedia, countMediaCurent, close);
         }
 
         public void SendNewMediaToClient(int count)
         {
+            Main?.StartWizard?.MediaFound(count);
         }
 
         public void SendNewFaceToClient(int count)
