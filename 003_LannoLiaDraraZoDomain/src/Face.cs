@@ -24,5 +24,13 @@ namespace LannoLia.DraraZo.Domain
         [System.ComponentModel.DataAnnotations.MaxLength]
         [System.ComponentModel.DataAnnotations.Schema.Column(TypeName = "image")]
         public byte[] PreviewImage { get; set; }
+
+        // False once the user says it is no face.
+        [DataMember]
+        public bool IsFace { get; set; } = true;
+
+        // True once the user puts the face aside.
+        [DataMember]
+        public bool IsHide { get; set; }
     }
 }

@@ -201,9 +201,11 @@ namespace LannoLia.DraraZo.ZZTools
       {
         case FaceItemChangeState.UnFow:
           faceItemElement.UnFace();
+          _entityService.UpdateFace(faceItemElement.FaceItem);
           break;
         case FaceItemChangeState.PeopleWait:
           faceItemElement.WaitFace();
+          _entityService.UpdateFace(faceItemElement.FaceItem);
           break;
         case FaceItemChangeState.People:
         case FaceItemChangeState.Unknown:
@@ -218,6 +220,7 @@ namespace LannoLia.DraraZo.ZZTools
       if (faceItemElement != null)
       {
         faceItemElement.FaceFace(tagId);
+        _entityService.DeleteTagToFace(tagId, faceId);
       }
     }
 

@@ -504,6 +504,7 @@ namespace LannoLia.DraraZo.ZZTools
         public void ChangeSystemWacherSettings(Guid idTransaction, bool isSystemWatcher)
         {
             _scanCore.IsSystemWatcher = isSystemWatcher;
+            _scanMedia.WatchCatalogue();
         }
 
         public void CheckPhotoThisDay()
@@ -558,9 +559,9 @@ namespace LannoLia.DraraZo.ZZTools
                 {
                     Name = name,
                     Path = "SmartAlbum",
-                    SearchCollection = GetLBPHString(searchItemElements, SearchOperation.Include),
+                    SearchCollection = GetLBPHString(searchItemElements, SearchOperation.Add),
                     ClarifyCollection = GetLBPHString(searchItemElements, SearchOperation.Clarify),
-                    ExcludeCollection = GetLBPHString(searchItemElements, SearchOperation.Exclude)
+                    ExcludeCollection = GetLBPHString(searchItemElements, SearchOperation.Except)
                 };
 
                 // The in-memory element is added only when the database insert reports success, so
@@ -1267,6 +1268,7 @@ namespace LannoLia.DraraZo.ZZTools
                 }
                 // Pending scan tasks are re-queued only after all albums and media are in memory.
                 AddSaveTask();
+                _scanMedia.WatchCatalogue();
                 Medialist = new List<Media>();
                 MediaToAlbumlist = new List<MediaToAlbum>();
                 GC.SuppressFinalize(Medialist);

@@ -527,10 +527,11 @@ namespace LannoLia.DraraZo.ZZTools.Common
         {
           item.DeleteMediaItems(false, entityService);
         }
+        _zzToolsCommonService.MediaItemElementsCount -= 1;
       }
 
       // Показали прогресс в UI
-      _notificationZzToolsCallback.SendMediaItemElementsCountToClient(_zzToolsCommonService.MediaItemElementsCount -= 1, MediaTaskKeeper.Instance.TaskCount);
+      _notificationZzToolsCallback.SendMediaItemElementsCountToClient(_zzToolsCommonService.MediaItemElementsCount, MediaTaskKeeper.Instance.TaskCount);
 
       return str;
     }
@@ -554,10 +555,11 @@ namespace LannoLia.DraraZo.ZZTools.Common
       {
         str = item.Name;
         item.PrivateMediaItems(mediaTask.IsPrivate, false, entityService);
+        _zzToolsCommonService.MediaItemElementsCount += mediaTask.IsPrivate ? -1 : 1;
       }
 
       // Показали прогресс в UI
-      _notificationZzToolsCallback.SendMediaItemElementsCountToClient(_zzToolsCommonService.MediaItemElementsCount -= 1, MediaTaskKeeper.Instance.TaskCount);
+      _notificationZzToolsCallback.SendMediaItemElementsCountToClient(_zzToolsCommonService.MediaItemElementsCount, MediaTaskKeeper.Instance.TaskCount);
 
       return str;
     }
@@ -714,12 +716,7 @@ namespace LannoLia.DraraZo.ZZTools.Common
               System.Globalization.NumberStyles.Number,
               System.Globalization.CultureInfo.InvariantCulture.NumberFormat, out number);
 
-            // Zero values are dropped, so a coordinate with 0 minutes or seconds does not give
-            // three numbers and resolves to 0.
-            if (number != 0)
-            {
-              list.Add(number);
-            }
+            list.Add(number);
           }
           value = string.Empty;
         }
@@ -769,8 +766,7 @@ namespace LannoLia.DraraZo.ZZTools.Common
           // For example 55 deg 45' 36" gives 55 + 45/60 + 36/3600 = 55.76.
           var result = Degrees + (Minutes / 60) + (Seconds / 3600);
 
-          // West and south give negative degrees, so 37 deg 30' 0" W would be -37.5 if the zero
-          // seconds were not dropped.
+          // West and south give negative degrees, so 37 deg 30' 0" W gives -37.5.
           if ((WENS.West == wens) || (WENS.South == wens))
           {
             return result * (-1.0);

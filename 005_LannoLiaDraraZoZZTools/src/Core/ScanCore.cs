@@ -198,6 +198,7 @@ namespace LannoLia.DraraZo.ZZTools.Core
             // A pause saved in settings survives restarts. If the key is missing or unparsable,
             // GetSettings returns false.
             this.IsPause = GetSettings(12);
+            _pauseChiefTokenSource.IsPaused = this.IsPause;
             this.IsCheckedForSize = GetSettings(7);
 
             // The load profile must be applied before InitializeComponent starts the timer, so the
@@ -284,7 +285,11 @@ namespace LannoLia.DraraZo.ZZTools.Core
         public bool IsSystemWatcher
         {
             get { return _isSystemWatcher; }
-            set { _isSystemWatcher = value; }
+            set
+            {
+                _isSystemWatcher = value;
+                SetSettings(3, value.ToString());
+            }
         }
 
         public bool IsFaceCoreWork
@@ -680,12 +685,13 @@ namespace LannoLia.DraraZo.ZZTools.Core
          }
 
          /// <summary>
-         /// This only swaps thresholds. Current overload counters keep their values and are
-         /// re-evaluated on the next tick.
+         /// The profile is saved under key 11, which start-up reads. Only the thresholds change;
+         /// current overload counters keep their values and are re-evaluated on the next tick.
          /// </summary>
          public void SelectScanPerformance(LoadPerformance loadPerformance)
          {
              this.CurentLoadPerformance = loadPerformance;
+             SetSettings(11, loadPerformance.ToString());
              switch (loadPerformance)
              {
                  // NoPause never pauses. The timer calls LoadOff directly for this profile, so

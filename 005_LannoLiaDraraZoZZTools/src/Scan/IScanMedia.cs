@@ -28,6 +28,7 @@ namespace LannoLia.DraraZo.ZZTools.Scan
         void DeleteMedia(Guid idTransaction, List<int> ids, MediaAlbumTag mediaAlbumTag, bool deleteFromPc, bool allMedia);
         void DeleteCancel();
         void AddTaskScanItems(MediaTask mediaTask);
+        void WatchCatalogue();
         void SocialNetworkScan(SocialNetwork socialNetwork);
         void CancelSocialNetworkScan(SocialNetwork socialNetwork);
         void CheckSocialNetworkScan(SocialNetwork socialNetwork);

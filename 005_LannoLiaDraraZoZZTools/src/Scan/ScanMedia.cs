@@ -168,7 +168,10 @@ namespace LannoLia.DraraZo.ZZTools.Scan
         {
             if (mediaTask.FileInfo != null)
             {
-                _scanCore.AddTaskToScanCore(new Task(() => AddMediaByFullScan(mediaTask, _scanCore.PauseChiefTokenSource.Token, _entityService).Wait()), CorePriority.Low);
+                // The client's folder and file scans keep their tasks as Continue.
+                _scanCore.AddTaskToScanCore(new Task(() => (mediaTask.StateFiles == StateFiles.Continue
+                    ? AddMediaByFromClient(mediaTask, _scanCore.PauseChiefTokenSource.Token, _entityService)
+                    : AddMediaByFullScan(mediaTask, _scanCore.PauseChiefTokenSource.Token, _entityService)).Wait()), CorePriority.Low);
             }
             else if (mediaTask.WhatDelete == WhatDelete.PrivateById)
             {
@@ -295,6 +298,26 @@ namespace LannoLia.DraraZo.ZZTools.Scan
         {
             return directoryInfo.EnumerateFiles("*", searchOption)
                 .Where(file => ExtentionFilters.ImageExtensions.Contains(file.Extension.ToLower()));
+        }
+
+        /// <summary>
+        /// With the system watcher on, watches the catalogue's folders, as the scans that found
+        /// them did.
+        /// </summary>
+        public void WatchCatalogue()
+        {
+            if (!_scanCore.IsSystemWatcher)
+            {
+                return;
+            }
+            List<string> folders;
+            lock (_zzToolsCommonService.AlbumItemElements)
+            {
+                folders = _zzToolsCommonService.AlbumItemElements
+                    .Where(album => album.SmartAlbumItemType == SmartAlbumType.Folder && Directory.Exists(album.Path))
+                    .Select(album => album.Path).ToList();
+            }
+            folders.ForEach(Watch);
         }
 
         private void Watch(string path)

@@ -944,13 +944,13 @@ namespace LannoLia.DraraZo.ZZTools.Services
                     {
                         switch (item.SearchItemOperation)
                         {
-                            case SearchOperation.Include:
+                            case SearchOperation.IncludedCollection:
                                 includedAndCollections.Add(item);
                                 break;
-                            case SearchOperation.Clarify:
+                            case SearchOperation.IncludedOrCollection:
                                 includedOrCollections.Add(item);
                                 break;
-                            case SearchOperation.Exclude:
+                            case SearchOperation.ExcludedCollection:
                                 excludedCollections.Add(item);
 
                                 break;
@@ -1117,6 +1117,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
                 {
                     ZZEvent.Instance.FromTagToCategory(categoryId, tagItemElement,
                         TagWorkState.AddTagItemElementToCategory);
+                    _entityService.AddTagToCategory(new TagToCategory { TagId = tagId, CategoryId = categoryId });
                     return tagItemElement;
                 }
             }

@@ -270,6 +270,11 @@ namespace LannoLia.DraraZo.Applications.Services
             Insert(face);
         }
 
+        public void UpdateFace(Face face)
+        {
+            Update(face);
+        }
+
         /// <summary>
         /// Records that the detector has looked at the media and how many faces it found.
         /// </summary>
@@ -297,6 +302,11 @@ namespace LannoLia.DraraZo.Applications.Services
         {
             Insert(tagToFace);
             return true;
+        }
+
+        public void DeleteTagToFace(int tagId, int faceId)
+        {
+            Execute("DELETE FROM TagToFace WHERE TagId = @p0 AND FaceId = @p1", tagId, faceId);
         }
 
         public List<Hypothesis> GetHypotheses()

@@ -51,6 +51,8 @@ namespace LannoLia.DraraZo.Applications.Services
         void DeleteHypotheses(int tagId);
         List<TagToFace> GetAllFaceToTags();
         bool AddTagToFace(TagToFace tagToFace);
+        void DeleteTagToFace(int tagId, int faceId);
+        void UpdateFace(Face face);
         List<Hypothesis> GetHypotheses();
 
         string GetApplicationDataByKey(string key);

@@ -242,6 +242,8 @@ namespace DraraZo.Tests.Client
             LannoLia.DraraZo.Applications.Properties.Settings.Default.Achievements = string.Empty;
             _client.Callback.Main = main;
             _client.Callback.Achievements = achievements;
+            _client.SynchronizationRequest();
+            ServiceFixture.WaitUntil(() => main.MediaCount > 0, "The media count did not come.");
             var common = _service.Part<LannoLia.DraraZo.ZZTools.Services.IZZToolsCommonService>();
             int first = media.Medias[0].MediaId, second = media.Medias[1].MediaId;
 

@@ -63,6 +63,61 @@ namespace DraraZo.Tests.ZZTools
             ServiceFixture.WaitUntil(() => _service.Media(album.AlbumId).Count == 2, "The private media did not come back.");
         }
 
+        private int MediaCount()
+        {
+            int since = _service.Callback.Count;
+            _service.Client.SynchronizationRequest();
+            return (int)_service.Callback.Wait("SendMediaItemElementsCountToClient", null, since)[0];
+        }
+
+        [Fact]
+        public void TheMediaCountFollowsWhatIsMadePrivatePublicAndDeleted()
+        {
+            _service.Picture("Counted", "counted.jpg", Color.Gainsboro);
+            _service.Picture("Counted", "gone.jpg", Color.Firebrick);
+            AlbumItemElement album = _service.Import("Counted", 2);
+            Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
+            int before = MediaCount();
+
+            foreach (bool isPrivate in new[] { true, false })
+            {
+                Guid id = Guid.NewGuid();
+                _service.Client.PrivateMedias(id, new List<int> { media["counted.jpg"] }, MediaAlbumTag.Media, isPrivate, false);
+                _service.Callback.Wait("SendDeleteStateToClient", args => (Guid)args[0] == id && (bool)args[5]);
+                Assert.Equal(isPrivate ? before - 1 : before, MediaCount());
+            }
+            Guid delete = Guid.NewGuid();
+            _service.Client.DeleteMedias(delete, new List<int> { media["gone.jpg"], 999999 }, MediaAlbumTag.Media, false, false);
+            _service.Callback.Wait("SendDeleteStateToClient", args => (Guid)args[0] == delete && (bool)args[5]);
+            Assert.Equal(before - 1, MediaCount());
+        }
+
+        [Fact]
+        public void APersonsPictureLargerThanSixteenKilobytesCrossesTheWireBothWays()
+        {
+            var preview = new byte[40000];
+            new Random(7).NextBytes(preview);
+            int person = NewTagFromTheClient(id => _service.Client.AddNewFace(id, "Wide face", -5, preview));
+
+            int since = _service.Callback.Count;
+            _service.Client.GetTagCollection(Guid.NewGuid());
+            object[] sent = _service.Callback.Wait("SendTagItemElementCollectionToClient", args => ((List<TagItemElement>)args[2]).Any(tag => tag.TagId == person), since);
+            Assert.Equal(preview, ((List<TagItemElement>)sent[2]).Single(tag => tag.TagId == person).TagItemItem.PreviewImage);
+        }
+
+        [Fact]
+        public void AGpsPositionWithZeroMinutesOrSecondsPutsThePictureOnTheMap()
+        {
+            string picture = _service.Picture("Azores", "ponta.jpg", Color.DarkCyan);
+            ServiceFixture.ExifTool("-overwrite_original", "-GPSLatitude=37.75", "-GPSLatitudeRef=N", "-GPSLongitude=25", "-GPSLongitudeRef=W", picture);
+            AlbumItemElement album = _service.Import("Azores", 1);
+
+            Media stored = _service.Media(album.AlbumId).Single().MediaItems;
+            Assert.Equal(37.75, stored.Exif_GeolocationCoordinates_Lantitude);
+            Assert.Equal(-25.0, stored.Exif_GeolocationCoordinates_Longitude);
+            Assert.Contains(Collection("MediaGeoCollectionToClient", _service.Client.GetGeoMediaCollection), media => media.MediaItems.Name == "ponta.jpg");
+        }
+
         [Fact]
         public void DeletedMediaLeaveTheCatalogueAndWithTheirFileTheDisk()
         {

@@ -26,15 +26,30 @@ namespace DraraZo.Tests.ZZTools
         public Action<string, object[]> OnCall { get; set; }
 
         /// <summary>
-        /// The arguments of the first call of that name, made from now on or already recorded,
-        /// that match; fails after 60 seconds.
+        /// How many calls have reached the client; taken before a request, it tells the calls
+        /// that the request caused from those before.
         /// </summary>
-        public object[] Wait(string name, Func<object[], bool> match = null)
+        public int Count
+        {
+            get
+            {
+                lock (_calls)
+                {
+                    return _calls.Count;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The arguments of the first call of that name recorded after the first since calls that
+        /// match; fails after 60 seconds. A request with its own id is told by the id.
+        /// </summary>
+        public object[] Wait(string name, Func<object[], bool> match = null, int since = 0)
         {
             DateTime end = DateTime.Now.AddSeconds(60);
             while (DateTime.Now < end)
             {
-                object[] found = Find(name, match);
+                object[] found = Find(name, match, since);
                 if (found != null)
                 {
                     return found;
@@ -44,11 +59,11 @@ namespace DraraZo.Tests.ZZTools
             throw new TimeoutException("No " + name + " reached the client.");
         }
 
-        public object[] Find(string name, Func<object[], bool> match = null)
+        public object[] Find(string name, Func<object[], bool> match = null, int since = 0)
         {
             lock (_calls)
             {
-                return _calls.Where(call => call.Item1 == name && (match == null || match(call.Item2))).Select(call => call.Item2).FirstOrDefault();
+                return _calls.Skip(since).Where(call => call.Item1 == name && (match == null || match(call.Item2))).Select(call => call.Item2).FirstOrDefault();
             }
         }
 

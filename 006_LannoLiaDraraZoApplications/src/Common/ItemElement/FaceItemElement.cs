@@ -16,7 +16,8 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
             FaceId = face.Id;
             MediaId = face.MediaId;
             FaceIdString = face.FaceIdString;
-            IsFace = true;
+            IsFace = face.IsFace;
+            IsHide = face.IsHide;
             ZZEvent.Instance.Register(this);
         }
 
@@ -61,6 +62,7 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
         public void UnFace()
         {
             IsFace = false;
+            FaceItem.IsFace = false;
         }
 
         /// <summary>
@@ -69,6 +71,7 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
         public void WaitFace()
         {
             IsHide = true;
+            FaceItem.IsHide = true;
         }
 
         /// <summary>

@@ -45,6 +45,7 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             return new NetTcpBinding(SecurityMode.None)
             {
                 MaxReceivedMessageSize = int.MaxValue,
+                ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max,
                 ReceiveTimeout = TimeSpan.MaxValue
             };
         }
