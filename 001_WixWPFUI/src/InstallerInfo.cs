@@ -552,9 +552,9 @@ namespace WixWPFUI
                     RemoveAllDataCheckBoxVisibility = false;
 
                     TextBlockOne = Resource.UpdateDraraZo;
-                    // Version values are appended with no separator; a null version adds nothing
-                    // to the string.
-                    TextBlockTwo = Resource.UpVersionP4 + OldVersion + Resource.UpVersionP5 + CurVersion;
+                    // The texts place the installed version ({0}) and the new one ({1}); a null version
+                    // gives an empty place.
+                    TextBlockTwo = string.Format(Resource.UpVersionP4 + " " + Resource.UpVersionP5, OldVersion, CurVersion);
 
                     ButtonOneName = Resource.Update;
                     break;
@@ -623,7 +623,7 @@ namespace WixWPFUI
 
                     ButtonOneName = Resource.Close;
 
-                    TextBlockOne = Resource.UpVersionP1 + " " + OldVersion + " " + Resource.UpVersionP2;
+                    TextBlockOne = string.Format(Resource.UpVersionP1, OldVersion) + " " + Resource.UpVersionP2;
                     TextBlockTwo = Resource.UpVersionP3 + " " + CurVersion + ".";
 
                     StackPanelOneVisibility = true;
@@ -651,7 +651,7 @@ namespace WixWPFUI
                     ButtonOneName = Resource.Close;
                     
                     TextBlockOne = Resource.CurVersion;
-                    TextBlockTwo = Resource.CurVersion1 + CurVersion;
+                    TextBlockTwo = Resource.CurVersion1 + " " + CurVersion;
 
 
                     WhatToDoCheckBoxText = Resource.DeleteAllApplicationData;

@@ -34,6 +34,7 @@ namespace WixWPFUI
         public override void OnCacheAcquireBegin(WPFBootstrapperEventArgs<CacheAcquireBeginEventArgs> args)
         {
             base.OnCacheAcquireBegin(args);
+            AnswerCancel(args.Arguments);
         }
 
         private int u = 0;
@@ -106,6 +107,10 @@ namespace WixWPFUI
                         base.Bootstrapper.Engine.Plan(LaunchAction.Uninstall);
                         FinishState = Install.RemovalCompleted;
                         break;
+                    case Install.RemovalProcess:
+                        // Button one is the Cancel of the removal.
+                        ConfirmCancel();
+                        break;
                     case Install.RemovalCompleted:
                         // Program data is deleted only after removal has finished and only when
                         // the user ticked the option.
@@ -145,9 +150,9 @@ namespace WixWPFUI
         }
 
         /// <summary>
-        /// Cancel means different things by state. On Welcom it asks for confirmation, on
-        /// TheInstallationProcess it quits the engine with code 0, and on CurentVersion it starts
-        /// an uninstall instead of leaving.
+        /// Cancel means different things by state. On Welcom it asks for confirmation, while the
+        /// installation or the update runs it asks whether to cancel it, and on CurentVersion it
+        /// starts an uninstall instead of leaving.
         /// </summary>
         void OnButtonCancelClick(object sender, RoutedEventArgs e)
         {
@@ -179,7 +184,8 @@ namespace WixWPFUI
                         }
                         break;
                     case Install.TheInstallationProcess:
-                        base.Bootstrapper.Engine.Quit(0);
+                    case Install.UpdateProcess:
+                        ConfirmCancel();
                         break;
                     case Install.TheInstallationIsComplete:
                         this.Close();
@@ -315,6 +321,29 @@ namespace WixWPFUI
         public override void OnExecuteProgress(WPFBootstrapperEventArgs<ExecuteProgressEventArgs> args)
         {
             InstallData.ProgressBarValue = args.Arguments.ProgressPercentage;
+            AnswerCancel(args.Arguments);
+        }
+
+        /// <summary>
+        /// Once the user has confirmed a cancel, the engine's progress callbacks answer Cancel, and
+        /// the engine stops the apply and rolls it back.
+        /// </summary>
+        private void AnswerCancel(ResultEventArgs args)
+        {
+            if (WixResult == Result.Cancel)
+            {
+                args.Result = Result.Cancel;
+            }
+        }
+
+        /// <summary>
+        /// Asks, as the close button does, whether to stop the installation; a yes is answered to
+        /// the engine at its next progress callback.
+        /// </summary>
+        private void ConfirmCancel()
+        {
+            WixResult = System.Windows.MessageBox.Show(WixWPFUI.Resources.Resource.InstallationIsCompletedPart1 + "\n" + WixWPFUI.Resources.Resource.InstallationIsCompletedPart2 + "\n" + WixWPFUI.Resources.Resource.InstallationIsCompletedPart3,
+                WixWPFUI.Resources.Resource.ExitTheInstallationProgram, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No ? Result.Continue : Result.Cancel;
         }
         #endregion Structs
 
@@ -438,6 +467,7 @@ namespace WixWPFUI
         /// </summary>
         public override void OnExecuteMsiMessage(WPFBootstrapperEventArgs<ExecuteMsiMessageEventArgs> args)
         {
+            AnswerCancel(args.Arguments);
             if (IsValid(args))
             {
                 try
@@ -831,6 +861,7 @@ namespace WixWPFUI
         /// </summary>
         public override void OnProgress(WPFBootstrapperEventArgs<ProgressEventArgs> args)
         {
+            AnswerCancel(args.Arguments);
             InstallData.ProgressBarValue = args.Arguments.ProgressPercentage;
             if (args.Arguments.ProgressPercentage == 100)
             {
@@ -876,9 +907,9 @@ namespace WixWPFUI
         {
             IsError = true;
             InstallData.TextBlockOne = WixWPFUI.Resources.Resource.ErrorM;
-            // Builds the detail text from the engine's error code and message, each after its
-            // localized label, on two lines.
-            InstallData.TextBlockTwo = WixWPFUI.Resources.Resource.ErrorCode + " " + args.Arguments.ErrorCode + "\n" + WixWPFUI.Resources.Resource.AboutError + " " + args.Arguments.ErrorMessage;
+            // Puts the engine's error code and message into their places in the localized texts,
+            // on two lines.
+            InstallData.TextBlockTwo = string.Format(WixWPFUI.Resources.Resource.ErrorCode + "\n" + WixWPFUI.Resources.Resource.AboutError, args.Arguments.ErrorMessage, args.Arguments.ErrorCode);
             InstallData.InstallApp(Install.Error);
             try
             {

@@ -94,8 +94,7 @@ internal partial class Module1
 	/// <summary>
 	/// Three-way partition of [_First, _Last) around a pivot chosen by GuessMedian. On return
 	/// result holds [pivotFirst, pivotLast), the run equal to the pivot; bytes before it are
-	/// smaller and bytes after it are larger. The pointers are stored as 32-bit ints, so this
-	/// assumes a 32-bit address space.
+	/// smaller and bytes after it are larger.
 	/// </summary>
 	internal static unsafe std.hr* PartitionByMedianGuess(std.hr* result, byte* _First, byte* _Last, std.bs _Pred)
 	{
@@ -227,8 +226,8 @@ internal partial class Module1
 				greaterFirst++;
 			}
 		}
-		*(int*)result = (int)pivotFirst;
-		*(int*)((byte*)result + 4) = (int)pivotLast;
+		*(byte**)result = pivotFirst;
+		*(byte**)((byte*)result + sizeof(byte*)) = pivotLast;
 		return result;
 	}
 
@@ -1031,13 +1030,19 @@ internal partial class Module1
 	{
 	}
 
+	/// <summary>
+	/// The cache holds l, its size, the heads and the LRU list's head; a head is four pointers'
+	/// worth: prev, next, data and len.
+	/// </summary>
 	internal static unsafe Cache* InitCache(Cache* cache, int l, int size)
 	{
+		int headSize = 4 * sizeof(void*);
 		*(int*)cache = l;
-		*(int*)((byte*)cache + 8) = (int)calloc((uint)l, 16u);
-		// Capacity is measured in 4-byte units after reserving 16 bytes per head, with a floor of
-		// 2*l so every column fits. Example: size 4000, l 10 gives 1000-40 = 960.
-		int capacity = (int)((uint)size >> 2) - (int)((uint)(l * 16) >> 2);
+		*(void**)((byte*)cache + 8) = calloc((uint)l, (uint)headSize);
+		// Capacity is measured in 4-byte units after reserving a head per column, with a floor of
+		// 2*l so every column fits. Example: size 4000, l 10 gives 1000-40 = 960 with 16-byte
+		// heads.
+		int capacity = (int)((uint)size >> 2) - (int)((uint)(l * headSize) >> 2);
 		*(int*)((byte*)cache + 4) = capacity;
 		int minimum = l << 1;
 		int chosen;
@@ -1050,26 +1055,26 @@ internal partial class Module1
 			chosen = capacity;
 		}
 		*(int*)((byte*)cache + 4) = chosen;
-		Cache* head = (Cache*)((byte*)cache + 12);
-		*(int*)head = (int)head;
-		*(int*)((byte*)cache + 16) = (int)head;
+		Cache* head = (Cache*)((byte*)cache + 8 + sizeof(void*));
+		*(void**)head = head;
+		*(void**)((byte*)head + sizeof(void*)) = head;
 		return cache;
 	}
 
 	internal static unsafe void DestroyCache(Cache* cache)
 	{
-		Cache.head_t* node = *(Cache.head_t**)((byte*)cache + 16);
-		Cache* head = (Cache*)((byte*)cache + 12);
+		Cache* head = (Cache*)((byte*)cache + 8 + sizeof(void*));
+		Cache.head_t* node = *(Cache.head_t**)((byte*)head + sizeof(void*));
 		if ((void*)node != (void*)head)
 		{
 			do
 			{
-				free(*(int*)((byte*)node + 8));
-				node = *(Cache.head_t**)((byte*)node + 4);
+				free(*(void**)((byte*)node + 2 * sizeof(void*)));
+				node = *(Cache.head_t**)((byte*)node + sizeof(void*));
 			}
 			while ((void*)node != (void*)head);
 		}
-		free(*(int*)((byte*)cache + 8));
+		free(*(void**)((byte*)cache + 8));
 	}
 
 	/// <summary>

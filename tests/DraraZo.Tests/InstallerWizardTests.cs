@@ -102,17 +102,26 @@ namespace DraraZo.Tests
             Next(info);
             Assert.Equal(Install.RemovalProcess, info.CurrentState);
 
-            info.OldVersion = new Version(1, 0);
-            info.CurVersion = new Version(2, 0);
-            info.InstallApp(Install.Update);
-            Assert.Equal(Resource.UpVersionP4 + "1.0" + Resource.UpVersionP5 + "2.0", info.TextBlockTwo);
-            Assert.Equal(Resource.Update, info.ButtonOneName);
-
             // The same version offers to uninstall through button two.
             info.InstallApp(Install.CurentVersion);
             Assert.Equal(Resource.Uninstall, info.ButtonTwoName);
             Back(info);
             Assert.Equal(Install.RemovalProcess, info.CurrentState);
+        }
+
+        [Fact]
+        public void TheVersionPagesShowTheVersionsInTheirTexts()
+        {
+            var info = new InstallerInfo { OldVersion = new Version(1, 5, 0, 0), CurVersion = new Version(2, 0, 0, 0) };
+
+            info.InstallApp(Install.Update);
+            Assert.Equal("1.5.0.0 2.0.0.0", info.TextBlockTwo);
+            Assert.Equal(Resource.Update, info.ButtonOneName);
+            info.InstallApp(Install.OldVersion);
+            Assert.Contains("version 1.5.0.0 installed", info.TextBlockOne);
+            Assert.DoesNotContain("{0}", info.TextBlockOne);
+            info.InstallApp(Install.CurentVersion);
+            Assert.Equal(Resource.CurVersion1 + " 2.0.0.0", info.TextBlockTwo);
         }
 
         [Fact]

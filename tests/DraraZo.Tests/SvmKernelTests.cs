@@ -53,6 +53,67 @@ namespace DraraZo.Tests
         }
 
         [Fact]
+        public void TheRowsOfTwoDataSetsAreJoinedWithAWholePointerEach()
+        {
+            var values = new double[8];
+            fixed (double* value = values)
+            {
+                double** first = (double**)Module1.bzf((uint)(3 * sizeof(double*)));
+                double** second = (double**)Module1.bzf((uint)(5 * sizeof(double*)));
+                for (int i = 0; i < 8; i++)
+                {
+                    (i < 3 ? first : second - 3)[i] = value + i;
+                }
+
+                double** joined = Module1.GetDataConcat(first, 3, second, 5);
+
+                for (int i = 0; i < 8; i++)
+                {
+                    Assert.True(joined[i] == value + i);
+                }
+                Module1.bzh(joined);
+            }
+        }
+
+        [Fact]
+        public void AKernelCacheKeepsItsHeadsAndItsListInWholePointersAndFreesThem()
+        {
+            byte* cache = stackalloc byte[8 + 4 * sizeof(void*)];
+            Module1.InitCache((Cache*)cache, 10, 4000);
+            Assert.Equal(10, *(int*)cache);
+            Assert.Equal(1000 - 10 * sizeof(void*), *(int*)(cache + 4));
+            byte* list = cache + 8 + sizeof(void*);
+            Assert.True(*(byte**)list == list && *(byte**)(list + sizeof(void*)) == list);
+            // A column in use: the first head, linked into the list, with its data.
+            byte* head = *(byte**)(cache + 8);
+            *(byte**)head = list;
+            *(byte**)(head + sizeof(void*)) = list;
+            *(void**)(head + 2 * sizeof(void*)) = Module1.malloc(64);
+            *(byte**)list = head;
+            *(byte**)(list + sizeof(void*)) = head;
+
+            Module1.DestroyCache((Cache*)cache);
+        }
+
+        [Fact]
+        public void APartitionAroundTheGuessedMedianGivesTheRunEqualToThePivot()
+        {
+            byte[] bytes = { 5, 1, 5, 9, 3, 5, 7, 5, 0 };
+            byte** result = stackalloc byte*[2];
+            fixed (byte* first = bytes)
+            {
+                Module1.PartitionByMedianGuess((std.hr*)result, first, first + bytes.Length, default(std.bs));
+
+                Assert.True(first <= result[0] && result[0] < result[1] && result[1] <= first + bytes.Length);
+                byte pivot = *result[0];
+                for (byte* b = first; b < first + bytes.Length; b++)
+                {
+                    Assert.True(b < result[0] ? *b < pivot : b < result[1] ? *b == pivot : *b > pivot);
+                }
+            }
+        }
+
+        [Fact]
         public void PolynomialOfDegreeZeroOrBelowIsOne()
         {
             Assert.Equal(1.0, Kernel(1, degree: 0), 12);

@@ -180,11 +180,11 @@ internal partial class Module1 {
     internal static unsafe double** GetDataConcat(double** data_1, int ndata_1, double** data_2, int ndata_2) {
         uint size;
         int num = ndata_2 + ndata_1;
-        // Sizes are 4 bytes per row pointer. A total above 0x3fffffff, or a negative one,
-        // saturates to uint.MaxValue instead of wrapping to a small size. Example: 3 + 5 rows give
-        // 32 bytes.
-        if ((uint) num <= 0x3fffffff) {
-            size = (uint) (num << 2);
+        // One row pointer each. A total too large for the size, or a negative one, saturates to
+        // uint.MaxValue instead of wrapping to a small size. Example: 3 + 5 rows give 64 bytes
+        // with 8-byte pointers.
+        if ((uint) num <= uint.MaxValue / (uint) sizeof(double*)) {
+            size = (uint) (num * sizeof(double*));
         } else {
             size = uint.MaxValue;
         }
