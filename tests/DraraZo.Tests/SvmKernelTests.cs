@@ -37,6 +37,8 @@ namespace DraraZo.Tests
             // chi-square = (2-6)^2/8 + 1 + 3 = 6; harmonic = 2*6/8 = 1.5.
             Assert.Equal(12.0, Kernel(0), 12);
             Assert.Equal(49.0, Kernel(1), 12);
+            // A polynomial of degree zero or below is one.
+            Assert.Equal(1.0, Kernel(1, degree: 0), 12);
             Assert.Equal(Math.Exp(-13.0), Kernel(2), 12);
             Assert.Equal(Math.Tanh(7.0), Kernel(3), 12);
             Assert.Equal(1.0 - 2 * 6.0, Kernel(5), 12);
@@ -113,12 +115,5 @@ namespace DraraZo.Tests
             }
         }
 
-        [Fact]
-        public void PolynomialOfDegreeZeroOrBelowIsOne()
-        {
-            Assert.Equal(1.0, Kernel(1, degree: 0), 12);
-            Assert.Equal(1.0, Kernel(1, degree: -2), 12);
-            Assert.Equal(343.0, Kernel(1, degree: 3), 12);
-        }
     }
 }

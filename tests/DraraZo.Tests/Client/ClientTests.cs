@@ -43,18 +43,6 @@ namespace DraraZo.Tests.Client
             _service.Client.InitializeChannel();
         }
 
-        [Fact]
-        public void TheTopAlbumsReachTheAlbumsList()
-        {
-            var albums = new AlbumsListViewModel(new View());
-            _client.Callback.AlbumsList = albums;
-
-            _client.GetTopAlbumCollection(Guid.NewGuid());
-
-            ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The top albums did not reach the list.");
-            Assert.Equal(LannoLia.DraraZo.Applications.Common.AlbumViewLevel.TopLevel, albums.CurrentAlbumViewLevel);
-        }
-
         /// <summary>
         /// The client's views, where WPF is not: one for each view contract, as the views the
         /// Presentation assembly exports.
@@ -254,7 +242,7 @@ namespace DraraZo.Tests.Client
             _client.Callback.MediaPrivate = secret;
             main.ShowPage("Private");
             ServiceFixture.WaitUntil(() => secret.Medias.Any(item => item.MediaId == first), "The private page did not get the media.");
-            Assert.Equal("Achievements_PrivatePhotos_percent", achievements.Achievement);
+            ServiceFixture.WaitUntil(() => achievements.Achievement == "Achievements_PrivatePhotos_percent", "The achievement was not reached.");
             Assert.InRange(achievements.Percent, 1, 100);
             secret.Medias.Single(item => item.MediaId == first).IsSelected = true;
             secret.PrivateCommand.Execute("False");

@@ -33,10 +33,11 @@ namespace DraraZo.Tests.ZZTools
 
         private void Tag(int tagId, params int[] mediaIds)
         {
+            int since = _service.Callback.Count;
             _service.Client.TagingMedia(Guid.NewGuid(), tagId, mediaIds.ToList(), MediaAlbumTag.Media, TagWorkState.AddEntityTagItemElement);
             foreach (int mediaId in mediaIds)
             {
-                _service.Callback.Wait("FromTagToMedia", args => (int)args[0] == tagId && (int)args[1] == mediaId);
+                _service.Callback.Wait("FromTagToMedia", args => (int)args[0] == tagId && (int)args[1] == mediaId, since);
             }
         }
 
@@ -60,13 +61,14 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Cover", "second.jpg", Color.Navy);
             AlbumItemElement album = _service.Import("Cover", 2);
             int cover = _service.MediaIds(album.AlbumId)["second.jpg"];
+            int since = _service.Callback.Count;
 
             _service.Client.SetAlbumChangeToZZTools(new AlbumItemChange
             {
                 AlbumId = album.AlbumId, MediaId = cover, AlbumItemChangeState = AlbumItemChangeState.ChangeStateCover, AlbumViewLevel = AlbumViewLevel.SecondLevel
             });
 
-            _service.Callback.Wait("SendAlbumChangeToClient", args => ((AlbumItemChange)args[0]).AlbumId == album.AlbumId);
+            _service.Callback.Wait("SendAlbumChangeToClient", args => ((AlbumItemChange)args[0]).AlbumId == album.AlbumId, since);
             Assert.Equal(cover, new EntityService().RetrieveAllAlbum().Single(item => item.Id == album.AlbumId).PreviewId);
         }
 
@@ -132,10 +134,11 @@ namespace DraraZo.Tests.ZZTools
             int favorites = new EntityService().RetriveCategoryIdByName("TagT_Favorites");
 
             _service.Client.AddTagToCategory(tagId, favorites);
+            int since = _service.Callback.Count;
             _service.Client.GetTagCollection(Guid.NewGuid());
 
             _service.Callback.Wait("SendTagItemElementCollectionToClient",
-                args => (int)args[1] == favorites && ((List<TagItemElement>)args[2]).Any(tag => tag.TagId == tagId));
+                args => (int)args[1] == favorites && ((List<TagItemElement>)args[2]).Any(tag => tag.TagId == tagId), since);
         }
 
         [Fact]
@@ -150,12 +153,13 @@ namespace DraraZo.Tests.ZZTools
             Tag(tagId, media[0]);
             ServiceFixture.WaitUntil(() => new EntityService().GetMediaToTagCollection().Any(link => link.TagId == tagId && link.MediaId == media[0]), "The tag link was not stored.");
 
-            Guid state = Guid.NewGuid();
-            _service.Client.GetTagInfoForMedia(state, media.ToList(), MediaAlbumTag.Media, false);
-            _service.Callback.Wait("SendTagStateToClient", args => ((StateTagControl)args[1]).TagId == tagId && ((StateTagControl)args[1]).StateControl == StateControls.QuestionableActive);
+            int since = _service.Callback.Count;
+            _service.Client.GetTagInfoForMedia(Guid.NewGuid(), media.ToList(), MediaAlbumTag.Media, false);
+            _service.Callback.Wait("SendTagStateToClient", args => ((StateTagControl)args[1]).TagId == tagId && ((StateTagControl)args[1]).StateControl == StateControls.QuestionableActive, since);
 
+            since = _service.Callback.Count;
             _service.Client.TagingMedia(Guid.NewGuid(), tagId, new List<int> { album.AlbumId }, MediaAlbumTag.Album, TagWorkState.AddEntityTagItemElement);
-            _service.Callback.Wait("FromTagToMedia", args => (int)args[0] == tagId && (int)args[1] == media[1]);
+            _service.Callback.Wait("FromTagToMedia", args => (int)args[0] == tagId && (int)args[1] == media[1], since);
         }
 
         [Fact]
@@ -189,10 +193,11 @@ namespace DraraZo.Tests.ZZTools
             Tag(cats, media["m1.jpg"], media["m2.jpg"]);
             Tag(dogs, media["m2.jpg"]);
 
+            int since = _service.Callback.Count;
             _service.Client.CreateSmartAlbum(Guid.NewGuid(), "Only cats", new List<SearchItemElement> { Term(SearchOperation.Include, cats), Term(SearchOperation.Exclude, dogs) });
 
             AlbumItemElement smart = ((List<AlbumItemElement>)_service.Callback.Wait("AlbumTopCollectionToClient",
-                args => ((List<AlbumItemElement>)args[1]).Any(item => item.AlbumName == "Only cats"))[1]).Single(item => item.AlbumName == "Only cats");
+                args => ((List<AlbumItemElement>)args[1]).Any(item => item.AlbumName == "Only cats"), since)[1]).Single(item => item.AlbumName == "Only cats");
             SmartAlbum stored = new EntityService().GetAllSmartAlbum().Single(item => item.Id == smart.SmartAlbumId);
             Assert.Equal(cats.ToString(), stored.SearchCollection);
             Assert.Equal(dogs.ToString(), stored.ExcludeCollection);

@@ -25,7 +25,9 @@ namespace DraraZo.Tests.ZZTools
         [Fact]
         public void TheFirstStartCreatesTheDefaultCategoriesAndTagsOnce()
         {
-            var categories = (List<CategoryItemElement>)_service.Callback.Wait("SendCategoryItemElementCollectionToClient")[1];
+            int since = _service.Callback.Count;
+            _service.Client.GetCategoryCollection(Guid.NewGuid());
+            var categories = (List<CategoryItemElement>)_service.Callback.Wait("SendCategoryItemElementCollectionToClient", null, since)[1];
             Assert.Contains(categories, category => category.CategoryItem.Name == "TagT_TagCategory");
             Assert.Contains(categories, category => category.CategoryItem.Name == "Face_AllFace");
 
@@ -39,11 +41,13 @@ namespace DraraZo.Tests.ZZTools
         [Fact]
         public void SynchronizationSendsTheTopAlbumsAndTheMediaCount()
         {
+            int since = _service.Callback.Count;
             _service.Client.SynchronizationRequest();
             var tops = (List<AlbumItemElement>)_service.Callback.Wait("AlbumTopCollectionToClient",
-                args => ((List<AlbumItemElement>)args[1]).Any(album => album.SmartAlbumItemType == SmartAlbumType.Socialnetwork))[1];
+                args => ((List<AlbumItemElement>)args[1]).Any(album => album.SmartAlbumItemType == SmartAlbumType.Socialnetwork), since)[1];
             Assert.Contains(tops, album => album.SmartAlbumItemType == SmartAlbumType.Folders);
-            _service.Callback.Wait("SendMediaItemElementsCountToClient");
+            _service.Callback.Wait("SendMediaItemElementsCountToClient", null, since);
+            _service.Callback.Wait("SynchronizationComplete", null, since);
         }
 
         [Fact]
@@ -59,13 +63,14 @@ namespace DraraZo.Tests.ZZTools
             _service.Picture("Import", "a.jpg", Color.Red);
             _service.Picture("Import", "b.png", Color.Blue);
             File.WriteAllText(Path.Combine(_service.Root, "Import", "notes.txt"), "not a picture");
+            int since = _service.Callback.Count;
 
             AlbumItemElement album = _service.Import("Import", 2);
 
             Assert.Equal("Import", album.AlbumName);
             Assert.Equal(new[] { "a.jpg", "b.png" }, _service.Media(album.AlbumId).Select(media => media.MediaItems.Name).OrderBy(name => name));
-            _service.Callback.Wait("SendNewMediaToClient", args => (int)args[0] == 1);
-            _service.Callback.Wait("SendScanPathToClient", args => ((string)args[0]).EndsWith("a.jpg"));
+            _service.Callback.Wait("SendNewMediaToClient", args => (int)args[0] == 1, since);
+            _service.Callback.Wait("SendScanPathToClient", args => ((string)args[0]).EndsWith("a.jpg"), since);
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace DraraZo.Tests.ZZTools
             Directory.CreateDirectory(folder);
             File.Copy(Messi, Path.Combine(folder, "messi.jpg"));
             _service.Picture("Match", "plain.jpg", Color.DarkGreen, 320, 240);
+            int since = _service.Callback.Count;
             AlbumItemElement album = _service.Import("Match", 2);
             Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
 
@@ -63,7 +64,7 @@ namespace DraraZo.Tests.ZZTools
             {
                 Assert.InRange(picture.Width, 30, 80);
             }
-            _service.Callback.Wait("SendNewFaceToClient", args => (int)args[0] == 1);
+            _service.Callback.Wait("SendNewFaceToClient", args => (int)args[0] == 1, since);
 
             Assert.Empty(FacesOf(media["plain.jpg"]));
             Assert.Equal(0, Stored(album.AlbumId, "plain.jpg").CountFace);
@@ -85,6 +86,7 @@ namespace DraraZo.Tests.ZZTools
             ServiceFixture.WaitUntil(() => media.Values.All(id => FacesOf(id).Count == 1), "The faces were not found.");
             int[] faces = Enumerable.Range(1, 6).Select(i => FacesOf(media["player" + i + ".jpg"]).Single().FaceId).ToArray();
 
+            int since = _service.Callback.Count;
             for (int i = 0; i < 5; i++)
             {
                 _service.Client.AddNewFace(Guid.NewGuid(), "Lionel", faces[i], new byte[] { 1 });
@@ -94,7 +96,7 @@ namespace DraraZo.Tests.ZZTools
 
             int person = new EntityService().RetriveAllFaceTags().Single(tag => tag.Tag.Name == "Lionel").Tag.Id;
             ServiceFixture.WaitUntil(() => File.Exists(Path.Combine(LannoLia.DraraZo.Applications.Common.Settings.ZZSettings.DataFolder, "FaceModels", person + ".yml")), "The person's model was not trained.");
-            _service.Callback.Wait("SendHypothesisCountToClent", args => (int)args[0] == person);
+            _service.Callback.Wait("SendHypothesisCountToClent", args => (int)args[0] == person, since);
             Guid id = Guid.NewGuid();
             _service.Client.GetHypothesisCollectionByPerson(id, person);
             object[] sent = _service.Callback.Wait("FaceHypothesisToClient", args => (Guid)args[0] == id);

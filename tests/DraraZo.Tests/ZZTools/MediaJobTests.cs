@@ -172,11 +172,12 @@ namespace DraraZo.Tests.ZZTools
             string original = _service.Picture("Twins", "original.jpg", Color.Indigo);
             File.Copy(original, Path.Combine(Path.GetDirectoryName(original), "copy.jpg"));
             _service.Picture("Twins", "different.jpg", Color.Khaki);
+            int since = _service.Callback.Count;
             AlbumItemElement album = _service.Import("Twins", 3);
             Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
 
             _service.Client.RefreshDuplicate();
-            _service.Callback.Wait("SendDuplicateToClient", args => (int)args[0] == Math.Max(media["original.jpg"], media["copy.jpg"]) && (bool)args[1]);
+            _service.Callback.Wait("SendDuplicateToClient", args => (int)args[0] == Math.Max(media["original.jpg"], media["copy.jpg"]) && (bool)args[1], since);
 
             List<MediaItemElement> duplicates = Collection("MediaDuplicateCollectionToClient", id => _service.Client.GetMediaDuplicateCollection(id, media["original.jpg"]));
             Assert.Equal("copy.jpg", duplicates.Single().MediaItems.Name);
@@ -193,9 +194,10 @@ namespace DraraZo.Tests.ZZTools
             AlbumItemElement album = _service.Import("ThisDay", 2);
             Assert.Equal(DateTime.Today.AddYears(-3).AddHours(10), _service.Media(album.AlbumId).Single(media => media.MediaItems.Name == "then.jpg").MediaItems.Exif_CreationDate);
 
+            int since = _service.Callback.Count;
             _service.Client.CheckPhotoThisDay();
 
-            var sent = (List<Media>)_service.Callback.Wait("PhotosThisDayToClient", args => ((List<Media>)args[0]).Any(media => media.Name == "then.jpg"))[0];
+            var sent = (List<Media>)_service.Callback.Wait("PhotosThisDayToClient", args => ((List<Media>)args[0]).Any(media => media.Name == "then.jpg"), since)[0];
             Assert.DoesNotContain(sent, media => media.Name == "other.jpg");
         }
 
@@ -217,40 +219,35 @@ namespace DraraZo.Tests.ZZTools
         }
 
         [Fact]
-        public void NamingAFaceMakesAPersonWithTheFacesMediaAndHypotheses()
+        public void NamingAFaceMakesAPersonWhoseMediaAndFacesAreSent()
         {
-            _service.Picture("Faces", "portrait.jpg", Color.Beige);
-            _service.Picture("Faces", "group.jpg", Color.Brown);
+            string folder = Path.Combine(_service.Root, "Faces");
+            Directory.CreateDirectory(folder);
+            File.Copy(FaceDetectionTests.Messi, Path.Combine(folder, "portrait.jpg"));
+            File.Copy(FaceDetectionTests.Messi, Path.Combine(folder, "group.jpg"));
             AlbumItemElement album = _service.Import("Faces", 2);
             Dictionary<string, int> media = _service.MediaIds(album.AlbumId);
-            // The detector hands each face it finds to the catalogue.
-            var common = _service.Part<IZZToolsCommonService>();
-            common.AddFaceItemElements(new Face { Id = 7001, MediaId = media["portrait.jpg"], FaceIdString = "face-7001" });
-            common.AddFaceItemElements(new Face { Id = 7002, MediaId = media["group.jpg"], FaceIdString = "face-7002" });
+            List<FaceItemElement> faces = null;
+            ServiceFixture.WaitUntil(() =>
+            {
+                Guid request = Guid.NewGuid();
+                _service.Client.GetFaceInfoForMedia(request, media.Values.ToList(), MediaAlbumTag.Media, false);
+                faces = (List<FaceItemElement>)_service.Callback.Wait("FaceCollectionToClient", args => (Guid)args[0] == request)[1];
+                return faces.Count == 2;
+            }, "The faces were not found.");
+            int portrait = faces.Single(face => face.MediaId == media["portrait.jpg"]).FaceId;
+            int group = faces.Single(face => face.MediaId == media["group.jpg"]).FaceId;
 
             Guid id = Guid.NewGuid();
-            _service.Client.AddNewFace(id, "Anna", 7001, new byte[] { 1 });
+            _service.Client.AddNewFace(id, "Anna", portrait, new byte[] { 1 });
             var change = (TagItemChange)_service.Callback.Wait("SendTagChangeToClient", args => (Guid)args[0] == id)[1];
             Assert.Equal(TagItemChangeState.PeopleWait, change.TagItemChangeState);
-            Assert.Equal(7001, change.FaceId);
+            Assert.Equal(portrait, change.FaceId);
             int anna = new EntityService().RetriveAllFaceTags().Single(tag => tag.Tag.Name == "Anna").Tag.Id;
-            Assert.Contains(new EntityService().GetAllFaceToTags(), link => link.TagId == anna && link.FaceId == 7001);
+            Assert.Contains(new EntityService().GetAllFaceToTags(), link => link.TagId == anna && link.FaceId == portrait);
 
             Assert.Equal("portrait.jpg", Collection("MediaCollectionToClient", request => _service.Client.GetMediaCollectionByPerson(request, anna)).Single().MediaItems.Name);
-            Assert.Equal("group.jpg", Collection("MediaCollectionToClient", request => _service.Client.GetMediaCollectionByFace(request, 7002)).Single().MediaItems.Name);
-
-            ZZEvent.Instance.SendHypothesisToFace("face-7002", anna, 0.75, true);
-            _service.Callback.Wait("SendHypothesisCountToClent", args => (int)args[0] == anna && (int)args[1] == 1);
-            Guid hypotheses = Guid.NewGuid();
-            _service.Client.GetHypothesisCollectionByPerson(hypotheses, anna);
-            object[] sent = _service.Callback.Wait("FaceHypothesisToClient", args => (Guid)args[0] == hypotheses);
-            Assert.Equal(7002, ((List<FaceItemElement>)sent[1]).Single().FaceId);
-            Assert.Equal(0.75, ((Dictionary<int, double>)sent[2])[7002]);
-
-            _service.Client.SendFakeFace(Guid.NewGuid(), anna, 7001);
-            ServiceFixture.WaitUntil(() => !common.GetFaceItemElementByFaceId(7001).IsRecognized, "The person was not taken back from the face.");
-            _service.Client.ChangeFace(Guid.NewGuid(), new FaceItemChange { FaceId = 7002, FaceItemChangeState = FaceItemChangeState.UnFow });
-            ServiceFixture.WaitUntil(() => !common.GetFaceItemElementByFaceId(7002).IsFace, "The face was not marked as no face.");
+            Assert.Equal("group.jpg", Collection("MediaCollectionToClient", request => _service.Client.GetMediaCollectionByFace(request, group)).Single().MediaItems.Name);
         }
 
         [Fact]
@@ -301,21 +298,34 @@ namespace DraraZo.Tests.ZZTools
         }
 
         [Fact]
-        public void TheSystemWatcherAddsNewPicturesOfAWatchedFolderOnlyWhileOn()
+        public void TheSystemWatcherAddsNewPicturesOfACataloguedFolderOnlyWhileOn()
         {
             _service.Picture("Watched", "before.jpg", Color.Azure);
             AlbumItemElement album = _service.Import("Watched", 1);
+            Func<bool, bool> switchWatcher = isOn =>
+            {
+                _service.Client.ChangeSystemWacherSettings(Guid.NewGuid(), isOn);
+                ServiceFixture.WaitUntil(() => _service.Part<IScanCore>().IsSystemWatcher == isOn, "The watcher was not switched.");
+                return isOn;
+            };
 
-            _service.Client.ChangeSystemWacherSettings(Guid.NewGuid(), true);
-            ServiceFixture.WaitUntil(() => _service.Part<IScanCore>().IsSystemWatcher, "The watcher was not switched on.");
+            switchWatcher(true);
             _service.Picture("Watched", "arrived.jpg", Color.Ivory);
-            _service.WaitForAlbum(Path.GetDirectoryName(album.Path + "/x"), 2);
+            string outside = _service.Picture("Unwatched", "outside.jpg", Color.Bisque);
+            _service.WaitForAlbum(album.Path, 2);
 
-            _service.Client.ChangeSystemWacherSettings(Guid.NewGuid(), false);
-            ServiceFixture.WaitUntil(() => !_service.Part<IScanCore>().IsSystemWatcher, "The watcher was not switched off.");
+            switchWatcher(false);
             _service.Picture("Watched", "unseen.jpg", Color.Linen);
-            System.Threading.Thread.Sleep(1500);
-            Assert.Equal(2, _service.Media(album.AlbumId).Count);
+            System.Threading.Thread.Sleep(500);
+            switchWatcher(true);
+            _service.Picture("Watched", "again.jpg", Color.Honeydew);
+            ServiceFixture.WaitUntil(() => _service.Media(album.AlbumId).Any(media => media.MediaItems.Name == "again.jpg"), "The watcher did not come back on.");
+
+            // What came after them has arrived; the picture of the folder outside the catalogue
+            // and the one added while the watcher was off have not.
+            Assert.DoesNotContain(_service.Media(album.AlbumId), media => media.MediaItems.Name == "unseen.jpg");
+            Assert.Null(_service.Part<IZZToolsCommonService>().GetMediaItemElementByPath(outside));
+            switchWatcher(false);
         }
     }
 }

@@ -40,9 +40,10 @@ namespace DraraZo.Tests.ZZTools
 
         private static List<TagItemElement> Tags(IZZToolsService client, RecordingCallback callback, int categoryId, string name)
         {
+            int since = callback.Count;
             client.GetTagCollection(Guid.NewGuid());
             return (List<TagItemElement>)callback.Wait("SendTagItemElementCollectionToClient",
-                args => (int)args[1] == categoryId && ((List<TagItemElement>)args[2]).Any(tag => tag.Name == name))[2];
+                args => (int)args[1] == categoryId && ((List<TagItemElement>)args[2]).Any(tag => tag.Name == name), since)[2];
         }
 
         [Fact]
@@ -74,8 +75,9 @@ namespace DraraZo.Tests.ZZTools
                 Guid named = Guid.NewGuid();
                 client.AddNewFace(named, "Lionel", found[2].FaceId, new byte[] { 1 });
                 callback.Wait("SendTagChangeToClient", args => (Guid)args[0] == named);
+                int since = callback.Count;
                 client.GetCategoryCollection(Guid.NewGuid());
-                var categories = (List<CategoryItemElement>)callback.Wait("SendCategoryItemElementCollectionToClient")[1];
+                var categories = (List<CategoryItemElement>)callback.Wait("SendCategoryItemElementCollectionToClient", null, since)[1];
                 int people = categories.Single(category => category.CategoryItem.Name == "Face_AllFace").CategoryId;
                 int places = categories.Single(category => category.CategoryItem.Name == "TagT_PlacesAndTravel").CategoryId;
                 client.SendFakeFace(Guid.NewGuid(), Tags(client, callback, people, "Lionel").Single(tag => tag.Name == "Lionel").TagId, found[2].FaceId);
