@@ -3300,6 +3300,18 @@ namespace LannoLia.DraraZo.Presentation.Properties {
             }
         }
         
+        public static string existTag {
+            get {
+                return ResourceManager.GetString("existTag", resourceCulture);
+            }
+        }
+        
+        public static string somethingWrong {
+            get {
+                return ResourceManager.GetString("somethingWrong", resourceCulture);
+            }
+        }
+        
         public static string DraraZoTermsUseUri {
             get {
                 return ResourceManager.GetString("DraraZoTermsUseUri", resourceCulture);

@@ -798,7 +798,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public Dictionary<int, StateControls> TagStates { get; } = new Dictionary<int, StateControls>();
 
         /// <summary>
-        /// The service's word on the last change that went wrong ("existTag", "somethingWrong").
+        /// Says in the message box what went wrong.
+        /// </summary>
+        [Import(AllowDefault = true)]
+        public MessageBoxShellViewModel MessageBox { get; set; }
+
+        /// <summary>
+        /// The service's word on the last change that went wrong ("existTag", "somethingWrong"),
+        /// which names its text.
         /// </summary>
         public string Message
         {
@@ -859,6 +866,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (change.TagItemChangeState == TagItemChangeState.SomethingWrong)
             {
                 Message = change.Message;
+                MessageBox?.Show(change.Message, MessageBoxType.Error, null, ZZMessageBoxButton.OK);
                 RefreshTags();
                 return;
             }

@@ -150,10 +150,11 @@ namespace DraraZo.Tests.Client
             media.NotifySelectionChanged();
             ServiceFixture.WaitUntil(() => tags.TagStates.TryGetValue(picnic.TagId, out var state) && state == StateControls.СertainlyActive, "The tag state did not come back.");
 
+            tags.MessageBox = new MessageBoxShellViewModel(new View());
             tags.IsEditMode = true;
             picnic.Name = "Family";
             tags.RenameCommand.Execute(picnic);
-            ServiceFixture.WaitUntil(() => tags.Message == "existTag", "The refused rename was not reported.");
+            ServiceFixture.WaitUntil(() => tags.MessageBox.Message == "existTag", "The refused rename was not reported in the message box.");
             ServiceFixture.WaitUntil(() => tags.Categories.SelectMany(category => category.CategoryWithTag).Any(tag => tag.TagId == picnic.TagId && tag.Name == "Picnic"), "The refused name was not undone.");
         }
 
