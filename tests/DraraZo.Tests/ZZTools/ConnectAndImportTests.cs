@@ -25,6 +25,9 @@ namespace DraraZo.Tests.ZZTools
         [Fact]
         public void TheFirstStartCreatesTheDefaultCategoriesAndTagsOnce()
         {
+            // The start-up's seeding is run a second time once the catalogue has loaded: the
+            // saved task runs at the end of the load.
+            _service.WaitForAlbum(Path.GetDirectoryName(_service.SavedTaskPicture), 1);
             int since = _service.Callback.Count;
             _service.Client.GetCategoryCollection(Guid.NewGuid());
             var categories = (List<CategoryItemElement>)_service.Callback.Wait("SendCategoryItemElementCollectionToClient", null, since)[1];
