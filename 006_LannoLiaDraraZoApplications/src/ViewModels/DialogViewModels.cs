@@ -308,7 +308,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             if (_person == null && _face != null && !string.IsNullOrWhiteSpace(FirstName))
             {
-                ZZToolsClient.Instance.AddNewFace(Guid.NewGuid(), FirstName, _face.FaceId, _face.FaceItem?.PreviewImage ?? new byte[0]);
+                FacesViewModel.NameFace(_face, FirstName);
             }
             else if (_person?.TagItemItem != null)
             {

@@ -612,7 +612,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// <summary>
         /// Names the person on the face; the service makes the person if the name is new.
         /// </summary>
-        public void NameFace(FaceItemElement face, string name)
+        public static void NameFace(FaceItemElement face, string name)
         {
             ZZToolsClient.Instance.AddNewFace(Guid.NewGuid(), name, face.FaceId, face.FaceItem?.PreviewImage ?? new byte[0]);
         }

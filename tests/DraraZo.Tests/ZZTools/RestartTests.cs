@@ -16,21 +16,6 @@ namespace DraraZo.Tests.ZZTools
     /// </summary>
     public class RestartTests
     {
-        private static string Picture(string folder, string name, Color color)
-        {
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, name);
-            using (var bitmap = new Bitmap(64, 48))
-            {
-                using (Graphics graphics = Graphics.FromImage(bitmap))
-                {
-                    graphics.Clear(color);
-                }
-                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
-            }
-            return path;
-        }
-
         private static List<FaceItemElement> Faces(IZZToolsService client, RecordingCallback callback, List<int> mediaIds)
         {
             Guid id = Guid.NewGuid();
@@ -52,10 +37,10 @@ namespace DraraZo.Tests.ZZTools
             string root = Path.Combine(Path.GetTempPath(), "DraraZoRestart-" + Guid.NewGuid().ToString("N"));
             using (var service = new ServiceProcess(root))
             {
-                string kept = Path.GetDirectoryName(Picture(Path.Combine(root, "Kept"), "kept.jpg", Color.Olive));
-                string block = Path.GetDirectoryName(Picture(Path.Combine(root, "Block"), "block.jpg", Color.Navy));
-                string later = Path.GetDirectoryName(Picture(Path.Combine(root, "Later"), "later1.jpg", Color.Pink));
-                Picture(later, "later2.jpg", Color.Teal);
+                string kept = Path.GetDirectoryName(ServiceFixture.WritePicture(Path.Combine(root, "Kept"), "kept.jpg", Color.Olive));
+                string block = Path.GetDirectoryName(ServiceFixture.WritePicture(Path.Combine(root, "Block"), "block.jpg", Color.Navy));
+                string later = Path.GetDirectoryName(ServiceFixture.WritePicture(Path.Combine(root, "Later"), "later1.jpg", Color.Pink));
+                ServiceFixture.WritePicture(later, "later2.jpg", Color.Teal);
                 string faces = Path.Combine(root, "Faces");
                 Directory.CreateDirectory(faces);
                 for (int i = 0; i < 3; i++)
@@ -112,7 +97,7 @@ namespace DraraZo.Tests.ZZTools
                 client.ZZToolsScan(ScanState.UnPause, ImageSizeFilter.None, null);
                 ServiceProcess.Media(client, callback, later, 2);
 
-                Picture(kept, "arrived.jpg", Color.Plum);
+                ServiceFixture.WritePicture(kept, "arrived.jpg", Color.Plum);
                 ServiceProcess.Media(client, callback, kept, 2);
                 Assert.Equal(new[] { found[2].FaceId }, Faces(client, callback, faceMedia).Select(face => face.FaceId));
                 Assert.Contains(Tags(client, callback, places, "Ferry"), tag => tag.TagId == ferry);

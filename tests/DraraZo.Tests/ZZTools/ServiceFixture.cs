@@ -80,7 +80,14 @@ namespace DraraZo.Tests.ZZTools
         /// </summary>
         public string Picture(string folder, string name, Color color, int width = 64, int height = 48)
         {
-            string directory = Path.Combine(Root, folder);
+            return WritePicture(Path.Combine(Root, folder), name, color, width, height);
+        }
+
+        /// <summary>
+        /// Draws a small JPEG of one colour in the folder and gives its path.
+        /// </summary>
+        public static string WritePicture(string directory, string name, Color color, int width = 64, int height = 48)
+        {
             Directory.CreateDirectory(directory);
             string path = Path.Combine(directory, name);
             using (var bitmap = new Bitmap(width, height))
@@ -123,20 +130,24 @@ namespace DraraZo.Tests.ZZTools
 
         public AlbumItemElement WaitForAlbum(string directory, int pictures)
         {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (true)
+            return WaitForAlbum(Client, Callback, directory, pictures);
+        }
+
+        /// <summary>
+        /// Waits until the folder's album has that many visible media, and gives the album.
+        /// </summary>
+        public static AlbumItemElement WaitForAlbum(IZZToolsService client, RecordingCallback callback, string directory, int pictures)
+        {
+            AlbumItemElement album = null;
+            WaitUntil(() =>
             {
                 Guid id = Guid.NewGuid();
-                Client.GetAlbumCollection(id, SmartAlbumType.Folder);
-                var albums = (List<AlbumItemElement>)Callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == id)[1];
-                AlbumItemElement album = albums.FirstOrDefault(item => item.Path == directory);
-                if (album != null && Media(album.AlbumId).Count == pictures)
-                {
-                    return album;
-                }
-                Assert.True(DateTime.Now < end, "The pictures of " + directory + " did not reach the catalogue.");
-                System.Threading.Thread.Sleep(100);
-            }
+                client.GetAlbumCollection(id, SmartAlbumType.Folder);
+                var albums = (List<AlbumItemElement>)callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == id)[1];
+                album = albums.FirstOrDefault(item => item.Path == directory);
+                return album != null && Media(client, callback, album.AlbumId).Count == pictures;
+            }, "The pictures of " + directory + " did not reach the catalogue.");
+            return album;
         }
 
         /// <summary>
@@ -175,9 +186,14 @@ namespace DraraZo.Tests.ZZTools
         /// </summary>
         public List<MediaItemElement> Media(int albumId)
         {
+            return Media(Client, Callback, albumId);
+        }
+
+        public static List<MediaItemElement> Media(IZZToolsService client, RecordingCallback callback, int albumId)
+        {
             Guid id = Guid.NewGuid();
-            Client.GetMediaCollection(id, albumId);
-            return (List<MediaItemElement>)Callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == id)[1];
+            client.GetMediaCollection(id, albumId);
+            return (List<MediaItemElement>)callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == id)[1];
         }
 
         /// <summary>

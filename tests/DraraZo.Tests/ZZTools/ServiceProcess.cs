@@ -86,22 +86,8 @@ namespace DraraZo.Tests.ZZTools
         /// </summary>
         public static Dictionary<string, int> Media(IZZToolsService client, RecordingCallback callback, string folder, int count)
         {
-            var media = new Dictionary<string, int>();
-            ServiceFixture.WaitUntil(() =>
-            {
-                Guid albums = Guid.NewGuid();
-                client.GetAlbumCollection(albums, SmartAlbumType.Folder);
-                AlbumItemElement album = ((List<AlbumItemElement>)callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == albums)[1]).FirstOrDefault(item => item.Path == folder);
-                if (album == null)
-                {
-                    return false;
-                }
-                Guid medias = Guid.NewGuid();
-                client.GetMediaCollection(medias, album.AlbumId);
-                media = ((List<MediaItemElement>)callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == medias)[1]).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
-                return media.Count == count;
-            }, "The pictures of " + folder + " did not reach the catalogue.");
-            return media;
+            AlbumItemElement album = ServiceFixture.WaitForAlbum(client, callback, folder, count);
+            return ServiceFixture.Media(client, callback, album.AlbumId).ToDictionary(item => item.MediaItems.Name, item => item.MediaId);
         }
 
         public void Dispose()
