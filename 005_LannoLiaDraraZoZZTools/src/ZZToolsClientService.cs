@@ -436,8 +436,8 @@ namespace LannoLia.DraraZo.ZZTools
         }
 
         /// <summary>
-        /// IsStartSyncData makes the full load start only once. Later calls only re-send zero
-        /// new-media and zero new-face counts.
+        /// IsStartSyncData makes the full load start once, until ApplicationOff empties the
+        /// catalogue. Later calls only re-send zero new-media and zero new-face counts.
         /// </summary>
         public void ApplicationOn()
         {
@@ -492,6 +492,8 @@ namespace LannoLia.DraraZo.ZZTools
             _zzToolsCommonService.AlbumTopItemElements.Clear();
             _zzToolsCommonService.AlbumItemElements.Clear();
             _zzToolsCommonService.MediasItemElements.Clear();
+            // The next client that comes on loads the catalogue again.
+            _zzToolsCommonService.IsStartSyncData = false;
 
             // Finalization is suppressed for the entity service, then a full collection is forced
             // before the method returns.

@@ -65,14 +65,14 @@ namespace LannoLia.DraraZo.Presentation.Views
             {
                 ZZToolsClient.Instance.ZZToolsScan (
                     ScanState.RunningSingleFile,
-                    Settings.Default.ImageSizeFilter,
+                    ImageSizeFilter.MOBILE_PHONE,
                     imageFiles);
             }
             if (imageDirectories.Count != 0)
             {
                 ZZToolsClient.Instance.ZZToolsScan (
                     ScanState.RunningMultipleFile,
-                    Settings.Default.ImageSizeFilter,
+                    ImageSizeFilter.MOBILE_PHONE,
                     imageDirectories);
             }
         }

@@ -267,6 +267,14 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             LoadThumbnails(BarMedias, first, last, false);
         }
 
+        /// <summary>
+        /// The bar shows the duplicates of the media asked about.
+        /// </summary>
+        public void ShowDuplicates(IEnumerable<MediaItemElement> mediaItemElements)
+        {
+            BarMedias.ReplaceWith(mediaItemElements.Select(element => this.NewItem(element, BigPreview)));
+        }
+
         public void ShowFaces(IEnumerable<FaceItemElement> faces)
         {
             Faces.ReplaceWith(faces);
@@ -554,20 +562,27 @@ namespace LannoLia.DraraZo.Applications.ViewModels
     }
 
     /// <summary>
-    /// Exports the selected media of the media list: copies their files into the target folder,
+    /// Exports the selected media of the page shown: copies their files into the target folder,
     /// or, with IsZip, packs them into DraraZo.zip there.
     /// </summary>
     [Export]
     public class MediaExportViewModel : ViewModel<IMediaExportView>
     {
-        private readonly MediaListViewModel _mediaList;
+        private readonly MainViewModel _main;
         private int _progress;
 
         [ImportingConstructor]
-        public MediaExportViewModel(IMediaExportView view, MediaListViewModel mediaList) : base(view)
+        public MediaExportViewModel(IMediaExportView view, MainViewModel main) : base(view)
         {
-            _mediaList = mediaList;
-            ExportCommand = new DelegateCommand(() => Export(_mediaList.SelectedMedias.Select(media => media.MediaItemElement.MediaItems.Path).ToList(), TargetFolder));
+            _main = main;
+            ExportCommand = new DelegateCommand(() =>
+            {
+                IMediaPage page = _main.ShownPage;
+                if (page != null)
+                {
+                    Export(page.SelectedMedias.Select(media => media.MediaItemElement.MediaItems.Path).ToList(), TargetFolder);
+                }
+            });
         }
 
         public ICommand ExportCommand { get; }

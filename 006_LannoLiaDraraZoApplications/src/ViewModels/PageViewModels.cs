@@ -169,7 +169,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// <summary>
         /// The page shown, when it lists media.
         /// </summary>
-        private IMediaPage ShownPage
+        public IMediaPage ShownPage
         {
             get
             {
@@ -291,6 +291,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public IProgressMessageDialogView ProgressDialog { get; set; }
 
         private bool _isProgressShown;
+        private IDialogView _dialogUnderProgress;
 
         public ObservableCollection<Domain.Media> PhotosThisDay { get; } = new ObservableCollection<Domain.Media>();
 
@@ -309,9 +310,15 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 if (close)
                 {
                     ProgressDialog.Hide();
+                    // The dialog the change was started from, such as the duplicates, comes back.
+                    if (_dialogUnderProgress != null)
+                    {
+                        Shell.ShowDialog(_dialogUnderProgress);
+                    }
                 }
                 else
                 {
+                    _dialogUnderProgress = Shell != null && !((System.Windows.UIElement)Shell.MainView).IsEnabled ? Shell.Dialog : null;
                     ProgressDialog.DataContext = this;
                     Shell?.ShowDialog(ProgressDialog);
                 }
@@ -880,7 +887,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 {
                     tag.Name = change.TagItem.Name;
                 }
-                RaisePropertyChanged(nameof(Categories));
+                RaiseTagsChanged();
             }
         }
 
@@ -935,12 +942,20 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (category != null)
             {
                 category.CategoryWithTag = tags;
-                RaisePropertyChanged(nameof(Categories));
-                RaisePropertyChanged(nameof(TagCategories));
-                RaisePropertyChanged(nameof(FaceCategories));
-                RaisePropertyChanged(nameof(PlaceCategories));
-                RaisePropertyChanged(nameof(TagNames));
+                RaiseTagsChanged();
             }
+        }
+
+        /// <summary>
+        /// The trees and the names show the tags anew.
+        /// </summary>
+        private void RaiseTagsChanged()
+        {
+            RaisePropertyChanged("Categories");
+            RaisePropertyChanged("TagCategories");
+            RaisePropertyChanged("FaceCategories");
+            RaisePropertyChanged("PlaceCategories");
+            RaisePropertyChanged("TagNames");
         }
 
         /// <summary>

@@ -84,6 +84,30 @@ namespace DraraZo.Tests.Client
         }
 
         [Fact]
+        public void AClientStartedAfterAnotherHasExitedGetsTheWholeCatalogueAgain()
+        {
+            string picture = _service.Picture("ClientAgain", "again.jpg", Color.Plum);
+            ServiceFixture.ExifTool("-overwrite_original", "-CreateDate=" + DateTime.Today.AddYears(-1).ToString("yyyy:MM:dd") + " 09:00:00", picture);
+            ShowPictures(new List<string> { picture });
+            using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
+            {
+                container.GetExportedValue<ApplicationController>().Shutdown();
+            }
+
+            ZZToolsClient.Instance = ServiceFixture.Connect(() => new ZZToolsClient(_service.Address), client => client.InitializeChannel());
+            using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
+            {
+                container.GetExportedValue<ApplicationController>().Run();
+
+                MainViewModel main = container.GetExportedValue<MainViewModel>();
+                AlbumsListViewModel albums = container.GetExportedValue<AlbumsListViewModel>();
+                ServiceFixture.WaitUntil(() => main.PhotosThisDay.Any(media => media.Name == "again.jpg"), "The second client did not get the photos of this day.");
+                ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The second client did not get the top albums.");
+                ZZToolsClient.Instance.Close();
+            }
+        }
+
+        [Fact]
         public void DroppedFilesAreImportedAndTheirAlbumShowsThem()
         {
             string dropped = _service.Picture("Dropped", "dropped.jpg", Color.Crimson);
@@ -245,6 +269,7 @@ namespace DraraZo.Tests.Client
             ServiceFixture.WaitUntil(() => secret.Medias.Any(item => item.MediaId == first), "The private page did not get the media.");
             ServiceFixture.WaitUntil(() => achievements.Achievement == "Achievements_PrivatePhotos_percent", "The achievement was not reached.");
             Assert.InRange(achievements.Percent, 1, 100);
+            achievements.CloseCommand.Execute(null);
             secret.Medias.Single(item => item.MediaId == first).IsSelected = true;
             secret.PrivateCommand.Execute("False");
             Assert.DoesNotContain(secret.Medias, item => item.MediaId == first);
@@ -288,6 +313,9 @@ namespace DraraZo.Tests.Client
 
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(shown).MediaItems.Exif_OrientationOfCamera == 90, "The media of the page shown was not rotated.");
             Assert.Null(common.GetMediaItemElementByMediaId(hidden).MediaItems.Exif_OrientationOfCamera);
+            var export = new MediaExportViewModel(new View(), main) { TargetFolder = Path.Combine(_service.Root, "ClientToolbarExport") };
+            export.ExportCommand.Execute(null);
+            Assert.Equal(new[] { media.Medias[1].Name }, Directory.GetFiles(export.TargetFolder).Select(Path.GetFileName));
             Assert.Equal(common.GetMediaItemElementByMediaId(shown).MediaPath, main.SlideShow.CurrentPicture);
             slideView.Close();
             main.SlideShowCommand.Execute(null);
@@ -514,18 +542,26 @@ namespace DraraZo.Tests.Client
             ServiceFixture.WaitUntil(() => common.GetMediaItemElementByMediaId(media.Medias[0].MediaId).MediaDuplicates.Count == 1, "The duplicate was not found.");
             MediaItemViewModel copy = media.Medias.Single(item => common.GetMediaItemElementByMediaId(item.MediaId).MediaItems.IsDuplicate);
             MediaItemViewModel original = media.Medias.Single(item => item != copy);
-            var duplicates = new MediaDuplicateViewModel(new View());
+            var mainPage = new View();
+            var main = new MainViewModel(mainPage, null, null, null, null, null, null, null, null, null, null, null) { ProgressDialog = new View() };
+            main.Shell = new ShellViewModel(new View(), mainPage, new View());
+            var duplicates = new MediaDuplicateViewModel(new View()) { Shell = main.Shell };
             media.Duplicates = duplicates;
             _client.Callback.MediaDuplicates = duplicates;
+            _client.Callback.Main = main;
             copy.IsSelected = true;
 
             media.DuplicatesCommand.Execute(null);
             ServiceFixture.WaitUntil(() => duplicates.Medias.Count == 2, "The duplicates did not come.");
             Assert.Equal(new[] { copy.MediaId, original.MediaId }, duplicates.Medias.Select(item => item.MediaId));
+            Assert.Equal(new[] { original.MediaId }, media.BarMedias.Select(item => item.MediaId));
             duplicates.Medias[1].IsSelected = true;
             duplicates.DeleteCommand.Execute(null);
 
             ServiceFixture.WaitUntil(() => duplicates.Medias.Count == 1 && media.Medias.Count == 1, "The copy deleted did not leave the dialog and the list.");
+            ServiceFixture.WaitUntil(() => main.DeleteState == string.Empty, "The delete did not end.");
+            Assert.Same(duplicates.View, main.Shell.Dialog);
+            Assert.False(mainPage.IsEnabled);
             Assert.True(common.GetMediaItemElementByMediaId(original.MediaId).IsDelete);
             ServiceFixture.WaitUntil(() => !copy.IsDuplicate && !common.GetMediaItemElementByMediaId(copy.MediaId).MediaItems.IsDuplicate, "The media kept is still a duplicate.");
         }

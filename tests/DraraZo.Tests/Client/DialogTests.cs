@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using LannoLia.DraraZo.Applications.Common.ItemElement;
+using LannoLia.DraraZo.Applications.Common.ZZTools;
 using LannoLia.DraraZo.Applications.ViewModels;
 using Xunit;
 
@@ -35,6 +37,21 @@ namespace DraraZo.Tests.Client
             Assert.True(activation.IsRefused);
             activation.CloseCommand.Execute(null);
             Assert.True(mainPage.IsEnabled);
+        }
+
+        [Fact]
+        public void ThePrivateShareIsOfAllTheMediaPrivateOnesIncluded()
+        {
+            LannoLia.DraraZo.Applications.Properties.Settings.Default.Achievements = string.Empty;
+            var achievements = new AchievementViewModel(new View());
+            var callback = new ZZToolsCallback { Main = new MainViewModel(new View(), null, null, null, null, null, null, null, null, null, null, null), Achievements = achievements };
+
+            callback.SendMediaItemElementsCountToClient(1, 0);
+            // The share needs only how many media are private; no private page is shown here.
+            callback.MediaPriavteCollectionToClient(Guid.NewGuid(), new List<MediaItemElement> { null });
+
+            Assert.Equal("Achievements_PrivatePhotos_percent", achievements.Achievement);
+            Assert.Equal(50, achievements.Percent);
         }
 
         [Fact]

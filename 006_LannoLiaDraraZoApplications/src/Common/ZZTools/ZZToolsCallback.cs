@@ -75,6 +75,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             if (MediaDuplicates != null && MediaDuplicates.RequestId == idTransaction)
             {
                 MediaDuplicates.ShowDuplicates(mediaItemElements);
+                if (MediaList != null)
+                {
+                    MediaList.ShowDuplicates(mediaItemElements);
+                }
             }
         }
 
@@ -86,7 +90,11 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
             MediaPrivate?.ShowMedias(mediaItemElements);
-            Achievements?.Shared("Achievements_PrivatePhotos_percent", mediaItemElements.Count, Main?.MediaCount ?? 0);
+            // The media count leaves the private media out; the share is of all the media.
+            if (Achievements != null && Main != null)
+            {
+                Achievements.Shared("Achievements_PrivatePhotos_percent", mediaItemElements.Count, Main.MediaCount + mediaItemElements.Count);
+            }
         }
 
         public void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
