@@ -40,10 +40,20 @@ internal unsafe struct SVR_Q {
     public double* QD;
 }
 
-[StructLayout(LayoutKind.Sequential, Size=20), NativeCppClass]
-internal struct Cache {
-    [StructLayout(LayoutKind.Sequential, Size=16), NativeCppClass]
-    internal struct head_t {
+// Sized for the pointers that InitCache writes: a head is four pointers' worth.
+[StructLayout(LayoutKind.Sequential), NativeCppClass]
+internal unsafe struct Cache {
+    public int l;
+    public int size;
+    public head_t* head;
+    public head_t lru_head;
+
+    [StructLayout(LayoutKind.Sequential), NativeCppClass]
+    internal unsafe struct head_t {
+        public head_t* prev;
+        public head_t* next;
+        public void* data;
+        public int len;
     }
 }
 

@@ -15,11 +15,14 @@ namespace WixWPF
     /// <summary>
     /// Creates the window that the UI assembly (appSetting BootstrapperUI) names with
     /// StartupWindowAttribute, hands each engine event to it, runs Detect and quits the engine when
-    /// the window closes.
+    /// the window closes; a window closed while an apply runs still gets the engine's events, and
+    /// the engine quits when the apply completes.
     /// </summary>
     public class WPFBootstrapper : BootstrapperApplication
     {
         private BaseBAWindow _window;
+        private bool _isApplying;
+        private bool _isClosed;
 
         protected override void Run()
         {
@@ -29,8 +32,14 @@ namespace WixWPF
             _window.Bootstrapper = this;
             _window.Closed += (sender, e) =>
             {
-                Engine.Quit(0);
-                _window.Dispatcher.InvokeShutdown();
+                _isClosed = true;
+                // During an apply the window's cancel reaches the engine at its next progress
+                // callback, and the engine quits when the apply completes.
+                if (!_isApplying)
+                {
+                    Engine.Quit(0);
+                    _window.Dispatcher.InvokeShutdown();
+                }
             };
 
             Hand<StartupEventArgs>(h => Startup += h, a => _window.OnStartup(a));
@@ -47,7 +56,11 @@ namespace WixWPF
             Hand<PlanPackageBeginEventArgs>(h => PlanPackageBegin += h, a => _window.OnPlanPackageBegin(a));
             Hand<PlanPackageCompleteEventArgs>(h => PlanPackageComplete += h, a => _window.OnPlanPackageComplete(a));
             Hand<PlanCompleteEventArgs>(h => PlanComplete += h, a => _window.OnPlanComplete(a));
-            Hand<ApplyBeginEventArgs>(h => ApplyBegin += h, a => _window.OnApplyBegin(a));
+            Hand<ApplyBeginEventArgs>(h => ApplyBegin += h, a =>
+            {
+                _isApplying = true;
+                _window.OnApplyBegin(a);
+            });
             Hand<ElevateEventArgs>(h => Elevate += h, a => _window.OnElevate(a));
             Hand<CacheAcquireBeginEventArgs>(h => CacheAcquireBegin += h, a => _window.OnCacheAcquireBegin(a));
             Hand<ResolveSourceEventArgs>(h => ResolveSource += h, a => _window.OnResolveSource(a));
@@ -56,7 +69,16 @@ namespace WixWPF
             Hand<ExecuteMsiMessageEventArgs>(h => ExecuteMsiMessage += h, a => _window.OnExecuteMsiMessage(a));
             Hand<ExecuteProgressEventArgs>(h => ExecuteProgress += h, a => _window.OnExecuteProgress(a));
             Hand<ExecuteCompleteEventArgs>(h => ExecuteComplete += h, a => _window.OnExecuteComplete(a));
-            Hand<ApplyCompleteEventArgs>(h => ApplyComplete += h, a => _window.OnApplyComplete(a), QuitOnApplyComplete);
+            Hand<ApplyCompleteEventArgs>(h => ApplyComplete += h, a =>
+            {
+                _isApplying = false;
+                _window.OnApplyComplete(a);
+                // A closed window no longer keeps the engine.
+                if (_isClosed)
+                {
+                    a.Cancel = false;
+                }
+            }, QuitOnApplyComplete);
 
             _window.Show();
             Engine.Detect();

@@ -80,7 +80,7 @@ namespace DraraZo.Tests
         [Fact]
         public void AKernelCacheKeepsItsHeadsAndItsListInWholePointersAndFreesThem()
         {
-            byte* cache = stackalloc byte[8 + 4 * sizeof(void*)];
+            byte* cache = (byte*)Module1.malloc((uint)sizeof(Cache));
             Module1.InitCache((Cache*)cache, 10, 4000);
             Assert.Equal(10, *(int*)cache);
             Assert.Equal(1000 - 10 * sizeof(void*), *(int*)(cache + 4));
@@ -95,6 +95,7 @@ namespace DraraZo.Tests
             *(byte**)(list + sizeof(void*)) = head;
 
             Module1.DestroyCache((Cache*)cache);
+            Module1.free(cache);
         }
 
         [Fact]

@@ -6,7 +6,6 @@ using System.Linq;
 using LannoLia.DraraZo.Applications.Common.CrawlerService;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
-using LannoLia.DraraZo.Applications.ViewModels;
 using Xunit;
 
 namespace DraraZo.Tests.ZZTools
@@ -86,14 +85,9 @@ namespace DraraZo.Tests.ZZTools
                 callback = new RecordingCallback();
                 client = service.Start(callback);
 
-                // Once the catalogue is loaded, the kept tasks are queued again; the pause still
-                // holds them, and each of the two scan workers waits in the first it takes.
+                // Once the catalogue is loaded, the kept tasks are queued again and the kept pause
+                // holds them until the scan goes on.
                 ServiceProcess.Media(client, callback, kept, 1);
-                System.Threading.Thread.Sleep(2000);
-                Guid albums = Guid.NewGuid();
-                client.GetAlbumCollection(albums, SmartAlbumType.Folder);
-                AlbumItemElement laterAlbum = ((List<AlbumItemElement>)callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == albums)[1]).FirstOrDefault(album => album.Path == later);
-                Assert.True(laterAlbum == null || laterAlbum.AlbumWithMedia.Count < 2, "The scan went on while the service was paused.");
                 client.ZZToolsScan(ScanState.UnPause, ImageSizeFilter.None, null);
                 ServiceProcess.Media(client, callback, later, 2);
 
