@@ -32,8 +32,14 @@ namespace LannoLia.DraraZo.Presentation
 
         protected override void OnExit(ExitEventArgs e)
         {
-            _controller?.Shutdown();
-            _container?.Dispose();
+            if (_controller != null)
+            {
+                _controller.Shutdown();
+            }
+            if (_container != null)
+            {
+                _container.Dispose();
+            }
             base.OnExit(e);
         }
     }
