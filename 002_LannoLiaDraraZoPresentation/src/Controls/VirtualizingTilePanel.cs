@@ -66,9 +66,12 @@ namespace LannoLia.DraraZo.Presentation.Controls
             _viewport = new Size(double.IsInfinity(availableSize.Width) ? TileWidth : availableSize.Width,
                 double.IsInfinity(availableSize.Height) ? TileHeight : availableSize.Height);
             ItemsControl owner = ItemsControl.GetItemsOwner(this);
-            int count = owner?.Items.Count ?? 0;
+            int count = owner != null ? owner.Items.Count : 0;
             _extent = new Size(_viewport.Width, Math.Ceiling((double)count / Columns) * TileHeight);
-            ScrollOwner?.InvalidateScrollInfo();
+            if (ScrollOwner != null)
+            {
+                ScrollOwner.InvalidateScrollInfo();
+            }
 
             int first = (int)(_offset.Y / TileHeight) * Columns;
             int last = Math.Min(count - 1, (int)Math.Ceiling((_offset.Y + _viewport.Height) / TileHeight) * Columns - 1);
@@ -81,7 +84,8 @@ namespace LannoLia.DraraZo.Presentation.Controls
                 {
                     for (int i = first; i <= last; i++, childIndex++)
                     {
-                        var child = (UIElement)generator.GenerateNext(out bool isNew);
+                        bool isNew;
+                        var child = (UIElement)generator.GenerateNext(out isNew);
                         if (isNew)
                         {
                             if (childIndex >= InternalChildren.Count)
@@ -144,7 +148,10 @@ namespace LannoLia.DraraZo.Presentation.Controls
             offset = Math.Max(0, Math.Min(offset, _extent.Height - _viewport.Height));
             _offset.Y = offset;
             _transform.Y = -offset;
-            ScrollOwner?.InvalidateScrollInfo();
+            if (ScrollOwner != null)
+            {
+                ScrollOwner.InvalidateScrollInfo();
+            }
             InvalidateMeasure();
         }
 
