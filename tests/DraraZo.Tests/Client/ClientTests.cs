@@ -267,7 +267,7 @@ namespace DraraZo.Tests.Client
             _client.Callback.MediaPrivate = secret;
             main.ShowPage("Private");
             ServiceFixture.WaitUntil(() => secret.Medias.Any(item => item.MediaId == first), "The private page did not get the media.");
-            ServiceFixture.WaitUntil(() => achievements.Achievement == "Achievements_PrivatePhotos_percent", "The achievement was not reached.");
+            ServiceFixture.WaitUntil(() => achievements.Achievement == "Achievements_PrivatePhotos_percent" && ((View)achievements.View).IsShown, "The achievement was not shown.");
             Assert.InRange(achievements.Percent, 1, 100);
             achievements.CloseCommand.Execute(null);
             secret.Medias.Single(item => item.MediaId == first).IsSelected = true;

@@ -77,7 +77,7 @@ namespace DraraZo.Tests.ZZTools
                 client.ZZToolsScan(ScanState.PartialScan, ImageSizeFilter.All, new List<string> { block });
                 ServiceProcess.Media(client, callback, block, 1);
                 client.ZZToolsScan(ScanState.PartialScan, ImageSizeFilter.All, new List<string> { later });
-                ServiceFixture.WaitUntil(() => File.ReadAllText(Path.Combine(service.DataFolder, "MediaTasks.xml")).Contains("later2.jpg"), "The folder scan's tasks were not kept.");
+                ServiceFixture.WaitUntil(() => new[] { "later1.jpg", "later2.jpg" }.All(File.ReadAllText(Path.Combine(service.DataFolder, "MediaTasks.xml")).Contains), "The folder scan's tasks were not kept.");
                 ServiceFixture.WaitUntil(() => File.ReadAllLines(Path.Combine(service.DataFolder, "ZZSettings.txt")).Intersect(new[] { "3=True", "11=HardPause", "12=True" }).Count() == 3,
                     "The watcher, the load profile and the pause were not kept.");
                 service.Kill();
