@@ -103,7 +103,10 @@ namespace LannoLia.DraraZo.Presentation.Views
 
         private void MediaListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ViewModel?.NotifySelectionChanged();
+            if (ViewModel != null)
+            {
+                ViewModel.NotifySelectionChanged();
+            }
         }
 
         private void HandleMediaScrollChanged(object sender, ScrollChangedEventArgs e)
