@@ -446,6 +446,12 @@ namespace LannoLia.DraraZo.ZZTools
             {
                 _zzToolsCommonService.IsStartSyncData = true;
                 RefreshAlbumAndMediaCollection();
+                // The client's next calls come in order after this one: they are answered once the
+                // albums and media are in memory.
+                while (!addMedia)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
             }
             _notificationZzToolsCallback.SendNewMediaToClient(0);
             _notificationZzToolsCallback.SendNewFaceToClient(0);
