@@ -86,25 +86,35 @@ namespace DraraZo.Tests.Client
         [Fact]
         public void AClientStartedAfterAnotherHasExitedGetsTheWholeCatalogueAgain()
         {
-            string picture = _service.Picture("ClientAgain", "again.jpg", Color.Plum);
-            ServiceFixture.ExifTool("-overwrite_original", "-CreateDate=" + DateTime.Today.AddYears(-1).ToString("yyyy:MM:dd") + " 09:00:00", picture);
-            ShowPictures(new List<string> { picture });
-            using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
+            // The reload runs on a service of its own, so that its work does not hold up the others' tests.
+            string root = Path.Combine(Path.GetTempPath(), "DraraZoAgain-" + Guid.NewGuid().ToString("N"));
+            using (var service = new ServiceProcess(root))
             {
-                container.GetExportedValue<ApplicationController>().Shutdown();
-            }
+                string picture = ServiceFixture.WritePicture(Path.Combine(root, "Again"), "again.jpg", Color.Plum);
+                ServiceFixture.ExifTool("-overwrite_original", "-CreateDate=" + DateTime.Today.AddYears(-1).ToString("yyyy:MM:dd") + " 09:00:00", picture);
+                var callback = new RecordingCallback();
+                IZZToolsService scanner = service.Start(callback);
+                scanner.ZZToolsScan(ScanState.PartialScan, ImageSizeFilter.All, new List<string> { Path.GetDirectoryName(picture) });
+                ServiceProcess.Media(scanner, callback, Path.GetDirectoryName(picture), 1);
+                ZZToolsClient.Instance = ServiceFixture.Connect(() => new ZZToolsClient(service.Address), client => client.InitializeChannel());
+                using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
+                {
+                    container.GetExportedValue<ApplicationController>().Shutdown();
+                }
 
-            ZZToolsClient.Instance = ServiceFixture.Connect(() => new ZZToolsClient(_service.Address), client => client.InitializeChannel());
-            using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
-            {
-                container.GetExportedValue<ApplicationController>().Run();
+                ZZToolsClient.Instance = ServiceFixture.Connect(() => new ZZToolsClient(service.Address), client => client.InitializeChannel());
+                using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationController).Assembly), new ViewExports()))
+                {
+                    container.GetExportedValue<ApplicationController>().Run();
 
-                MainViewModel main = container.GetExportedValue<MainViewModel>();
-                AlbumsListViewModel albums = container.GetExportedValue<AlbumsListViewModel>();
-                ServiceFixture.WaitUntil(() => main.PhotosThisDay.Any(media => media.Name == "again.jpg"), "The second client did not get the photos of this day.");
-                ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The second client did not get the top albums.");
-                ZZToolsClient.Instance.Close();
+                    MainViewModel main = container.GetExportedValue<MainViewModel>();
+                    AlbumsListViewModel albums = container.GetExportedValue<AlbumsListViewModel>();
+                    ServiceFixture.WaitUntil(() => main.PhotosThisDay.Any(media => media.Name == "again.jpg"), "The second client did not get the photos of this day.");
+                    ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The second client did not get the top albums.");
+                    ZZToolsClient.Instance.Close();
+                }
             }
+            Directory.Delete(root, true);
         }
 
         [Fact]
