@@ -42,7 +42,10 @@ public partial class SearchView : ISearchView
     /// </summary>
     private void SearchAutoCompleteBoxInTag_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        this.ViewModel?.AddTerm(this.SearchAutoCompleteBoxInTag.SelectedItem as string);
+        if (this.ViewModel != null)
+        {
+            this.ViewModel.AddTerm(this.SearchAutoCompleteBoxInTag.SelectedItem as string);
+        }
     }
 
     /// <summary>
