@@ -37,8 +37,9 @@ namespace LannoLia.DraraZo.Presentation.Views
       {
          using(var dialog=new System.Windows.Forms.FolderBrowserDialog())
          {
-            if(dialog.ShowDialog()==System.Windows.Forms.DialogResult.OK)
-               (DataContext as Applications.ViewModels.StartWizardViewModel)?.Scan(Applications.Common.CrawlerService.ScanState.PartialScan,new System.Collections.Generic.List<string>{dialog.SelectedPath});
+            var viewModel=DataContext as Applications.ViewModels.StartWizardViewModel;
+            if(dialog.ShowDialog()==System.Windows.Forms.DialogResult.OK&&viewModel!=null)
+               viewModel.Scan(Applications.Common.CrawlerService.ScanState.PartialScan,new System.Collections.Generic.List<string>{dialog.SelectedPath});
          }
       }
 
