@@ -65,7 +65,11 @@ namespace LannoLia.DraraZo.ZZTools
 
         private static string Haarcascades
         {
-            get { return ConfigurationManager.AppSettings["Haarcascades"] ?? "/usr/share/opencv4/haarcascades"; }
+            get
+            {
+                string folder = ConfigurationManager.AppSettings["Haarcascades"];
+                return folder != null ? folder : "/usr/share/opencv4/haarcascades";
+            }
         }
 
         private static string ModelFolder
@@ -234,11 +238,13 @@ namespace LannoLia.DraraZo.ZZTools
                     using (LBPHFaceRecognizer recognizer = LBPHFaceRecognizer.Create())
                     {
                         recognizer.Read(model);
-                        foreach (FaceItemElement face in faces.Where(face => face.FaceItem?.PreviewImage != null))
+                        foreach (FaceItemElement face in faces.Where(face => face.FaceItem != null && face.FaceItem.PreviewImage != null))
                         {
                             using (Mat picture = Gray(face.FaceItem.PreviewImage))
                             {
-                                recognizer.Predict(picture, out int label, out double distance);
+                                int label;
+                                double distance;
+                                recognizer.Predict(picture, out label, out distance);
                                 double probability = 1 - distance / 100;
                                 if (probability >= MinimumProbability)
                                 {
