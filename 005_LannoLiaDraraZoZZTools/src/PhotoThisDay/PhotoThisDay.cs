@@ -40,7 +40,7 @@ namespace LannoLia.DraraZo.ZZTools.PhotoThisDay
                     .Select(media => media.MediaItems)
                     .Where(media =>
                     {
-                        DateTime taken = media.Exif_CreationDate ?? media.CreationDate;
+                        DateTime taken = media.Exif_CreationDate.HasValue ? media.Exif_CreationDate.Value : media.CreationDate;
                         return taken.Month == today.Month && taken.Day == today.Day && taken.Year < today.Year;
                     })
                     .ToList());
