@@ -17,9 +17,10 @@ namespace LannoLia.DraraZo.ZZTools
     {
         public static void Main(string[] args)
         {
+            string address = ConfigurationManager.AppSettings["ServiceAddress"];
+            address = address != null ? address : "net.tcp://localhost:8733/ZZTools";
             using (CompositionContainer container = CreateContainer())
-            using (ServiceHost host = CreateHost(container.GetExportedValue<IZZToolsService>(),
-                       ConfigurationManager.AppSettings["ServiceAddress"] ?? "net.tcp://localhost:8733/ZZTools"))
+            using (ServiceHost host = CreateHost(container.GetExportedValue<IZZToolsService>(), address))
             {
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (sender, e) =>
