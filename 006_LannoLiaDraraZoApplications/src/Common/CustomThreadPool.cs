@@ -83,7 +83,10 @@ namespace LannoLia.DraraZo.Applications.Common
                 }
                 try
                 {
-                    item.Item2?.Invoke(status);
+                    if (item.Item2 != null)
+                    {
+                        item.Item2(status);
+                    }
                 }
                 catch (Exception ex)
                 {
