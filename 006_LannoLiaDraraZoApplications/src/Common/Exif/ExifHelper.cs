@@ -47,7 +47,11 @@ namespace LannoLia.DraraZo.Applications.Common.Exif
 
         private static string ExifTool
         {
-            get { return ConfigurationManager.AppSettings["ExifTool"] ?? "exiftool"; }
+            get
+            {
+                string command = ConfigurationManager.AppSettings["ExifTool"];
+                return command != null ? command : "exiftool";
+            }
         }
 
         /// <summary>
