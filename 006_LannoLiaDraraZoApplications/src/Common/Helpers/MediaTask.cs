@@ -15,7 +15,7 @@ namespace LannoLia.DraraZo.Applications.Common.Helpers
         public FileInfo FileInfo
         {
             get { return FilePath == null ? null : new FileInfo(FilePath); }
-            set { FilePath = value?.FullName; }
+            set { FilePath = value == null ? null : value.FullName; }
         }
 
         [DataMember]
