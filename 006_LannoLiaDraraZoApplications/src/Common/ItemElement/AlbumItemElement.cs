@@ -118,7 +118,7 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
 
         private static IEnumerable<SearchItemElement> SearchTerms(string tagIds, SearchOperation searchOperation)
         {
-            return (tagIds ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+            return (tagIds != null ? tagIds : string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(tagId => new SearchItemElement
                 {
                     SearchItemOperation = searchOperation,
