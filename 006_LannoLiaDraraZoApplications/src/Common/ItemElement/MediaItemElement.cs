@@ -98,7 +98,10 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
         public void CheckDuplicate(bool isDuplicate)
         {
             MediaItems.IsDuplicate = isDuplicate;
-            ZZEvent.Instance.NotificationZzToolsCallback?.SendDuplicateToClient(MediaId, isDuplicate);
+            if (ZZEvent.Instance.NotificationZzToolsCallback != null)
+            {
+                ZZEvent.Instance.NotificationZzToolsCallback.SendDuplicateToClient(MediaId, isDuplicate);
+            }
         }
 
         /// <summary>
@@ -108,7 +111,10 @@ namespace LannoLia.DraraZo.Applications.Common.ItemElement
         public void DeleteMediaItems(bool isLoading, IEntityService entityService = null)
         {
             MediaItems.IsDeleted = true;
-            entityService?.UpdateMedia(MediaItems);
+            if (entityService != null)
+            {
+                entityService.UpdateMedia(MediaItems);
+            }
         }
 
         public void DeleteMediaItemsFromPC(bool isLoading, IEntityService entityService)
