@@ -26,7 +26,8 @@ namespace LannoLia.DraraZo.Applications.Common.Settings
                 foreach (string line in File.ReadAllLines(_file))
                 {
                     int separator = line.IndexOf('=');
-                    if (separator > 0 && int.TryParse(line.Substring(0, separator), out int key))
+                    int key;
+                    if (separator > 0 && int.TryParse(line.Substring(0, separator), out key))
                     {
                         _values[key] = line.Substring(separator + 1);
                     }
@@ -49,8 +50,13 @@ namespace LannoLia.DraraZo.Applications.Common.Settings
             get
             {
                 string documents = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
-                return _dataFolder ?? (_dataFolder = ConfigurationManager.AppSettings["DataFolder"] ??
-                    Path.Combine(documents == string.Empty ? Environment.GetFolderPath(Environment.SpecialFolder.Personal) : documents, "DraraZoData"));
+                if (_dataFolder == null)
+                {
+                    string folder = ConfigurationManager.AppSettings["DataFolder"];
+                    _dataFolder = folder != null ? folder
+                        : Path.Combine(documents == string.Empty ? Environment.GetFolderPath(Environment.SpecialFolder.Personal) : documents, "DraraZoData");
+                }
+                return _dataFolder;
             }
             set { _dataFolder = value; }
         }
@@ -62,7 +68,8 @@ namespace LannoLia.DraraZo.Applications.Common.Settings
         {
             lock (_values)
             {
-                return _values.TryGetValue(key, out string value) ? value : string.Empty;
+                string value;
+                return _values.TryGetValue(key, out value) ? value : string.Empty;
             }
         }
 
