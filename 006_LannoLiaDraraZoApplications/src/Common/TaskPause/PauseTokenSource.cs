@@ -22,7 +22,11 @@ namespace LannoLia.DraraZo.Applications.Common.TaskPause
                 }
                 else
                 {
-                    Interlocked.Exchange(ref _paused, null)?.TrySetResult(true);
+                    TaskCompletionSource<bool> paused = Interlocked.Exchange(ref _paused, null);
+                    if (paused != null)
+                    {
+                        paused.TrySetResult(true);
+                    }
                 }
             }
         }
@@ -34,7 +38,8 @@ namespace LannoLia.DraraZo.Applications.Common.TaskPause
 
         internal Task WaitWhilePausedAsync()
         {
-            return _paused?.Task ?? Task.FromResult(true);
+            TaskCompletionSource<bool> paused = _paused;
+            return paused != null ? paused.Task : Task.FromResult(true);
         }
     }
 
