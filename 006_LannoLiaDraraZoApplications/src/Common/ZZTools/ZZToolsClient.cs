@@ -31,7 +31,14 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         /// </summary>
         public static ZZToolsClient Instance
         {
-            get { return _instance ?? (_instance = new ZZToolsClient(Properties.Settings.Default.ServiceAddress)); }
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new ZZToolsClient(Properties.Settings.Default.ServiceAddress);
+                }
+                return _instance;
+            }
             internal set { _instance = value; }
         }
 
@@ -58,7 +65,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
                 {
                     if (_channel == null || ((ICommunicationObject)_channel).State != CommunicationState.Opened && ((ICommunicationObject)_channel).State != CommunicationState.Created)
                     {
-                        _factory?.Abort();
+                        if (_factory != null)
+                        {
+                            _factory.Abort();
+                        }
                         _factory = new DuplexChannelFactory<IZZToolsService>(new InstanceContext(Callback), Binding(), _address);
                         _channel = _factory.CreateChannel();
                         _channel.InitializeChannel();
@@ -72,7 +82,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         {
             lock (_lock)
             {
-                _factory?.Abort();
+                if (_factory != null)
+                {
+                    _factory.Abort();
+                }
                 _channel = null;
             }
         }
