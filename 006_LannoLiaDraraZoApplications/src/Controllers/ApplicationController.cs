@@ -82,7 +82,10 @@ namespace LannoLia.DraraZo.Applications.Controllers
             catch (Exception ex)
             {
                 EventLogs.WriteLog(ex, ELS.NetServices);
-                _main.InitializationDialog?.Close();
+                if (_main.InitializationDialog != null)
+                {
+                    _main.InitializationDialog.Close();
+                }
             }
         }
 
