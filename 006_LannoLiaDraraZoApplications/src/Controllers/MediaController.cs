@@ -11,7 +11,11 @@ namespace LannoLia.DraraZo.Applications.Controllers
 
         public static void RefreshScrollView()
         {
-            NeedToRefreshScrollView?.Invoke();
+            NeedToResetScrollViewDelegate handler = NeedToRefreshScrollView;
+            if (handler != null)
+            {
+                handler();
+            }
         }
     }
 }
