@@ -326,7 +326,8 @@ namespace LannoLia.DraraZo.Applications.Services
             using (SqliteConnection connection = Open())
             using (SqliteCommand command = Command(connection, "SELECT Value FROM ApplicationData WHERE Key = @p0", key))
             {
-                return command.ExecuteScalar() as string ?? string.Empty;
+                string value = command.ExecuteScalar() as string;
+                return value != null ? value : string.Empty;
             }
         }
 
@@ -442,7 +443,11 @@ namespace LannoLia.DraraZo.Applications.Services
         {
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(property =>
             {
-                Type valueType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                Type valueType = Nullable.GetUnderlyingType(property.PropertyType);
+                if (valueType == null)
+                {
+                    valueType = property.PropertyType;
+                }
                 return property.CanRead && property.CanWrite &&
                        (valueType.IsPrimitive || valueType == typeof(string) || valueType == typeof(DateTime) || valueType == typeof(byte[]));
             });
@@ -459,7 +464,11 @@ namespace LannoLia.DraraZo.Applications.Services
 
         private static object FromDb(object value, Type type)
         {
-            Type valueType = Nullable.GetUnderlyingType(type) ?? type;
+            Type valueType = Nullable.GetUnderlyingType(type);
+            if (valueType == null)
+            {
+                valueType = type;
+            }
             if (valueType == typeof(DateTime))
             {
                 return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
