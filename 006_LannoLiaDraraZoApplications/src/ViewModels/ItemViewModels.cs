@@ -111,7 +111,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 AlbumItemElement.AlbumWithMedia[media.Key] = media.Value;
             }
-            RaisePropertyChanged(nameof(Thumbnail));
+            RaisePropertyChanged("Thumbnail");
         }
 
         public SmartAlbumType SmartAlbumType
@@ -121,7 +121,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public bool IsSmartAlbum
         {
-            get { return AlbumItemElement.AlbumItem?.IsSmartAlbum ?? AlbumItemElement.SmartAlbumId != 0; }
+            get { return AlbumItemElement.AlbumItem != null ? AlbumItemElement.AlbumItem.IsSmartAlbum : AlbumItemElement.SmartAlbumId != 0; }
         }
 
         public Album Album
@@ -138,7 +138,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             get
             {
                 Dictionary<int, string> medias = AlbumItemElement.AlbumWithMedia;
-                return _thumbnail ?? (medias.TryGetValue(Album?.PreviewId ?? 0, out string cover) ? cover : medias.Values.FirstOrDefault());
+                if (_thumbnail != null)
+                {
+                    return _thumbnail;
+                }
+                string cover;
+                return medias.TryGetValue(Album != null ? Album.PreviewId : 0, out cover) ? cover : medias.Values.FirstOrDefault();
             }
             set { SetProperty(ref _thumbnail, value); }
         }
