@@ -30,7 +30,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             var mainPage = (System.Windows.UIElement)MainView;
             Dialog = dialog;
-            RaisePropertyChanged(nameof(Dialog));
+            RaisePropertyChanged("Dialog");
             dialog.SetParent(mainPage);
             mainPage.IsEnabled = false;
             dialog.ShowDialog();
@@ -48,7 +48,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             var mainPage = (System.Windows.UIElement)MainView;
             _wasEnabled = mainPage.IsEnabled;
             MessageView = message;
-            RaisePropertyChanged(nameof(MessageView));
+            RaisePropertyChanged("MessageView");
             message.SetParent(mainPage);
             mainPage.IsEnabled = false;
             message.ShowDialog();
@@ -59,10 +59,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void CloseMessage()
         {
-            MessageView?.Close();
+            if (MessageView != null)
+            {
+                MessageView.Close();
+            }
             ((System.Windows.UIElement)MainView).IsEnabled = _wasEnabled;
             MessageView = null;
-            RaisePropertyChanged(nameof(MessageView));
+            RaisePropertyChanged("MessageView");
         }
 
         public void Show()
