@@ -44,30 +44,45 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SynchronizationComplete()
         {
-            Main?.Synchronized();
+            if (Main != null)
+            {
+                Main.Synchronized();
+            }
         }
 
         public void AlbumTopCollectionToClient(Guid idTransaction, List<AlbumItemElement> albumItemElements)
         {
-            AlbumsList?.ShowTopAlbums(albumItemElements);
+            if (AlbumsList != null)
+            {
+                AlbumsList.ShowTopAlbums(albumItemElements);
+            }
         }
 
         public void AlbumCollectionToClient(Guid idTransaction, List<AlbumItemElement> albumItemElements)
         {
-            if (Timeline?.ShowAlbums(idTransaction, albumItemElements) != true)
+            if (Timeline == null || !Timeline.ShowAlbums(idTransaction, albumItemElements))
             {
-                AlbumsList?.ShowAlbums(albumItemElements);
+                if (AlbumsList != null)
+                {
+                    AlbumsList.ShowAlbums(albumItemElements);
+                }
             }
         }
 
         public void MediaCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            if (Timeline?.AddMedias(idTransaction, mediaItemElements) == true)
+            if (Timeline != null && Timeline.AddMedias(idTransaction, mediaItemElements))
             {
                 return;
             }
-            MediaList?.ShowMedias(mediaItemElements);
-            Main?.ShowPage("Media");
+            if (MediaList != null)
+            {
+                MediaList.ShowMedias(mediaItemElements);
+            }
+            if (Main != null)
+            {
+                Main.ShowPage("Media");
+            }
         }
 
         public void MediaDuplicateCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
@@ -84,12 +99,18 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void FaceHypothesisToClient(Guid idTransaction, List<FaceItemElement> faceItemElements, Dictionary<int, double> faceItemHypothesis)
         {
-            Faces?.ShowHypotheses(idTransaction, faceItemElements, faceItemHypothesis);
+            if (Faces != null)
+            {
+                Faces.ShowHypotheses(idTransaction, faceItemElements, faceItemHypothesis);
+            }
         }
 
         public void MediaPriavteCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            MediaPrivate?.ShowMedias(mediaItemElements);
+            if (MediaPrivate != null)
+            {
+                MediaPrivate.ShowMedias(mediaItemElements);
+            }
             // The media count leaves the private media out; the share is of all the media.
             if (Achievements != null && Main != null)
             {
@@ -99,18 +120,30 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void MediaFavoritesCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            MediaFavorites?.ShowMedias(mediaItemElements);
+            if (MediaFavorites != null)
+            {
+                MediaFavorites.ShowMedias(mediaItemElements);
+            }
         }
 
         public void MediaGeoCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            MediaMap?.ShowMedias(mediaItemElements);
+            if (MediaMap != null)
+            {
+                MediaMap.ShowMedias(mediaItemElements);
+            }
         }
 
         public void MediaSearchCollectionToClient(Guid idTransaction, List<MediaItemElement> mediaItemElements)
         {
-            SearchMediaList?.ShowMedias(mediaItemElements);
-            Main?.ShowPage("SearchList");
+            if (SearchMediaList != null)
+            {
+                SearchMediaList.ShowMedias(mediaItemElements);
+            }
+            if (Main != null)
+            {
+                Main.ShowPage("SearchList");
+            }
         }
 
         public void SendMediaChangeToClient(Guid idTransaction, MediaItemChange mediaItemChange)
@@ -127,7 +160,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SyncMediasToAlbumToClient(int albumId, CountState isDoState, Dictionary<int, string> mediasCollection)
         {
-            AlbumsList?.AddMediasToAlbum(albumId, mediasCollection);
+            if (AlbumsList != null)
+            {
+                AlbumsList.AddMediasToAlbum(albumId, mediasCollection);
+            }
         }
 
         public void SyncMediasCountInAlbumToClient(AlbumItemElement albumItemElement, SmartAlbumType smartAlbumType, CountState isAttend)
@@ -136,7 +172,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendAlbumChangeToClient(AlbumItemChange albumItemChange)
         {
-            AlbumsList?.ShowAlbumPreview(albumItemChange);
+            if (AlbumsList != null)
+            {
+                AlbumsList.ShowAlbumPreview(albumItemChange);
+            }
         }
 
         public void SyncChangeAlbumCollectionToClient(AlbumItemElement albumItemElement, SmartAlbumType smartAlbumType, CountState isAttend)
@@ -149,7 +188,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             {
                 Main.MediaCount = mediaCount;
             }
-            Achievements?.MediaCount(mediaCount);
+            if (Achievements != null)
+            {
+                Achievements.MediaCount(mediaCount);
+            }
         }
 
         public void SendScanPathToClient(string scanPath)
@@ -175,7 +217,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             {
                 Main.IsScanning = state;
             }
-            Achievements?.ScanState(state);
+            if (Achievements != null)
+            {
+                Achievements.ScanState(state);
+            }
         }
 
         public void SendSocialNetworkCurentFindFileAndFindFileCountToClient(SocialNetwork socialNetwork, int curentFile, int findFileCount)
@@ -184,36 +229,60 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendSocialNetworkScanCompleteToClient(SocialNetwork socialNetwork)
         {
-            MediaImport?.SocialNetworkScanComplete(socialNetwork);
+            if (MediaImport != null)
+            {
+                MediaImport.SocialNetworkScanComplete(socialNetwork);
+            }
         }
 
         public void SendSocialNetworkStateToClient(SocialNetwork socialNetwork, bool isImporting)
         {
-            MediaImport?.ShowSocialNetworkState(socialNetwork, isImporting);
+            if (MediaImport != null)
+            {
+                MediaImport.ShowSocialNetworkState(socialNetwork, isImporting);
+            }
         }
 
         public void SendCategoryItemElementCollectionToClient(Guid idTransaction, List<CategoryItemElement> categoryItemElements)
         {
-            Tags?.ShowCategories(categoryItemElements);
+            if (Tags != null)
+            {
+                Tags.ShowCategories(categoryItemElements);
+            }
         }
 
         public void SendTagItemElementCollectionToClient(Guid idTransaction, int categoryId, List<TagItemElement> tagItemElements)
         {
-            Tags?.ShowTags(categoryId, tagItemElements);
-            Achievements?.Shared("Achievements_PhotoTags_percent", Tags?.TaggedMediaCount ?? 0, Main?.MediaCount ?? 0);
+            if (Tags != null)
+            {
+                Tags.ShowTags(categoryId, tagItemElements);
+            }
+            if (Achievements != null)
+            {
+                Achievements.Shared("Achievements_PhotoTags_percent", Tags != null ? Tags.TaggedMediaCount : 0, Main != null ? Main.MediaCount : 0);
+            }
         }
 
         public void SendTagStateToClient(Guid idTransaction, StateTagControl stateTagControl)
         {
-            Tags?.ShowTagState(stateTagControl);
+            if (Tags != null)
+            {
+                Tags.ShowTagState(stateTagControl);
+            }
         }
 
         public void SendTagChangeToClient(Guid idTransaction, TagItemChange tagItemChange)
         {
-            Tags?.TagChanged(tagItemChange);
+            if (Tags != null)
+            {
+                Tags.TagChanged(tagItemChange);
+            }
             if (tagItemChange.TagItemChangeState == TagItemChangeState.PeopleWait)
             {
-                Faces?.FaceNamed(tagItemChange.FaceId);
+                if (Faces != null)
+                {
+                    Faces.FaceNamed(tagItemChange.FaceId);
+                }
             }
         }
 
@@ -229,7 +298,10 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
         {
             if (MediaList != null && MediaList.SelectedMediaIds.Contains(mediaId))
             {
-                Tags?.RefreshTagStates();
+                if (Tags != null)
+                {
+                    Tags.RefreshTagStates();
+                }
             }
         }
 
@@ -241,14 +313,23 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             }
             else
             {
-                MediaList?.ShowFaces(faceItemElements);
+                if (MediaList != null)
+                {
+                    MediaList.ShowFaces(faceItemElements);
+                }
             }
         }
 
         public void SendTagForTaggingCuentMediaToClient(Guid idTransaction, int tagId)
         {
-            Tags?.TagSelectedMedia(tagId, true);
-            Tags?.RefreshTags();
+            if (Tags != null)
+            {
+                Tags.TagSelectedMedia(tagId, true);
+            }
+            if (Tags != null)
+            {
+                Tags.RefreshTags();
+            }
         }
 
         /// <summary>
@@ -278,20 +359,47 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             if (mediaIds != null)
             {
                 List<int> done = mediaIds.Take(countMediaCurent).ToList();
-                MediaList?.RemoveMedias(done);
-                SearchMediaList?.RemoveMedias(done);
-                MediaPrivate?.RemoveMedias(done);
-                MediaFavorites?.RemoveMedias(done);
-                MediaMap?.RemoveMedias(done);
-                Timeline?.RemoveMedias(done);
-                MediaDuplicates?.RemoveMedias(done);
+                if (MediaList != null)
+                {
+                    MediaList.RemoveMedias(done);
+                }
+                if (SearchMediaList != null)
+                {
+                    SearchMediaList.RemoveMedias(done);
+                }
+                if (MediaPrivate != null)
+                {
+                    MediaPrivate.RemoveMedias(done);
+                }
+                if (MediaFavorites != null)
+                {
+                    MediaFavorites.RemoveMedias(done);
+                }
+                if (MediaMap != null)
+                {
+                    MediaMap.RemoveMedias(done);
+                }
+                if (Timeline != null)
+                {
+                    Timeline.RemoveMedias(done);
+                }
+                if (MediaDuplicates != null)
+                {
+                    MediaDuplicates.RemoveMedias(done);
+                }
             }
-            Main?.ShowDeleteState(countMedia, countMediaCurent, close);
+            if (Main != null)
+            {
+                Main.ShowDeleteState(countMedia, countMediaCurent, close);
+            }
         }
 
         public void SendNewMediaToClient(int count)
         {
-            Main?.StartWizard?.MediaFound(count);
+            if (Main != null && Main.StartWizard != null)
+            {
+                Main.StartWizard.MediaFound(count);
+            }
         }
 
         public void SendNewFaceToClient(int count)
@@ -300,17 +408,26 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
 
         public void SendHypothesisCountToClent(int tagId, int hypothesisCount)
         {
-            Faces?.RefreshHypotheses(tagId);
+            if (Faces != null)
+            {
+                Faces.RefreshHypotheses(tagId);
+            }
         }
 
         public void SendDuplicateToClient(int mediaId, bool isDuplicate)
         {
-            MediaList?.Medias.Where(media => media.MediaId == mediaId).ToList().ForEach(media => media.IsDuplicate = isDuplicate);
+            if (MediaList != null)
+            {
+                MediaList.Medias.Where(media => media.MediaId == mediaId).ToList().ForEach(media => media.IsDuplicate = isDuplicate);
+            }
         }
 
         public void PhotosThisDayToClient(List<Media> PhotosThisDayToClient)
         {
-            Main?.ShowPhotosThisDay(PhotosThisDayToClient);
+            if (Main != null)
+            {
+                Main.ShowPhotosThisDay(PhotosThisDayToClient);
+            }
         }
 
         public void SendSocialNetworkMessageTransferStateToClient(SocialNetwork socialNetwork, PostToSN status)
