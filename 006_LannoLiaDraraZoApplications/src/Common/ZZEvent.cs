@@ -73,17 +73,29 @@ namespace LannoLia.DraraZo.Applications.Common
 
         public void AddSomeTag(string name, TagTypeState tagTypeState)
         {
-            AddSomeTag_Event?.Invoke(this, new AddSomeTag_EventArgs { Name = name, TagTypeState = tagTypeState });
+            EventHandler<AddSomeTag_EventArgs> handler = AddSomeTag_Event;
+            if (handler != null)
+            {
+                handler(this, new AddSomeTag_EventArgs { Name = name, TagTypeState = tagTypeState });
+            }
         }
 
         public void RefreshMediapersonCollection(Guid idTransaction, int tagId)
         {
-            RefreshMediapersonCollection_Event?.Invoke(this, new RefreshMediapersonCollection_EventArgs { IdTransaction = idTransaction, TagId = tagId });
+            EventHandler<RefreshMediapersonCollection_EventArgs> handler = RefreshMediapersonCollection_Event;
+            if (handler != null)
+            {
+                handler(this, new RefreshMediapersonCollection_EventArgs { IdTransaction = idTransaction, TagId = tagId });
+            }
         }
 
         public void SendToRecognizeMedia(string path, int mediaId)
         {
-            SendToRecognizeMedia_Event?.Invoke(this, new SendToRecognizeMedia_EventArgs { MediaPath = path, MediaId = mediaId });
+            EventHandler<SendToRecognizeMedia_EventArgs> handler = SendToRecognizeMedia_Event;
+            if (handler != null)
+            {
+                handler(this, new SendToRecognizeMedia_EventArgs { MediaPath = path, MediaId = mediaId });
+            }
         }
 
         /// <summary>
@@ -101,7 +113,10 @@ namespace LannoLia.DraraZo.Applications.Common
         public void FromTagToMedia(int tagId, int mediaId, TagWorkState tagWorkState)
         {
             LinkTagToMedia(tagId, mediaId, tagWorkState == TagWorkState.AddEntityTagItemElement);
-            NotificationZzToolsCallback?.FromTagToMedia(tagId, mediaId, tagWorkState);
+            if (NotificationZzToolsCallback != null)
+            {
+                NotificationZzToolsCallback.FromTagToMedia(tagId, mediaId, tagWorkState);
+            }
         }
 
         public void FromTagToFace(int faceId, int tagId)
@@ -117,8 +132,10 @@ namespace LannoLia.DraraZo.Applications.Common
         {
             lock (_lock)
             {
-                _faces.TryGetValue(faceId, out FaceItemElement face);
-                _tags.TryGetValue(tagId, out TagItemElement tag);
+                FaceItemElement face;
+                _faces.TryGetValue(faceId, out face);
+                TagItemElement tag;
+                _tags.TryGetValue(tagId, out tag);
                 if (face != null && (isLink || face.PersonId == tagId))
                 {
                     face.PersonId = isLink ? tagId : 0;
@@ -142,7 +159,8 @@ namespace LannoLia.DraraZo.Applications.Common
             lock (_lock)
             {
                 Change(tagItemElement.TagWithCategory, categoryId, isLink);
-                if (_categories.TryGetValue(categoryId, out CategoryItemElement category))
+                CategoryItemElement category;
+                if (_categories.TryGetValue(categoryId, out category))
                 {
                     Change(category.CategoryWithTag, tagItemElement, isLink);
                 }
@@ -159,7 +177,8 @@ namespace LannoLia.DraraZo.Applications.Common
             lock (_lock)
             {
                 FaceItemElement face = _faces.Values.FirstOrDefault(item => item.FaceIdString == faceIdString);
-                if (face == null || !_tags.TryGetValue(tagId, out TagItemElement tag))
+                TagItemElement tag;
+                if (face == null || !_tags.TryGetValue(tagId, out tag))
                 {
                     return;
                 }
@@ -172,18 +191,27 @@ namespace LannoLia.DraraZo.Applications.Common
             }
             if (isSend)
             {
-                NotificationZzToolsCallback?.SendHypothesisCountToClent(tagId, count);
+                if (NotificationZzToolsCallback != null)
+                {
+                    NotificationZzToolsCallback.SendHypothesisCountToClent(tagId, count);
+                }
             }
         }
 
         public void SendTagItemElementCollection(Guid idTransaction, int categoryId, List<TagItemElement> tagItemElements)
         {
-            NotificationZzToolsCallback?.SendTagItemElementCollectionToClient(idTransaction, categoryId, tagItemElements);
+            if (NotificationZzToolsCallback != null)
+            {
+                NotificationZzToolsCallback.SendTagItemElementCollectionToClient(idTransaction, categoryId, tagItemElements);
+            }
         }
 
         public void SendTagState(Guid idTransaction, StateTagControl stateTagControl)
         {
-            NotificationZzToolsCallback?.SendTagStateToClient(idTransaction, stateTagControl);
+            if (NotificationZzToolsCallback != null)
+            {
+                NotificationZzToolsCallback.SendTagStateToClient(idTransaction, stateTagControl);
+            }
         }
 
         /// <summary>
@@ -193,7 +221,8 @@ namespace LannoLia.DraraZo.Applications.Common
         {
             lock (_lock)
             {
-                if (_albums.TryGetValue(albumId, out AlbumItemElement album))
+                AlbumItemElement album;
+                if (_albums.TryGetValue(albumId, out album))
                 {
                     lock (album.AlbumWithMedia)
                     {
@@ -202,7 +231,8 @@ namespace LannoLia.DraraZo.Applications.Common
                             album.AlbumWithMedia[media.Key] = media.Value;
                         }
                     }
-                    if (album.SmartAlbumItemType == SmartAlbumType.Folder && _topAlbums.TryGetValue(SmartAlbumType.Folders, out AlbumItemElement folders))
+                    AlbumItemElement folders;
+                    if (album.SmartAlbumItemType == SmartAlbumType.Folder && _topAlbums.TryGetValue(SmartAlbumType.Folders, out folders))
                     {
                         lock (folders.AlbumWithAlbumIdAndPath)
                         {
@@ -211,7 +241,10 @@ namespace LannoLia.DraraZo.Applications.Common
                     }
                 }
             }
-            NotificationZzToolsCallback?.SyncMediasToAlbumToClient(albumId, countState, medias);
+            if (NotificationZzToolsCallback != null)
+            {
+                NotificationZzToolsCallback.SyncMediasToAlbumToClient(albumId, countState, medias);
+            }
         }
 
         /// <summary>
@@ -230,13 +263,17 @@ namespace LannoLia.DraraZo.Applications.Common
             }
             media.MediaItems.Exif_GeolocationCoordinates_Lantitude = latitude;
             media.MediaItems.Exif_GeolocationCoordinates_Longitude = longitude;
-            WriteGeoToMediaByPath_Event?.Invoke(this, new WriteGeoToMediaByPath_EventArgs
+            EventHandler<WriteGeoToMediaByPath_EventArgs> handler = WriteGeoToMediaByPath_Event;
+            if (handler != null)
             {
-                MediaId = mediaId,
-                MediaPath = media.MediaPath,
-                Latitude = latitude,
-                Longitude = longitude
-            });
+                handler(this, new WriteGeoToMediaByPath_EventArgs
+                {
+                    MediaId = mediaId,
+                    MediaPath = media.MediaPath,
+                    Latitude = latitude,
+                    Longitude = longitude
+                });
+            }
         }
 
         internal void Register(MediaItemElement media)
@@ -256,7 +293,8 @@ namespace LannoLia.DraraZo.Applications.Common
             lock (_lock)
             {
                 _faces[face.FaceId] = face;
-                if (_medias.TryGetValue(face.MediaId, out MediaItemElement media))
+                MediaItemElement media;
+                if (_medias.TryGetValue(face.MediaId, out media))
                 {
                     Change(media.MediaWithFaces, face.FaceId, true);
                 }
@@ -315,7 +353,8 @@ namespace LannoLia.DraraZo.Applications.Common
         {
             lock (_lock)
             {
-                if (_albums.TryGetValue(album.AlbumId, out AlbumItemElement known) && known == album)
+                AlbumItemElement known;
+                if (_albums.TryGetValue(album.AlbumId, out known) && known == album)
                 {
                     _albums.Remove(album.AlbumId);
                 }
@@ -330,11 +369,13 @@ namespace LannoLia.DraraZo.Applications.Common
         {
             lock (_lock)
             {
-                if (_tags.TryGetValue(tagId, out TagItemElement tag))
+                TagItemElement tag;
+                if (_tags.TryGetValue(tagId, out tag))
                 {
                     Change(tag.TagWithMedia, mediaId, isLink);
                 }
-                if (_medias.TryGetValue(mediaId, out MediaItemElement media))
+                MediaItemElement media;
+                if (_medias.TryGetValue(mediaId, out media))
                 {
                     Change(media.MediaWithTags, tagId, isLink);
                     lock (media.MediaWithTags)
