@@ -67,7 +67,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             Found = 0;
             IsStarted = true;
-            MediaImport?.Scan(scanState, paths);
+            if (MediaImport != null)
+            {
+                MediaImport.Scan(scanState, paths);
+            }
         }
 
         public void MediaFound(int count)
@@ -121,9 +124,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             Properties.Settings.Default.Save();
             Achievement = achievement;
             Percent = percent;
-            RaisePropertyChanged(nameof(Achievement));
-            RaisePropertyChanged(nameof(Percent));
-            Shell?.ShowDialog(ViewCore);
+            RaisePropertyChanged("Achievement");
+            RaisePropertyChanged("Percent");
+            if (Shell != null)
+            {
+                Shell.ShowDialog(ViewCore);
+            }
         }
 
         public void MediaCount(int count)
@@ -200,7 +206,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             _media = media;
             Medias.Clear();
             Ask();
-            Shell?.ShowDialog(ViewCore);
+            if (Shell != null)
+            {
+                Shell.ShowDialog(ViewCore);
+            }
         }
 
         public void ShowDuplicates(IEnumerable<MediaItemElement> duplicates)
@@ -289,16 +298,19 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         private void Open(TagItemElement person)
         {
             _person = person;
-            Domain.Tag tag = person?.TagItemItem;
-            FirstName = tag?.FirstName ?? person?.Name;
-            Email = tag?.Email;
+            Domain.Tag tag = person != null ? person.TagItemItem : null;
+            FirstName = tag != null && tag.FirstName != null ? tag.FirstName : person != null ? person.Name : null;
+            Email = tag != null ? tag.Email : null;
             PersonBirdthDay = tag == null || tag.PersonBirdthDay == default(DateTime) ? (DateTime?)null : tag.PersonBirdthDay;
-            Description = tag?.Description;
-            foreach (string property in new[] { nameof(FirstName), nameof(Email), nameof(PersonBirdthDay), nameof(Description), nameof(IsNewPerson) })
+            Description = tag != null ? tag.Description : null;
+            foreach (string property in new[] { "FirstName", "Email", "PersonBirdthDay", "Description", "IsNewPerson" })
             {
                 RaisePropertyChanged(property);
             }
-            Shell?.ShowDialog(ViewCore);
+            if (Shell != null)
+            {
+                Shell.ShowDialog(ViewCore);
+            }
         }
 
         /// <summary>
@@ -310,12 +322,12 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 FacesViewModel.NameFace(_face, FirstName);
             }
-            else if (_person?.TagItemItem != null)
+            else if (_person != null && _person.TagItemItem != null)
             {
                 Domain.Tag tag = _person.TagItemItem;
                 tag.FirstName = FirstName;
                 tag.Email = Email;
-                tag.PersonBirdthDay = PersonBirdthDay ?? default(DateTime);
+                tag.PersonBirdthDay = PersonBirdthDay.HasValue ? PersonBirdthDay.Value : default(DateTime);
                 tag.Description = Description;
                 ZZToolsClient.Instance.ChangeTag(Guid.NewGuid(), new TagItemChange(_person.TagId, TagItemChangeState.Change, tag));
             }
