@@ -47,7 +47,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public static MediaItemViewModel NewItem(this IMediaPage page, MediaItemElement element, BigPreviewViewModel preview)
         {
             var item = new MediaItemViewModel(element);
-            item.MediaDoubleClickCommand = new DelegateCommand(() => preview?.Open(page.Medias.Select(media => media.MediaItemElement).ToList(), item.MediaId));
+            item.MediaDoubleClickCommand = new DelegateCommand(() =>
+            {
+                if (preview != null)
+                {
+                    preview.Open(page.Medias.Select(media => media.MediaItemElement).ToList(), item.MediaId);
+                }
+            });
             return item;
         }
 
@@ -59,7 +65,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             foreach (MediaItemViewModel media in page.SelectedMedias)
             {
                 Domain.Media item = media.MediaItemElement.MediaItems;
-                item.Exif_OrientationOfCamera = ((item.Exif_OrientationOfCamera ?? 0) + 90) % 360;
+                item.Exif_OrientationOfCamera = ((item.Exif_OrientationOfCamera.HasValue ? item.Exif_OrientationOfCamera.Value : 0) + 90) % 360;
                 SendMediaChange(media);
             }
         }
@@ -218,7 +224,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 if (SelectedMedias.Count > 0)
                 {
-                    Duplicates?.Open(SelectedMedias[0]);
+                    if (Duplicates != null)
+                    {
+                        Duplicates.Open(SelectedMedias[0]);
+                    }
                 }
             });
             FacesCommand = new DelegateCommand(ShowFacesOfSelected);
@@ -231,7 +240,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public void NotifySelectionChanged()
         {
-            SelectionChanged?.Invoke(this, EventArgs.Empty);
+            EventHandler handler = SelectionChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
         }
 
         /// <summary>
@@ -352,7 +365,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             get { return _selectedMedia; }
             set
             {
-                value?.LoadThumbnail(true);
+                if (value != null)
+                {
+                    value.LoadThumbnail(true);
+                }
                 SetProperty(ref _selectedMedia, value);
             }
         }
@@ -363,7 +379,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void Open(IEnumerable<MediaItemElement> medias, int mediaId)
         {
             ShowMedias(medias);
-            SelectedMedia = Medias.FirstOrDefault(media => media.MediaId == mediaId) ?? Medias.FirstOrDefault();
+            MediaItemViewModel selected = Medias.FirstOrDefault(media => media.MediaId == mediaId);
+            SelectedMedia = selected != null ? selected : Medias.FirstOrDefault();
             ViewCore.Show();
         }
 
@@ -392,7 +409,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             set
             {
                 SetProperty(ref _isRefused, value);
-                RaisePropertyChanged(nameof(Message));
+                RaisePropertyChanged("Message");
             }
         }
 
@@ -517,7 +534,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             Days.Clear();
             SelectedMedias.Clear();
-            foreach (var day in mediaItemElements.GroupBy(media => (media.MediaItems.Exif_CreationDate ?? media.MediaItems.CreationDate).Date).OrderByDescending(day => day.Key))
+            foreach (var day in mediaItemElements.GroupBy(media => (media.MediaItems.Exif_CreationDate.HasValue ? media.MediaItems.Exif_CreationDate.Value : media.MediaItems.CreationDate).Date).OrderByDescending(day => day.Key))
             {
                 var group = new TimelineGroupDataModel(day.Key);
                 foreach (MediaItemElement media in day)
