@@ -55,17 +55,25 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                     MessageBox.Confirm("DeleteMediaConfirmationString", () => page.DeleteSelected(false));
                 }
             });
-            RotateCommand = new DelegateCommand(() => ShownPage?.RotateSelected());
-            AlbumCoverCommand = new DelegateCommand(() => ShownPage?.SetSelectedAsCover());
+            RotateCommand = new DelegateCommand(() =>
+            {
+                IMediaPage page = ShownPage;
+                if (page != null) page.RotateSelected();
+            });
+            AlbumCoverCommand = new DelegateCommand(() =>
+            {
+                IMediaPage page = ShownPage;
+                if (page != null) page.SetSelectedAsCover();
+            });
             SlideShowCommand = new DelegateCommand(() =>
             {
                 IMediaPage page = ShownPage;
-                if (page != null) SlideShow?.Start(page.Medias.Select(media => media.MediaItemElement).ToList());
+                if (page != null && SlideShow != null) SlideShow.Start(page.Medias.Select(media => media.MediaItemElement).ToList());
             });
             PreviewCommand = new DelegateCommand(() =>
             {
                 IMediaPage page = ShownPage;
-                if (page != null) BigPreview?.Open(page.Medias.Select(media => media.MediaItemElement).ToList(), page.SelectedMedias.Select(media => media.MediaId).FirstOrDefault());
+                if (page != null && BigPreview != null) BigPreview.Open(page.Medias.Select(media => media.MediaItemElement).ToList(), page.SelectedMedias.Select(media => media.MediaId).FirstOrDefault());
             });
         }
 
@@ -83,7 +91,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public IPreferencesView PreferencesDialog
         {
-            get { return (IPreferencesView)Preferences?.View; }
+            get { return Preferences != null ? (IPreferencesView)Preferences.View : null; }
         }
 
         [Import(AllowDefault = true)]
@@ -111,7 +119,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                         : (IDialogView)ExportDialog;
                     if (dialog != null)
                     {
-                        Shell?.ShowDialog(dialog);
+                        if (Shell != null)
+                        {
+                            Shell.ShowDialog(dialog);
+                        }
                     }
                 });
             }
@@ -134,7 +145,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (InitializationDialog != null)
             {
                 InitializationDialog.DataContext = this;
-                Shell?.ShowDialog(InitializationDialog);
+                if (Shell != null)
+                {
+                    Shell.ShowDialog(InitializationDialog);
+                }
             }
         }
 
@@ -143,7 +157,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void Synchronized()
         {
-            InitializationDialog?.Close();
+            if (InitializationDialog != null)
+            {
+                InitializationDialog.Close();
+            }
             if (StartWizard != null && Properties.Settings.Default.ShowMasterAtStartUp)
             {
                 StartWizard.IsShown = true;
@@ -175,7 +192,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 object view = IsMediaPage ? MediaView : IsFavoritesPage ? FavoritesView : IsPrivatePage ? PrivateView
                     : IsSearchListPage ? SearchListView : IsTimelinePage ? TimelineView : IsMapPage ? MapView : null;
-                return (view as IView)?.GetViewModel<IMediaPage>();
+                return view is IView ? ((IView)view).GetViewModel<IMediaPage>() : null;
             }
         }
 
@@ -249,10 +266,18 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                     ZZToolsClient.Instance.GetTopAlbumCollection(Guid.NewGuid());
                     break;
                 case "Faces":
-                    (FacesView as IView)?.GetViewModel<FacesViewModel>()?.Refresh(50);
+                    FacesViewModel faces = FacesView is IView ? ((IView)FacesView).GetViewModel<FacesViewModel>() : null;
+                    if (faces != null)
+                    {
+                        faces.Refresh(50);
+                    }
                     break;
                 case "Timeline":
-                    (TimelineView as IView)?.GetViewModel<MediaTimelineViewModel>()?.Refresh();
+                    MediaTimelineViewModel timeline = TimelineView is IView ? ((IView)TimelineView).GetViewModel<MediaTimelineViewModel>() : null;
+                    if (timeline != null)
+                    {
+                        timeline.Refresh();
+                    }
                     break;
                 case "Map":
                     ZZToolsClient.Instance.GetGeoMediaCollection(Guid.NewGuid());
@@ -302,8 +327,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             DeleteState = close ? string.Empty : countMediaCurent + "/" + countMedia;
             DeleteProgress = countMedia == 0 ? 0 : countMediaCurent * 100 / countMedia;
-            RaisePropertyChanged(nameof(DeleteState));
-            RaisePropertyChanged(nameof(DeleteProgress));
+            RaisePropertyChanged("DeleteState");
+            RaisePropertyChanged("DeleteProgress");
             if (ProgressDialog != null && close == _isProgressShown)
             {
                 _isProgressShown = !close;
@@ -320,7 +345,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 {
                     _dialogUnderProgress = Shell != null && !((System.Windows.UIElement)Shell.MainView).IsEnabled ? Shell.Dialog : null;
                     ProgressDialog.DataContext = this;
-                    Shell?.ShowDialog(ProgressDialog);
+                    if (Shell != null)
+                    {
+                        Shell.ShowDialog(ProgressDialog);
+                    }
                 }
             }
         }
@@ -377,13 +405,20 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (PhotosThisDay.Count > 0 && LastYearDialog != null)
             {
                 LastYearDialog.DataContext = this;
-                Shell?.ShowDialog(LastYearDialog);
+                if (Shell != null)
+                {
+                    Shell.ShowDialog(LastYearDialog);
+                }
             }
         }
 
         public static void RefreshScrollView()
         {
-            NeedToRefreshScrollViewFromMainView?.Invoke();
+            NeedToResetScrollViewDelegate handler = NeedToRefreshScrollViewFromMainView;
+            if (handler != null)
+            {
+                handler();
+            }
         }
     }
 
@@ -539,14 +574,21 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             });
             InfoCommand = new DelegateCommand(group =>
             {
-                TagItemElement person = Persons.FirstOrDefault(item => item.TagId == (group as FaceGroup)?.PersonId);
+                FaceGroup faceGroup = group as FaceGroup;
+                TagItemElement person = faceGroup != null ? Persons.FirstOrDefault(item => item.TagId == faceGroup.PersonId) : null;
                 if (person != null)
                 {
-                    FaceInfo?.OpenPerson(person);
+                    if (FaceInfo != null)
+                    {
+                        FaceInfo.OpenPerson(person);
+                    }
                 }
                 else if (SelectedFace != null)
                 {
-                    FaceInfo?.OpenFace(SelectedFace);
+                    if (FaceInfo != null)
+                    {
+                        FaceInfo.OpenFace(SelectedFace);
+                    }
                 }
             });
         }
@@ -581,7 +623,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         private IEnumerable<TagItemElement> Persons
         {
-            get { return Tags?.FaceCategories.SelectMany(category => category.CategoryWithTag).GroupBy(tag => tag.TagId).Select(tag => tag.First()) ?? Enumerable.Empty<TagItemElement>(); }
+            get { return Tags != null ? Tags.FaceCategories.SelectMany(category => category.CategoryWithTag).GroupBy(tag => tag.TagId).Select(tag => tag.First()) : Enumerable.Empty<TagItemElement>(); }
         }
 
         /// <summary>
@@ -621,7 +663,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public static void NameFace(FaceItemElement face, string name)
         {
-            ZZToolsClient.Instance.AddNewFace(Guid.NewGuid(), name, face.FaceId, face.FaceItem?.PreviewImage ?? new byte[0]);
+            ZZToolsClient.Instance.AddNewFace(Guid.NewGuid(), name, face.FaceId, face.FaceItem != null && face.FaceItem.PreviewImage != null ? face.FaceItem.PreviewImage : new byte[0]);
         }
 
         /// <summary>
@@ -648,8 +690,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 }
                 _hypothesisRequests.Remove(idTransaction);
             }
-            string name = Persons.FirstOrDefault(person => person.TagId == personId)?.Name;
-            ShowGroup(personId, name, faces.OrderByDescending(face => hypothesis.TryGetValue(face.FaceId, out double probability) ? probability : 0).ToList());
+            TagItemElement named = Persons.FirstOrDefault(person => person.TagId == personId);
+            string name = named != null ? named.Name : null;
+            ShowGroup(personId, name, faces.OrderByDescending(face =>
+            {
+                double probability;
+                return hypothesis.TryGetValue(face.FaceId, out probability) ? probability : 0;
+            }).ToList());
             ShowGroup(0, "?", _unknownFaces);
         }
 
@@ -683,7 +730,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                 FaceGroups.Remove(group);
                 return;
             }
-            group?.Faces.ReplaceWith(faces);
+            if (group != null)
+            {
+                group.Faces.ReplaceWith(faces);
+            }
         }
 
         public class FaceGroup
@@ -865,7 +915,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 TagStates[state.TagId] = state.StateControl;
             }
-            RaisePropertyChanged(nameof(TagStates));
+            RaisePropertyChanged("TagStates");
         }
 
         public void TagChanged(TagItemChange change)
@@ -873,7 +923,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (change.TagItemChangeState == TagItemChangeState.SomethingWrong)
             {
                 Message = change.Message;
-                MessageBox?.Show(change.Message, MessageBoxType.Error, null, ZZMessageBoxButton.OK);
+                if (MessageBox != null)
+                {
+                    MessageBox.Show(change.Message, MessageBoxType.Error, null, ZZMessageBoxButton.OK);
+                }
                 RefreshTags();
                 return;
             }
@@ -928,9 +981,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void ShowCategories(IEnumerable<CategoryItemElement> categories)
         {
             Categories.ReplaceWith(categories);
-            RaisePropertyChanged(nameof(TagCategories));
-            RaisePropertyChanged(nameof(FaceCategories));
-            RaisePropertyChanged(nameof(PlaceCategories));
+            RaisePropertyChanged("TagCategories");
+            RaisePropertyChanged("FaceCategories");
+            RaisePropertyChanged("PlaceCategories");
         }
 
         /// <summary>
@@ -1037,10 +1090,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public void AddTerm(int tagId, DataModels.SearchOperation searchOperation)
         {
+            TagItemElement named = Tags != null ? Tags.Categories.SelectMany(category => category.CategoryWithTag).FirstOrDefault(tag => tag.TagId == tagId) : null;
             Terms.Add(new SearchItemElement
             {
                 TagId = tagId, SearchItemOperation = searchOperation, SearchItemObject = Common.SearchModule.SearchObject.TagObject,
-                Name = Tags?.Categories.SelectMany(category => category.CategoryWithTag).FirstOrDefault(tag => tag.TagId == tagId)?.Name
+                Name = named != null ? named.Name : null
             });
         }
 
@@ -1049,7 +1103,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public void AddTerm(string name)
         {
-            TagItemElement tag = Tags?.Categories.SelectMany(category => category.CategoryWithTag).FirstOrDefault(item => item.Name == name);
+            TagItemElement tag = Tags != null ? Tags.Categories.SelectMany(category => category.CategoryWithTag).FirstOrDefault(item => item.Name == name) : null;
             if (tag != null)
             {
                 AddTerm(tag.TagId, TermOperation);
@@ -1100,19 +1154,28 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             Message = message;
             MessageBoxType = messageBoxType;
-            RaisePropertyChanged(nameof(Message));
-            RaisePropertyChanged(nameof(MessageBoxType));
+            RaisePropertyChanged("Message");
+            RaisePropertyChanged("MessageBoxType");
             Buttons.ReplaceWith(buttons.Select(button => new ButtonInfo(button)));
             _answered = answered;
-            Shell?.ShowMessage(ViewCore);
+            if (Shell != null)
+            {
+                Shell.ShowMessage(ViewCore);
+            }
         }
 
         public void Answer(ZZMessageBoxButton button)
         {
-            Shell?.CloseMessage();
+            if (Shell != null)
+            {
+                Shell.CloseMessage();
+            }
             Action<ZZMessageBoxButton> answered = _answered;
             _answered = null;
-            answered?.Invoke(button);
+            if (answered != null)
+            {
+                answered(button);
+            }
         }
     }
 
@@ -1155,7 +1218,13 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             _dragDropColorBorder = DragDropColorFirst;
             FindAllCommand = new DelegateCommand(() => Scan(ScanState.FullScan, new List<string>()));
             SocialNetworkCommand = new DelegateCommand(network => ImportFrom((SocialNetwork)Enum.Parse(typeof(SocialNetwork), (string)network)));
-            CloseCommand = new DelegateCommand(() => _socialNetworkDialog?.Close());
+            CloseCommand = new DelegateCommand(() =>
+            {
+                if (_socialNetworkDialog != null)
+                {
+                    _socialNetworkDialog.Close();
+                }
+            });
         }
 
         public ICommand FindAllCommand { get; }
@@ -1192,7 +1261,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             if (scanState == ScanState.FullScan)
             {
-                Achievements?.FullScanStarted();
+                if (Achievements != null)
+                {
+                    Achievements.FullScanStarted();
+                }
             }
             ZZToolsClient.Instance.ZZToolsScan(scanState, Properties.Settings.Default.ImageSizeFilter, paths);
         }
@@ -1223,11 +1295,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             ImportingFrom = socialNetwork;
             IsImporting = true;
             IsNothingImported = false;
-            RaisePropertyChanged(nameof(ImportingFrom));
-            RaisePropertyChanged(nameof(IsNothingImported));
+            RaisePropertyChanged("ImportingFrom");
+            RaisePropertyChanged("IsNothingImported");
             _socialNetworkDialog = socialNetwork == SocialNetwork.Facebook ? FacebookView : socialNetwork == SocialNetwork.Flickr ? (IDialogView)FlickrView : null;
             ShownInstagramView = socialNetwork == SocialNetwork.Instagram ? InstagramView : null;
-            RaisePropertyChanged(nameof(ShownInstagramView));
+            RaisePropertyChanged("ShownInstagramView");
             if (socialNetwork == SocialNetwork.Facebook && FacebookAuthorization != null)
             {
                 FacebookAuthorization.IsRefused = false;
@@ -1235,7 +1307,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (_socialNetworkDialog != null)
             {
                 _socialNetworkDialog.DataContext = this;
-                Shell?.ShowDialog(_socialNetworkDialog);
+                if (Shell != null)
+                {
+                    Shell.ShowDialog(_socialNetworkDialog);
+                }
             }
             ZZToolsClient.Instance.SocialNetworkScan(socialNetwork);
         }
@@ -1245,7 +1320,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (socialNetwork == ImportingFrom)
             {
                 IsImporting = isImporting;
-                RaisePropertyChanged(nameof(IsImporting));
+                RaisePropertyChanged("IsImporting");
             }
         }
 
@@ -1254,7 +1329,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             if (socialNetwork == ImportingFrom)
             {
                 IsNothingImported = !IsImporting;
-                RaisePropertyChanged(nameof(IsNothingImported));
+                RaisePropertyChanged("IsNothingImported");
                 if (socialNetwork == SocialNetwork.Facebook && FacebookAuthorization != null)
                 {
                     FacebookAuthorization.IsRefused = IsNothingImported;
@@ -1312,8 +1387,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             IsActivated = LicenseServer.LicenseServerClient.Activate(key);
             IsRefused = !IsActivated;
-            RaisePropertyChanged(nameof(IsActivated));
-            RaisePropertyChanged(nameof(IsRefused));
+            RaisePropertyChanged("IsActivated");
+            RaisePropertyChanged("IsRefused");
             return IsActivated;
         }
     }
@@ -1338,7 +1413,9 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// </summary>
         public bool CheckForUpdates()
         {
-            bool isNewer = UpdateServer.UpdateServerClient.TryGetUpdate(GetType().Assembly.GetName().Version.ToString(), out string newVersion, out string changeLogUrl);
+            string newVersion;
+            string changeLogUrl;
+            bool isNewer = UpdateServer.UpdateServerClient.TryGetUpdate(GetType().Assembly.GetName().Version.ToString(), out newVersion, out changeLogUrl);
             NewVersion = newVersion;
             ChangeLogURL = changeLogUrl;
             return isNewer;
@@ -1415,7 +1492,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
 
         public void SizeChanged()
         {
-            RaisePropertyChanged(nameof(SizeChanged));
+            RaisePropertyChanged("SizeChanged");
         }
     }
 
@@ -1438,7 +1515,10 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             view.Closing += (sender, e) =>
             {
                 e.Cancel = true;
-                _timer?.Stop();
+                if (_timer != null)
+                {
+                    _timer.Stop();
+                }
                 view.Hide();
             };
         }
@@ -1463,10 +1543,17 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         {
             ShowMedias(medias);
             _index = -1;
-            ResetSlideShow?.Invoke(this, EventArgs.Empty);
+            EventHandler handler = ResetSlideShow;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
             ViewCore.Show();
             Next();
-            _timer?.Stop();
+            if (_timer != null)
+            {
+                _timer.Stop();
+            }
             _timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(4) };
             _timer.Tick += (sender, e) => Next();
             _timer.Start();
@@ -1481,7 +1568,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             _index = (_index + 1) % Medias.Count;
             PreviousPicture = CurrentPicture;
             CurrentPicture = Medias[_index].MediaItemElement.MediaItems.Path;
-            StartSlideShow?.Invoke(this, EventArgs.Empty);
+            EventHandler handler = StartSlideShow;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
         }
     }
 }
