@@ -16,7 +16,11 @@ namespace System.Windows.Controls
             "Text", typeof(string), typeof(AutoCompleteBox),
             new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (box, e) =>
             {
-                ((AutoCompleteBox)box).TextChanged?.Invoke(box, new RoutedEventArgs());
+                RoutedEventHandler handler = ((AutoCompleteBox)box).TextChanged;
+                if (handler != null)
+                {
+                    handler(box, new RoutedEventArgs());
+                }
                 ((AutoCompleteBox)box).Filter();
             }));
 
@@ -86,7 +90,7 @@ namespace System.Windows.Controls
             {
                 return;
             }
-            string text = Text ?? string.Empty;
+            string text = Text != null ? Text : string.Empty;
             object[] matches = ItemsSource == null || text.Length == 0
                 ? new object[0]
                 : ItemsSource.Cast<object>().Where(item => item != null && item.ToString() != text &&
@@ -103,8 +107,12 @@ namespace System.Windows.Controls
                 SelectedItem = _suggestions.SelectedItem;
                 Text = SelectedItem.ToString();
                 _dropDown.IsOpen = false;
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent,
-                    removed == null ? new object[0] : new[] { removed }, new[] { SelectedItem }));
+                SelectionChangedEventHandler handler = SelectionChanged;
+                if (handler != null)
+                {
+                    handler(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent,
+                        removed == null ? new object[0] : new[] { removed }, new[] { SelectedItem }));
+                }
             }
         }
     }
