@@ -15,7 +15,8 @@ namespace LannoLia.DraraZo.Presentation.Converters
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             var states = values[1] as Dictionary<int, StateControls>;
-            if (!(values[0] is int) || states == null || !states.TryGetValue((int)values[0], out StateControls state))
+            StateControls state;
+            if (!(values[0] is int) || states == null || !states.TryGetValue((int)values[0], out state))
             {
                 return false;
             }
