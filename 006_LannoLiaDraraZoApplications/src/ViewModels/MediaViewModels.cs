@@ -22,6 +22,11 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         IEnumerable<MediaItemViewModel> Medias { get; }
 
         List<MediaItemViewModel> SelectedMedias { get; }
+
+        /// <summary>
+        /// The media are gone from the catalogue.
+        /// </summary>
+        void RemoveMedias(ICollection<int> mediaIds);
     }
 
     /// <summary>

@@ -359,33 +359,12 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             if (mediaIds != null)
             {
                 List<int> done = mediaIds.Take(countMediaCurent).ToList();
-                if (MediaList != null)
+                foreach (IMediaPage page in new IMediaPage[] { MediaList, SearchMediaList, MediaPrivate, MediaFavorites, MediaMap, Timeline, MediaDuplicates })
                 {
-                    MediaList.RemoveMedias(done);
-                }
-                if (SearchMediaList != null)
-                {
-                    SearchMediaList.RemoveMedias(done);
-                }
-                if (MediaPrivate != null)
-                {
-                    MediaPrivate.RemoveMedias(done);
-                }
-                if (MediaFavorites != null)
-                {
-                    MediaFavorites.RemoveMedias(done);
-                }
-                if (MediaMap != null)
-                {
-                    MediaMap.RemoveMedias(done);
-                }
-                if (Timeline != null)
-                {
-                    Timeline.RemoveMedias(done);
-                }
-                if (MediaDuplicates != null)
-                {
-                    MediaDuplicates.RemoveMedias(done);
+                    if (page != null)
+                    {
+                        page.RemoveMedias(done);
+                    }
                 }
             }
             if (Main != null)
