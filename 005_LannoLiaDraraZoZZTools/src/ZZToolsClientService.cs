@@ -437,7 +437,7 @@ namespace LannoLia.DraraZo.ZZTools
 
         /// <summary>
         /// IsStartSyncData makes the full load start once, until ApplicationOff empties the
-        /// catalogue. Later calls only re-send zero new-media and zero new-face counts.
+        /// albums and media. Later calls only re-send zero new-media and zero new-face counts.
         /// </summary>
         public void ApplicationOn()
         {
@@ -498,6 +498,7 @@ namespace LannoLia.DraraZo.ZZTools
             _zzToolsCommonService.AlbumTopItemElements.Clear();
             _zzToolsCommonService.AlbumItemElements.Clear();
             _zzToolsCommonService.MediasItemElements.Clear();
+            _zzToolsCommonService.MediaItemElementsCount = 0;
             // The next client that comes on loads the catalogue again.
             _zzToolsCommonService.IsStartSyncData = false;
 

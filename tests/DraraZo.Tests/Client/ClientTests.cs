@@ -111,6 +111,8 @@ namespace DraraZo.Tests.Client
                     AlbumsListViewModel albums = container.GetExportedValue<AlbumsListViewModel>();
                     ServiceFixture.WaitUntil(() => main.PhotosThisDay.Any(media => media.Name == "again.jpg"), "The second client did not get the photos of this day.");
                     ServiceFixture.WaitUntil(() => albums.TopAlbums.Any(album => album.SmartAlbumType == SmartAlbumType.Folders), "The second client did not get the top albums.");
+                    ServiceFixture.WaitUntil(() => main.MediaCount != 0, "The second client did not get the media count.");
+                    Assert.Equal(1, main.MediaCount);
                     ZZToolsClient.Instance.Close();
                 }
             }
