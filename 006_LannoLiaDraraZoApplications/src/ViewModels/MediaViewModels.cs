@@ -194,7 +194,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         /// <summary>
         /// The media are gone from the catalogue.
         /// </summary>
-        public void RemoveMedias(ICollection<int> mediaIds)
+        public virtual void RemoveMedias(ICollection<int> mediaIds)
         {
             Medias.Where(media => mediaIds.Contains(media.MediaId)).ToList().ForEach(media => Medias.Remove(media));
         }
@@ -291,6 +291,15 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void ShowDuplicates(IEnumerable<MediaItemElement> mediaItemElements)
         {
             BarMedias.ReplaceWith(mediaItemElements.Select(element => this.NewItem(element, BigPreview)));
+        }
+
+        /// <summary>
+        /// The media gone leave the bar too.
+        /// </summary>
+        public override void RemoveMedias(ICollection<int> mediaIds)
+        {
+            BarMedias.Where(media => mediaIds.Contains(media.MediaId)).ToList().ForEach(media => BarMedias.Remove(media));
+            base.RemoveMedias(mediaIds);
         }
 
         public void ShowFaces(IEnumerable<FaceItemElement> faces)

@@ -570,7 +570,7 @@ namespace DraraZo.Tests.Client
             duplicates.Medias[1].IsSelected = true;
             duplicates.DeleteCommand.Execute(null);
 
-            ServiceFixture.WaitUntil(() => duplicates.Medias.Count == 1 && media.Medias.Count == 1, "The copy deleted did not leave the dialog and the list.");
+            ServiceFixture.WaitUntil(() => duplicates.Medias.Count == 1 && media.Medias.Count == 1 && media.BarMedias.Count == 0, "The copy deleted did not leave the dialog, the list and the bar.");
             ServiceFixture.WaitUntil(() => main.DeleteState == string.Empty, "The delete did not end.");
             Assert.Same(duplicates.View, main.Shell.Dialog);
             Assert.False(mainPage.IsEnabled);
