@@ -171,7 +171,7 @@ namespace DraraZo.Tests.Client
         }
 
         [Fact]
-        public void ANewTagIsListedInTheTagsPanelTagsTheSelectionShowsItsStateAndARefusedRenameIsUndone()
+        public void ANewTagIsListedInTheTagsPanelTagsTheSelectionShowsItsStateARefusedRenameIsUndoneAndAConfirmedOneReachesTheTree()
         {
             MediaListViewModel media = ShowFolder("ClientTags", Color.Aqua, Color.Olive);
             TagsViewModel tags = TagsPanel(media);
@@ -192,6 +192,16 @@ namespace DraraZo.Tests.Client
             tags.RenameCommand.Execute(picnic);
             ServiceFixture.WaitUntil(() => tags.MessageBox.Message == "existTag", "The refused rename was not reported in the message box.");
             ServiceFixture.WaitUntil(() => tags.Categories.SelectMany(category => category.CategoryWithTag).Any(tag => tag.TagId == picnic.TagId && tag.Name == "Picnic"), "The refused name was not undone.");
+
+            // A rename the service confirms, as it sends it, to a panel that no service refresh reaches.
+            var renamed = new TagsViewModel(new View(), media);
+            var callback = new ZZToolsCallback { Tags = renamed };
+            callback.SendCategoryItemElementCollectionToClient(Guid.NewGuid(), tags.Categories.ToList());
+            var raised = new List<string>();
+            renamed.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+            callback.SendTagChangeToClient(Guid.NewGuid(), new TagItemChange(picnic.TagId, TagItemChangeState.Rename, new LannoLia.DraraZo.Domain.Tag { Id = picnic.TagId, Name = "Outing" }));
+            Assert.Contains("TagCategories", raised);
+            Assert.Contains(renamed.TagCategories.SelectMany(category => category.CategoryWithTag), tag => tag.TagId == picnic.TagId && tag.Name == "Outing");
         }
 
         [Fact]
