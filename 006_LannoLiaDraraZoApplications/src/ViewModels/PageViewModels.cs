@@ -192,7 +192,8 @@ namespace LannoLia.DraraZo.Applications.ViewModels
             {
                 object view = IsMediaPage ? MediaView : IsFavoritesPage ? FavoritesView : IsPrivatePage ? PrivateView
                     : IsSearchListPage ? SearchListView : IsTimelinePage ? TimelineView : IsMapPage ? MapView : null;
-                return view is IView ? ((IView)view).GetViewModel<IMediaPage>() : null;
+                IView shown = view as IView;
+                return shown != null ? shown.GetViewModel<IMediaPage>() : null;
             }
         }
 
@@ -266,14 +267,16 @@ namespace LannoLia.DraraZo.Applications.ViewModels
                     ZZToolsClient.Instance.GetTopAlbumCollection(Guid.NewGuid());
                     break;
                 case "Faces":
-                    FacesViewModel faces = FacesView is IView ? ((IView)FacesView).GetViewModel<FacesViewModel>() : null;
+                    IView facesView = FacesView as IView;
+                    FacesViewModel faces = facesView != null ? facesView.GetViewModel<FacesViewModel>() : null;
                     if (faces != null)
                     {
                         faces.Refresh(50);
                     }
                     break;
                 case "Timeline":
-                    MediaTimelineViewModel timeline = TimelineView is IView ? ((IView)TimelineView).GetViewModel<MediaTimelineViewModel>() : null;
+                    IView timelineView = TimelineView as IView;
+                    MediaTimelineViewModel timeline = timelineView != null ? timelineView.GetViewModel<MediaTimelineViewModel>() : null;
                     if (timeline != null)
                     {
                         timeline.Refresh();

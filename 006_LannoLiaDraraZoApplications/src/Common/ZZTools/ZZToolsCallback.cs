@@ -325,9 +325,6 @@ namespace LannoLia.DraraZo.Applications.Common.ZZTools
             if (Tags != null)
             {
                 Tags.TagSelectedMedia(tagId, true);
-            }
-            if (Tags != null)
-            {
                 Tags.RefreshTags();
             }
         }
