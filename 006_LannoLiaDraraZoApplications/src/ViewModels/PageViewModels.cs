@@ -984,9 +984,7 @@ namespace LannoLia.DraraZo.Applications.ViewModels
         public void ShowCategories(IEnumerable<CategoryItemElement> categories)
         {
             Categories.ReplaceWith(categories);
-            RaisePropertyChanged("TagCategories");
-            RaisePropertyChanged("FaceCategories");
-            RaisePropertyChanged("PlaceCategories");
+            RaiseTagsChanged();
         }
 
         /// <summary>
