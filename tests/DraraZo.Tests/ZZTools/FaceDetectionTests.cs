@@ -39,6 +39,19 @@ namespace DraraZo.Tests.ZZTools
             }
         }
 
+        /// <summary>
+        /// The service's log, read while the service may write it: under Mono a reader that does
+        /// not share writing makes the service's append fail, and that entry is lost.
+        /// </summary>
+        private static string Log()
+        {
+            using (var reader = new StreamReader(new FileStream(Path.Combine(LannoLia.DraraZo.Applications.Common.Settings.ZZSettings.DataFolder, "ZZTools.log"),
+                FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         private Media Stored(int albumId, string name)
         {
             return new EntityService().RetrieveMediaByAlbumId(albumId).Single(media => media.Name == name);
@@ -115,8 +128,8 @@ namespace DraraZo.Tests.ZZTools
             int mediaId = _service.Media(album.AlbumId).Single().MediaId;
 
             _service.Part<IDetective>().AddTaskDetectFacePetsScene(Path.Combine(folder, "missing.jpg"), mediaId);
-            ServiceFixture.WaitUntil(() => File.ReadAllText(Path.Combine(LannoLia.DraraZo.Applications.Common.Settings.ZZSettings.DataFolder, "ZZTools.log")).Contains("missing.jpg"), "The missing picture was not logged.");
-            Assert.Contains("broken.jpg", File.ReadAllText(Path.Combine(LannoLia.DraraZo.Applications.Common.Settings.ZZSettings.DataFolder, "ZZTools.log")));
+            ServiceFixture.WaitUntil(() => Log().Contains("missing.jpg"), "The missing picture was not logged.");
+            Assert.Contains("broken.jpg", Log());
             Assert.Equal(0, Stored(album.AlbumId, "broken.jpg").ScanLevel);
             Assert.Empty(FacesOf(mediaId));
         }
