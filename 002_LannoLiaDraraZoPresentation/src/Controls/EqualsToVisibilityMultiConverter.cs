@@ -22,10 +22,10 @@ namespace LannoLia.DraraZo.Presentation.Controls
         /// <returns>Visibility.Visible，或 Visibility.Hidden</returns>
         public object Convert(object[] value, Type typeTarget, object param, CultureInfo culture)
         {
-            // At least two values are required. An optional third value must be a bool, and a true
-            // forces the match result.
+            // At least two values are required. An optional third value forces the match result
+            // when it is a true bool; the unset placeholder before its source resolves does not.
             bool visible = Equals(value[0], value[1]);
-            if (value.Length == 3)
+            if (value.Length == 3 && value[2] is bool)
                 visible |= (bool)value[2];
             bool _boolParam;
             // A parameter that parses as true, in any casing, inverts the result. Hidden rather

@@ -297,9 +297,8 @@ namespace LannoLia.DraraZo.Presentation.Controls
                         }
                     }
 
-                    // LastVisibleIndex ends one past the visible run when a realized item follows
-                    // it. With items 3 to 7 on screen and item 8 realized off screen, the result
-                    // is First 3 and Last 8; if nothing is realized after 7, Last is 7.
+                    // LastVisibleIndex is the last item of the visible run. With items 3 to 7 on
+                    // screen and item 8 realized off screen, the result is First 3 and Last 7.
                     if (IsFullyOrPartiallyVisibleOnTheFullScreen(item, this.sv))
                     {
                         if (!firstFound)
@@ -311,8 +310,6 @@ namespace LannoLia.DraraZo.Presentation.Controls
                     }
                     else if (firstFound)
                     {
-                        last = this.Items.IndexOf(i);
-                        lastFound = true;
                         break;
                     }
                 }

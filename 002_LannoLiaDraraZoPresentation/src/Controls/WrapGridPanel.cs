@@ -126,6 +126,10 @@ namespace LannoLia.DraraZo.Presentation.Controls
         {
             CreatePreviewPool = new CustomThreadPool();
             _SyncTimer = new Timer(RefreshThrumbnails, null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(0.5));
+            // The timer stops while the panel is out of the visual tree and starts again when it
+            // is back, so it does not keep a removed panel alive.
+            Loaded += (sender, e) => _SyncTimer.Change(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(0.5));
+            Unloaded += (sender, e) => _SyncTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
         /// <summary>
         /// Lets RefreshLayout run only one pass at a time when timer ticks overlap on pool threads.
@@ -170,7 +174,7 @@ namespace LannoLia.DraraZo.Presentation.Controls
                             , new System.Action(() => 
                                 {
                                     MeasureOverrideTemp(_lastSize);
-                                    Measure(_lastSizeOut); 
+                                    InvalidateMeasure();
                                 }));
                     }
                 }
@@ -319,6 +323,7 @@ namespace LannoLia.DraraZo.Presentation.Controls
                             panelSize.Direct = Math.Max(childSize.Direct, panelSize.Direct);
                             panelSize.Indirect += childSize.Indirect;
                             currentLineSize = new OrientedSize(o);
+                            lineStartIndex = count + 1;
                         }
                     }
                 }
@@ -391,7 +396,9 @@ namespace LannoLia.DraraZo.Presentation.Controls
                     newItemLength = 0;
                 }
 
-                Size itemSize = new Size(newItemLength, indirectGrowth);
+                Size itemSize = isHorizontal
+                    ? new Size(newItemLength, indirectGrowth)
+                    : new Size(indirectGrowth, newItemLength);
 
                 child.Measure(itemSize);
 
@@ -434,6 +441,7 @@ namespace LannoLia.DraraZo.Presentation.Controls
                     panelSize.Direct))
                 {
                     double delta = currentLineSize.Direct + childSize.Direct - panelSize.Direct;
+                    double finishedLineIndirect = currentLineSize.Indirect;
 
                     // Must use the same 30% rule as the measure pass, or measured and arranged
                     // lines would differ.
@@ -456,14 +464,15 @@ namespace LannoLia.DraraZo.Presentation.Controls
                     }
 
                     orientedOffsetIndirect
-                        += currentLineSize.Indirect;
+                        += finishedLineIndirect;
 
                     if (NumericExtensions.IsGreaterThan(childSize.Direct, panelSize.Direct))
                     {
-                        ArrangeLine(i, ++i, itemLength, orientedOffsetIndirect, childSize.Indirect, null, panelSize.Direct,
+                        ArrangeLine(i, i + 1, itemLength, orientedOffsetIndirect, childSize.Indirect, null, panelSize.Direct,
                             currentLineSize.Direct, false);
 
                         orientedOffsetIndirect += currentLineSize.Indirect;
+                        lineStartIndex = i + 1;
 
                         currentLineSize = new OrientedSize(o);
                     }

@@ -25,7 +25,8 @@ namespace LannoLia.DraraZo.Presentation.Controls
 
         protected override void OnPreviewMouseWheel(MouseWheelEventArgs e)
         {
-            // A negative Delta moves right, and each notch takes two steps.
+            // A negative Delta moves right, and each notch takes two steps. The event is handled,
+            // so the scroll viewer does not add a third through MouseWheelUp or MouseWheelDown.
             if (e.Delta < 0)
             {
                 MouseWheelRight();
@@ -36,6 +37,7 @@ namespace LannoLia.DraraZo.Presentation.Controls
                 MouseWheelLeft();
                 MouseWheelLeft();
             }
+            e.Handled = true;
             base.OnPreviewMouseWheel(e);
             // TimelinePanorama.UpdateScrolling reads and clears this flag, and only then updates
             // CurrentIndex.

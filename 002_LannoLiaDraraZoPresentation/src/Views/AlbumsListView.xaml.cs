@@ -61,8 +61,9 @@ namespace LannoLia.DraraZo.Presentation.Views
     private void RefreshThrumbnails(Object state)
     { 
    
-        // The timer fires every second on a timer thread; the actual scan runs on the custom pool
-        // so that the timer callback returns at once.
+        // The timer fires every second on a timer thread; the custom pool hands the scan to the UI
+        // thread, which owns the list and its containers, so that the timer callback returns at
+        // once.
         CreatePreviewPool.QueueUserTask(new UserTask(() => 
         {
             try
@@ -81,7 +82,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                                 // change during the scan sets it again and causes one more scan on
                                 // a later tick.
                                 NeedToRefresh = false;
-                                 ShowVisibleItems(null);
+                                 Dispatcher.Invoke(new Action(() => ShowVisibleItems(null)));
 
                            }
                        }
@@ -214,8 +215,7 @@ namespace LannoLia.DraraZo.Presentation.Views
 
 
           }
-          // The thumbnail request goes back to the UI thread because the view model is reached
-          // through DataContext. It is skipped when nothing is visible or when the range equals
+          // The thumbnail request is queued on the UI thread after the scan. It is skipped when nothing is visible or when the range equals
           // the one the view model last recorded.
           this.Dispatcher.BeginInvoke(new Action(() =>
           {
@@ -280,6 +280,8 @@ namespace LannoLia.DraraZo.Presentation.Views
             }));
 
             are.WaitOne();
+
+            are.Dispose();
           
             return result;
         }
@@ -330,6 +332,8 @@ namespace LannoLia.DraraZo.Presentation.Views
           }));
 
           are.WaitOne();
+
+          are.Dispose();
           return result;
          
       }

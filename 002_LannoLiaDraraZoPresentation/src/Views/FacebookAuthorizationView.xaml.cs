@@ -126,9 +126,9 @@ namespace LannoLia.DraraZo.Presentation.Views
 						}
 					}
 
-					// Nothing is requested when every item is complete, or when no item was
-					// scanned, which leaves both indexes at zero.
-					if (ViewModel != null && lastVisibleIndex >= firstVisibleIndex && missingThumbnail)
+					// Nothing is requested when every item is complete, or when no scanned item
+					// was on screen, which leaves both indexes at zero.
+					if (ViewModel != null && lastVisibleIndex >= firstVisibleIndex && missingThumbnail && visibleAreaEntered)
 						ViewModel.GenerateThumbnailsForVisibleItemsForBar(firstVisibleIndex, lastVisibleIndex);
 				}), System.Windows.Threading.DispatcherPriority.Render);
 			}

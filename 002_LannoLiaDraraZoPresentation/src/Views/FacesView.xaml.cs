@@ -264,10 +264,14 @@ namespace LannoLia.DraraZo.Presentation.Views
                         {
                             var itemF = (ListBoxItem) FaceAllList.ItemContainerGenerator.ContainerFromItem(FaceAllList.Items[0]);
                             // Relies on the face template containing SearchAutoCompleteBoxInTag
-                            // with a "Text" part. itemF, box and textBox are not null-checked.
-                            var box = itemF.Template.FindName("SearchAutoCompleteBoxInTag", itemF) as AutoCompleteBox;
-                            var textBox = box.Template.FindName("Text", box) as TextBox;
-                            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() => textBox.Focus()));
+                            // with a "Text" part. box and textBox are not null-checked; a face
+                            // whose container is not generated yet gets no focus.
+                            if (itemF != null)
+                            {
+                                var box = itemF.Template.FindName("SearchAutoCompleteBoxInTag", itemF) as AutoCompleteBox;
+                                var textBox = box.Template.FindName("Text", box) as TextBox;
+                                Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() => textBox.Focus()));
+                            }
                         }
                     }
                 }

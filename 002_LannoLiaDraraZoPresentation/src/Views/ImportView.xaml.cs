@@ -101,6 +101,8 @@ namespace LannoLia.DraraZo.Presentation.Views
                     }
                 }
             }
+            e.Effects = flag ? DragDropEffects.Copy : DragDropEffects.None;
+            e.Handled = true;
         }
 
         /// <summary>

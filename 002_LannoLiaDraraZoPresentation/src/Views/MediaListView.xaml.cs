@@ -47,8 +47,8 @@ namespace LannoLia.DraraZo.Presentation.Views
 
         /// <summary>
         /// Runs every second on a timer thread. Scroll and generator events only set NeedToRefresh,
-        /// and the actual scan happens here on the preview pool, so bursts of scroll events fold
-        /// into at most one scan per tick.
+        /// and the preview pool hands the actual scan to the UI thread, which owns the list and its
+        /// containers, so bursts of scroll events fold into at most one scan per tick.
         /// </summary>
         private void RefreshThrumbnails(object state)
         {
@@ -67,7 +67,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                             // The flag is cleared before scanning, so a scroll that arrives during
                             // the scan sets it again and causes another pass on the next tick.
                             NeedToRefresh = false;
-                            ShowVisibleItems(null);
+                            Dispatcher.Invoke(new Action(() => ShowVisibleItems(null)));
                         }
                     }
                     catch (Exception e)
@@ -129,8 +129,8 @@ namespace LannoLia.DraraZo.Presentation.Views
             // Created already signalled, so WaitOne below returns at once. The ordering really
             // comes from Dispatcher.Invoke, which blocks until the delegate has run.
             AutoResetEvent are = new AutoResetEvent(true);
-            // Scroll metrics and the template lookup must be read on the UI thread, while this
-            // method runs on the preview pool thread.
+            // Scroll metrics and the template lookup must be read on the UI thread; called there,
+            // the Invoke runs at once.
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
             {
                 try
@@ -170,6 +170,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                 }
             }));
             are.WaitOne();
+            are.Dispose();
 
             bool firstItemFound = false;
             bool lastItemFound = false;
@@ -192,9 +193,9 @@ namespace LannoLia.DraraZo.Presentation.Views
                 child = MediaListBox.ItemContainerGenerator.ContainerFromItem(MediaListBox.Items[index]) as FrameworkElement;
                 if (child == null)
                 {
-                    // Falls back to the generator index counted from startInsex. This is used when
-                    // the item-to-container lookup finds no realized container.
-                    child = MediaListBox.ItemContainerGenerator.ContainerFromIndex(virtualCounter) as FrameworkElement;
+                    // Falls back to the generator index of the item. This is used when the
+                    // item-to-container lookup finds no realized container.
+                    child = MediaListBox.ItemContainerGenerator.ContainerFromIndex(index) as FrameworkElement;
                 }
 
 
@@ -260,7 +261,7 @@ namespace LannoLia.DraraZo.Presentation.Views
         }
 
         /// <summary>
-        /// Called from a worker thread. It blocks until the UI thread has measured the element, and
+        /// It blocks the calling thread until the UI thread has measured the element, and
         /// it returns false when the element or viewer is null or when a newer scan has started.
         /// </summary>
         protected bool IsFullyOrPartiallyVisible(FrameworkElement child, FrameworkElement scrollViewer)
@@ -300,6 +301,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                 }
             }));
             are.WaitOne();
+            are.Dispose();
             return result;
         }
         /// <summary>
@@ -341,6 +343,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                 }
             }));
             are.WaitOne();
+            are.Dispose();
             return result;
         }
 
@@ -410,7 +413,7 @@ namespace LannoLia.DraraZo.Presentation.Views
             if (ViewModel.IsMagicChecked)
             {
                 // Last() would throw on an empty selection.
-                if(MediaListBox.Items.Count!=0)
+                if(MediaListBox.SelectedItems.Count!=0)
                 MediaListBox.SetValue(Selector.SelectedValueProperty, MediaListBox.SelectedItems.Cast<object>().Last());
             }
         }
@@ -529,7 +532,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                     }
                 }
 
-                if (this.ViewModel != null && lastVisibleIndex >= firstVisibleIndex && isloaded)
+                if (this.ViewModel != null && lastVisibleIndex >= firstVisibleIndex && isloaded && visibleAreaEntered)
                     this.ViewModel.GenerateThumbnailsForVisibleItemsForBar(firstVisibleIndex, lastVisibleIndex);
             }), DispatcherPriority.Render);
 
@@ -670,10 +673,15 @@ namespace LannoLia.DraraZo.Presentation.Views
                 return false;
 
             // Visibility is judged from the panel's offset and viewport in item units, taken from
-            // the first item's container.
-            var uiContainer = lb.ItemContainerGenerator.ContainerFromIndex(0) as ListBoxItem;
+            // the item's container. An item the virtualizing panel has not realized has none and
+            // is not on screen.
+            var uiContainer = lb.ItemContainerGenerator.ContainerFromIndex(Index) as ListBoxItem;
+            if (uiContainer == null)
+                return false;
 
             VirtualizingStackPanel virtualizingPanel = VisualTreeHelper.GetParent(uiContainer) as VirtualizingStackPanel;
+            if (virtualizingPanel == null)
+                return false;
             int firstVisibleIndex = (int)virtualizingPanel.VerticalOffset;
             int lastVisibleIndex = firstVisibleIndex + (int)virtualizingPanel.ViewportHeight;
 

@@ -68,7 +68,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                             // that happens during the scan therefore requests one more refresh on
                             // the next tick.
                             NeedToRefresh = false;
-                            ShowVisibleItems(null);
+                            Dispatcher.Invoke(new Action(() => ShowVisibleItems(null)));
                         }
 
                     }
@@ -112,8 +112,8 @@ namespace LannoLia.DraraZo.Presentation.Views
             int startInsex = 0;
             ScrollViewer scrollViewer = null;
             var are = new AutoResetEvent(true);
-            // Layout values can only be read on the UI thread. This method runs on a pool thread,
-            // so the reads are marshalled with a synchronous Invoke.
+            // Layout values can only be read on the UI thread, so the reads are marshalled with a
+            // synchronous Invoke, which runs at once when called there.
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
             {
                 try
@@ -152,6 +152,7 @@ namespace LannoLia.DraraZo.Presentation.Views
             // The event is created signaled, so this wait returns at once. Invoke has already
             // blocked until the delegate ran.
             are.WaitOne();
+            are.Dispose();
 
 
             bool IsVisibleElementsStarted = false;
@@ -173,12 +174,11 @@ namespace LannoLia.DraraZo.Presentation.Views
                 ((MediaItemViewModel)MediaListBox.Items[index3]).IsVisible = true;
                 FrameworkElement presenter = null;
 
-                // This looks up the container by item first. If none is found, it falls back to a
-                // running position counted from startInsex, which is not the item's absolute
-                // index.
+                // This looks up the container by item first. If none is found, it falls back to the
+                // item's index.
                 presenter = MediaListBox.ItemContainerGenerator.ContainerFromItem(MediaListBox.Items[index3] as MediaItemViewModel) as FrameworkElement;
                 if (presenter == null)
-                    presenter = MediaListBox.ItemContainerGenerator.ContainerFromIndex(containerIndex) as FrameworkElement;
+                    presenter = MediaListBox.ItemContainerGenerator.ContainerFromIndex(index3) as FrameworkElement;
 
                 // Visibility is tracked as a single run. The first visible item opens the run, and
                 // the first non-visible item after it closes the run.
@@ -293,6 +293,9 @@ namespace LannoLia.DraraZo.Presentation.Views
 
             
             are.WaitOne();
+
+            
+            are.Dispose();
             return result;
         }
 
@@ -331,6 +334,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                 }
             }));
             are2.WaitOne();
+            are2.Dispose();
             return result;
         }
 

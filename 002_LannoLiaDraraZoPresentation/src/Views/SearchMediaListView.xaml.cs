@@ -86,7 +86,7 @@ namespace LannoLia.DraraZo.Presentation.Views
                             // that arrives during the scan sets it again, and the next tick does
                             // another pass.
                             NeedToRefresh = false;
-                            ShowVisibleItems(null);
+                            Dispatcher.Invoke(new Action(() => ShowVisibleItems(null)));
                         }
                     }
                     catch (Exception)
@@ -171,6 +171,7 @@ namespace LannoLia.DraraZo.Presentation.Views
 
             }));
             are.WaitOne();
+            are.Dispose();
 
             var visibleIttemVisible = false;
             var visibleAreaLeft = false;
@@ -199,9 +200,9 @@ namespace LannoLia.DraraZo.Presentation.Views
                         FrameworkElement;
                 if (child == null)
                 {
-                    // This fallback uses n, which counts from startInsex and not from 0. It is
-                    // used only when the item has no container of its own.
-                    child = MediaListBox.ItemContainerGenerator.ContainerFromIndex(n) as FrameworkElement;
+                    // This fallback looks the container up by the item's index. It is used only
+                    // when the item has no container of its own.
+                    child = MediaListBox.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement;
                 }
                 
 
@@ -298,6 +299,7 @@ namespace LannoLia.DraraZo.Presentation.Views
 
             }));
             are.WaitOne();
+            are.Dispose();
             return result;
         }
 
@@ -348,6 +350,7 @@ namespace LannoLia.DraraZo.Presentation.Views
 
             }));
             are.WaitOne();
+            are.Dispose();
             return result;
         }
 
