@@ -572,7 +572,8 @@ internal partial class Module1 {
                             uint size = *__pexit_list_size;
                             *__pexit_list_size = size + (512u < size ? 512u : size);
                         } catch (OutOfMemoryException) {
-                            IntPtr block = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int) (*__pexit_list_size * 4 + 8)));
+                            // The fallback adds room for the four entries the capacity gains.
+                            IntPtr block = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int) (*__pexit_list_size * 4 + 16)));
                             end = (delegate*<void>*) ((byte*) block.ToPointer() + used);
                             begin = (delegate*<void>*) block.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;
