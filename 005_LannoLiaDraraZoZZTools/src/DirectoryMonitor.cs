@@ -17,8 +17,9 @@ namespace LannoLia.DraraZo.ZZTools
     {
         private readonly FileSystemWatcher _fileSystemWatcher;
         /// <summary>
-        /// Events waiting to settle, each with the time it was last seen. Guarded by locking this
-        /// dictionary, because watcher callbacks and timer callbacks run on different threads.
+        /// Events waiting to settle, one per path, each with the time its path was last seen.
+        /// Guarded by locking this dictionary, because watcher callbacks and timer callbacks run on
+        /// different threads.
         /// </summary>
         private readonly Dictionary<FileSystemEventArgs, DateTime> _pendingEvents;
         /// <summary>
@@ -33,7 +34,7 @@ namespace LannoLia.DraraZo.ZZTools
             _scanMedia = scanMedia;
 
             _fileSystemWatcher = new FileSystemWatcher();
-            _pendingEvents = new Dictionary<FileSystemEventArgs, DateTime>();
+            _pendingEvents = new Dictionary<FileSystemEventArgs, DateTime>(new PathComparer());
 
             _fileSystemWatcher.Path = dirPath;
             // Only file and directory names are watched, so Changed is raised mainly for
@@ -67,13 +68,15 @@ namespace LannoLia.DraraZo.ZZTools
         }
 
         /// <summary>
-        /// Queues a created, changed or deleted event instead of passing it on at once. Storing the
-        /// current time under the lock lets OnTimeout tell when the event has gone quiet.
+        /// Queues a created, changed or deleted event instead of passing it on at once. A later
+        /// event of the same path takes the place of the earlier one. Storing the current time
+        /// under the lock lets OnTimeout tell when the path has gone quiet.
         /// </summary>
         private void OnChange(object sender, FileSystemEventArgs e)
         {
             lock (_pendingEvents)
             {
+                _pendingEvents.Remove(e);
                 _pendingEvents[e] = DateTime.Now;
 
                 // Only the first event after an idle period starts the timer. Later events just
@@ -153,6 +156,22 @@ namespace LannoLia.DraraZo.ZZTools
             }
 
             return results;
+        }
+
+        /// <summary>
+        /// Events are the same pending entry when they name the same path.
+        /// </summary>
+        private sealed class PathComparer : IEqualityComparer<FileSystemEventArgs>
+        {
+            public bool Equals(FileSystemEventArgs x, FileSystemEventArgs y)
+            {
+                return x.FullPath == y.FullPath;
+            }
+
+            public int GetHashCode(FileSystemEventArgs e)
+            {
+                return e.FullPath.GetHashCode();
+            }
         }
     }
 }

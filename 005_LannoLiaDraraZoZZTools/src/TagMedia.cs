@@ -439,7 +439,7 @@ namespace LannoLia.DraraZo.ZZTools
             }
             catch (Exception ex)
             {
-                EventLogs.WriteLog(ex, ELS.TAG_CREATE_TRAVEL_TAG);
+                EventLogs.WriteLog(ex, ELS.TAG_CREATE_DOCUMENTS_TAG);
             }
             return -1;
         }
@@ -469,7 +469,7 @@ namespace LannoLia.DraraZo.ZZTools
             }
             catch (Exception ex)
             {
-                EventLogs.WriteLog(ex, ELS.TAG_CREATE_TRAVEL_TAG);
+                EventLogs.WriteLog(ex, ELS.TAG_CREATE_PETS_TAG);
             }
             return -1;
         }

@@ -437,20 +437,24 @@ namespace LannoLia.DraraZo.ZZTools
 
         /// <summary>
         /// IsStartSyncData makes the full load start once, until ApplicationOff empties the
-        /// albums and media. Later calls only re-send zero new-media and zero new-face counts.
+        /// albums and media. Later calls only re-send zero new-media and zero new-face counts;
+        /// one that comes during the load waits for it under the lock.
         /// </summary>
         public void ApplicationOn()
         {
             CheckChannel();
-            if (!_zzToolsCommonService.IsStartSyncData)
+            lock (_lockAddAll)
             {
-                _zzToolsCommonService.IsStartSyncData = true;
-                RefreshAlbumAndMediaCollection();
-                // The client's next calls come in order after this one: they are answered once the
-                // albums and media are in memory.
-                while (!addMedia)
+                if (!_zzToolsCommonService.IsStartSyncData)
                 {
-                    System.Threading.Thread.Sleep(50);
+                    _zzToolsCommonService.IsStartSyncData = true;
+                    RefreshAlbumAndMediaCollection();
+                    // The client's next calls come in order after this one: they are answered once
+                    // the albums and media are in memory.
+                    while (!addMedia)
+                    {
+                        System.Threading.Thread.Sleep(50);
+                    }
                 }
             }
             _notificationZzToolsCallback.SendNewMediaToClient(0);
@@ -1298,10 +1302,14 @@ namespace LannoLia.DraraZo.ZZTools
                 addMedia = true;
 
                 // Tags come from the other chain. If they are not ready yet, AddTag runs this step
-                // when it finishes.
-                if (addTag && addMedia)
+                // when it finishes. The check and the run hold the lock, so that of two chains
+                // finishing together exactly one runs it.
+                lock (_lockAddAll)
                 {
-                    AddMediaToTag();
+                    if (addTag && addMedia && !addMediaToTag)
+                    {
+                        AddMediaToTag();
+                    }
                 }
                 if (addMedia)
                 {
@@ -1401,10 +1409,13 @@ namespace LannoLia.DraraZo.ZZTools
             {
                 addMediaToFace = true;
                 // Tag-to-face links need both faces and tags. If tags are not loaded yet, AddTag
-                // runs this step later.
-                if (addTag && addMediaToFace)
+                // runs this step later; the lock lets only one of the two chains run it.
+                lock (_lockAddAll)
                 {
-                    AddTagToFace();
+                    if (addTag && addMediaToFace && !addTagToFace)
+                    {
+                        AddTagToFace();
+                    }
                 }
                 // Not wrapped in a try, so a failure here propagates out of this finally and up
                 // the album chain.
@@ -1605,15 +1616,18 @@ namespace LannoLia.DraraZo.ZZTools
                 GC.Collect();
 
                 // Runs only if the album chain has already finished. Otherwise AddAlbumSync runs
-                // it.
-                if (addTag && addMedia)
+                // it. Under the lock each step runs once, whichever chain finishes last.
+                lock (_lockAddAll)
                 {
-                    AddMediaToTag();
-                }
-                // Runs only if faces are already loaded. Otherwise AddMediaToFace runs it.
-                if (addTag && addMediaToFace)
-                {
-                    AddTagToFace();
+                    if (addTag && addMedia && !addMediaToTag)
+                    {
+                        AddMediaToTag();
+                    }
+                    // Runs only if faces are already loaded. Otherwise AddMediaToFace runs it.
+                    if (addTag && addMediaToFace && !addTagToFace)
+                    {
+                        AddTagToFace();
+                    }
                 }
             }
         }

@@ -596,7 +596,7 @@ namespace LannoLia.DraraZo.ZZTools.Common
                 }
                 if (tmp.Length >= 19)
                 {
-                  DateTime dateTime = DateTime.ParseExact(tmp, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
+                  DateTime dateTime = DateTime.ParseExact(tmp, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                   media.Exif_CreationDate = dateTime;
                   // A parsed EXIF date replaces the file system creation time.

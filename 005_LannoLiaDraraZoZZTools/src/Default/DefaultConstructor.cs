@@ -459,9 +459,8 @@ namespace LannoLia.DraraZo.ZZTools.Default
     }
 
     /// <summary>
-    /// Tags are linked to "TagT_TagCategory". If the lookup returns null, reading tagCateory.Id
-    /// throws inside each block; every tag is then logged as failed, and a tag already added by
-    /// AddTagInt stays without a link.
+    /// Tags are linked to "TagT_TagCategory". If the lookup fails or finds no category, no tag is
+    /// added and the run counts as failed, so it is retried later.
     /// </summary>
     private bool AddNormalTag()
     {
@@ -471,7 +470,10 @@ namespace LannoLia.DraraZo.ZZTools.Default
       try
       {
         tagCateory = _entityService.RetriveCategoryByName("TagT_TagCategory");
-
+        if (tagCateory == null)
+        {
+          return false;
+        }
       }
       catch (Exception ex)
       {

@@ -78,9 +78,10 @@ namespace LannoLia.DraraZo.ZZTools.Search
 
                 mediaIdCollection = mediaIdCollection.Concat(clarifyMediaCollection).ToList();
 
-                // The intersection runs only when some id survived the refining filter; otherwise
-                // the included ids pass through unfiltered.
-                if (clarifyMediaCollection.Count != 0)
+                // The intersection runs whenever refining items are given; when no id survived the
+                // refining filter, nothing is left. Without refining items the included ids pass
+                // through unfiltered.
+                if (clarifySearchItems.Count != 0)
                 {
                     // Both lists are free of duplicates, so a count of two means the id is both
                     // included and refining. For example, included {3,5} and refining {5,7} give

@@ -239,8 +239,8 @@ namespace LannoLia.DraraZo.ZZTools.Services
                     lock (AlbumTopItemElements)
                     {
                         // For a smart album whose Description is none of the three types,
-                        // smartAlbum stays null and this lambda throws NullReferenceException.
-                        AlbumItemElement albumTopElement = AlbumTopItemElements.FirstOrDefault(item => item.SmartAlbumItemType == smartAlbum.SmartAlbumItemType);
+                        // smartAlbum stays null and no top entry matches it.
+                        AlbumItemElement albumTopElement = AlbumTopItemElements.FirstOrDefault(item => smartAlbum != null && item.SmartAlbumItemType == smartAlbum.SmartAlbumItemType);
 
                         if (albumTopElement == null)
                         {
@@ -728,7 +728,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
             //smart albums
             AlbumItemElement tempAlbumItemElement = null;
 
-            lock (AlbumItemElements)
+            lock (AlbumTopItemElements)
             {
                 tempAlbumItemElement =
                     AlbumTopItemElements.FirstOrDefault(
@@ -769,7 +769,10 @@ namespace LannoLia.DraraZo.ZZTools.Services
                 {
                     indexAlbum++;
 
-                    tempAlbumItemElement = AlbumItemElements.FirstOrDefault(item => item.AlbumId == albumId);
+                    lock (AlbumItemElements)
+                    {
+                        tempAlbumItemElement = AlbumItemElements.FirstOrDefault(item => item.AlbumId == albumId);
+                    }
 
                     if (tempAlbumItemElement != null)
                     {
@@ -823,7 +826,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
             //middle album
             AlbumItemElement tempAlbumItemElement = null;
 
-            lock (AlbumItemElements)
+            lock (AlbumTopItemElements)
             {
                 tempAlbumItemElement =
                     AlbumTopItemElements.FirstOrDefault(
@@ -922,7 +925,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
             //smart album
             AlbumItemElement tempAlbumItemElement = null;
 
-            lock (AlbumItemElements)
+            lock (AlbumTopItemElements)
             {
                 tempAlbumItemElement =
                     AlbumTopItemElements.FirstOrDefault(
@@ -993,8 +996,9 @@ namespace LannoLia.DraraZo.ZZTools.Services
 
                     // From here on idItemMedia is distinct and so is tagsItemTemp, so an id
                     // counted twice is in both lists. For example, with {1,2,3} and {2,5} the
-                    // result is {2}. If tagsItemTemp is empty, idItemMedia stays as it is.
-                    if (tagsItemTemp.Count != 0)
+                    // result is {2}. Without OR entries, idItemMedia stays as it is; with OR
+                    // entries that no media matches, it ends empty.
+                    if (includedOrCollections.Count != 0)
                     {
                         idItemMedia =
                             idItemMedia.GroupBy(a => a)
@@ -1132,9 +1136,8 @@ namespace LannoLia.DraraZo.ZZTools.Services
             {
                 lock (TagItemElements)
                 {
-                    // Count is never below zero, so this returns every tag id, not only those with
-                    // faces.
-                    tagId = TagItemElements.Where(item => item.TagWithFace.Count >= 0).Select(person => person.TagId).ToList();
+                    // Only the tags with faces are persons.
+                    tagId = TagItemElements.Where(item => item.TagWithFace.Count > 0).Select(person => person.TagId).ToList();
                 }
             }
             catch (Exception ex)
@@ -1447,10 +1450,10 @@ namespace LannoLia.DraraZo.ZZTools.Services
                 }
 
                 // Unlike TagingMedia, this needs no coordinates here. If the tag was not found,
-                // tempTag is null and this check throws inside the pool task.
+                // tempTag is null and no place is cleaned.
                 if (tagWorkState == TagWorkState.AddEntityTagItemElement)
                 {
-                    if (tempTag.TagItemItem != null && (tempTag.TagItemItem.Destination == (int)DestinationType.Map || tempTag.TagItemItem.Destination == (int)DestinationType.PersonMap))
+                    if (tempTag != null && tempTag.TagItemItem != null && (tempTag.TagItemItem.Destination == (int)DestinationType.Map || tempTag.TagItemItem.Destination == (int)DestinationType.PersonMap))
                     {
                         GeoTagClean(mediaIds, tagId);
                     }

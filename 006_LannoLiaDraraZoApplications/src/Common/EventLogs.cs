@@ -42,6 +42,8 @@ namespace LannoLia.DraraZo.Applications.Common
         ScanCoreSwCore,
         SystemWatcher,
         TAG_CREATE_TRAVEL_TAG,
+        TAG_CREATE_DOCUMENTS_TAG,
+        TAG_CREATE_PETS_TAG,
         WriteExifInformation_108,
         WriteExifInformation_109,
         WriteExifInformation_56,

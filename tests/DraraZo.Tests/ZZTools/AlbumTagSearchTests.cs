@@ -177,6 +177,7 @@ namespace DraraZo.Tests.ZZTools
 
             Assert.Equal(new[] { "s1.jpg", "s2.jpg" }, Search(Term(SearchOperation.Include, sea)));
             Assert.Equal(new[] { "s2.jpg" }, Search(Term(SearchOperation.Include, sea), Term(SearchOperation.Clarify, sun)));
+            Assert.Empty(Search(Term(SearchOperation.Include, sea), Term(SearchOperation.Clarify, NewTag("Snow"))));
             Assert.Equal(new[] { "s1.jpg" }, Search(Term(SearchOperation.Include, sea), Term(SearchOperation.Exclude, sun)));
             Assert.Equal(new[] { "s1.jpg", "s2.jpg", "s3.jpg" }, Search(Term(SearchOperation.Include, sea), Term(SearchOperation.Include, sun)));
         }
@@ -193,19 +194,34 @@ namespace DraraZo.Tests.ZZTools
             Tag(cats, media["m1.jpg"], media["m2.jpg"]);
             Tag(dogs, media["m2.jpg"]);
 
-            int since = _service.Callback.Count;
-            _service.Client.CreateSmartAlbum(Guid.NewGuid(), "Only cats", new List<SearchItemElement> { Term(SearchOperation.Include, cats), Term(SearchOperation.Exclude, dogs) });
-
-            AlbumItemElement smart = ((List<AlbumItemElement>)_service.Callback.Wait("AlbumTopCollectionToClient",
-                args => ((List<AlbumItemElement>)args[1]).Any(item => item.AlbumName == "Only cats"), since)[1]).Single(item => item.AlbumName == "Only cats");
+            Func<string, SearchItemElement[], AlbumItemElement> create = (name, terms) =>
+            {
+                int since = _service.Callback.Count;
+                _service.Client.CreateSmartAlbum(Guid.NewGuid(), name, terms.ToList());
+                return ((List<AlbumItemElement>)_service.Callback.Wait("AlbumTopCollectionToClient",
+                    args => ((List<AlbumItemElement>)args[1]).Any(item => item.AlbumName == name), since)[1]).Single(item => item.AlbumName == name);
+            };
+            Func<AlbumItemElement, List<string>> shown = album =>
+            {
+                Guid id = Guid.NewGuid();
+                _service.Client.GetSmartAlbumMediaCollection(id, album.SmartAlbumId);
+                return ((List<MediaItemElement>)_service.Callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == id)[1]).Select(media => media.MediaItems.Name).ToList();
+            };
+            AlbumItemElement smart = create("Only cats", new[] { Term(SearchOperation.Include, cats), Term(SearchOperation.Exclude, dogs) });
             SmartAlbum stored = new EntityService().GetAllSmartAlbum().Single(item => item.Id == smart.SmartAlbumId);
             Assert.Equal(cats.ToString(), stored.SearchCollection);
             Assert.Equal(dogs.ToString(), stored.ExcludeCollection);
+            Assert.Equal(new[] { "m1.jpg" }, shown(smart));
 
-            Guid id = Guid.NewGuid();
-            _service.Client.GetSmartAlbumMediaCollection(id, smart.SmartAlbumId);
-            var found = (List<MediaItemElement>)_service.Callback.Wait("MediaCollectionToClient", args => (Guid)args[0] == id)[1];
-            Assert.Equal("m1.jpg", found.Single().MediaItems.Name);
+            // Refined by a tag no picture carries, the album shows nothing, and its preview neither.
+            AlbumItemElement none = create("Cats in snow", new[] { Term(SearchOperation.Include, cats), Term(SearchOperation.Clarify, NewTag("Snow")) });
+            Assert.Empty(shown(none));
+            int mark = _service.Callback.Count;
+            _service.Client.SetAlbumChangeToZZTools(new AlbumItemChange
+            {
+                AlbumItemChangeState = AlbumItemChangeState.Update, AlbumViewLevel = AlbumViewLevel.TopLevel, SmartAlbumType = SmartAlbumType.SmartAlbums, SmartAlbumId = none.SmartAlbumId
+            });
+            Assert.Empty(((AlbumItemChange)_service.Callback.Wait("SendAlbumChangeToClient", args => ((AlbumItemChange)args[0]).SmartAlbumId == none.SmartAlbumId, mark)[0]).IdAndPathPreview);
         }
     }
 }
