@@ -18,7 +18,7 @@ namespace LannoLia.DraraZo.Domain
 	/// default collections or date.
 	/// </summary>
 	[DataContract]
-	public class Media 
+	public class Media : INotifyPropertyChanged
 	{
 	    #region Constructors
 
