@@ -1180,8 +1180,10 @@ namespace WixWPFUI
             try
             {
                 RegistryKey baseKey = Registry.CurrentUser;
-                RegistryKey newKey = baseKey.CreateSubKey(@"Software\LannoLia\ZZ Photo");
-                newKey.SetValue("DefaultUICulture", DefaultAppCulture);
+                using (RegistryKey newKey = baseKey.CreateSubKey(@"Software\LannoLia\ZZ Photo"))
+                {
+                    newKey.SetValue("DefaultUICulture", DefaultAppCulture);
+                }
             }
             catch (Exception)
             {
@@ -1198,9 +1200,11 @@ namespace WixWPFUI
             try
             {
                 RegistryKey baseKey = Registry.CurrentUser;
-                RegistryKey newKey = baseKey.CreateSubKey(@"Software\LannoLia\ZZ Photo\App Path");
-                newKey.SetValue("", CommandArgs + "\\DraraZo.exe");
-                newKey.SetValue("Path", CommandArgs);
+                using (RegistryKey newKey = baseKey.CreateSubKey(@"Software\LannoLia\ZZ Photo\App Path"))
+                {
+                    newKey.SetValue("", CommandArgs + "\\DraraZo.exe");
+                    newKey.SetValue("Path", CommandArgs);
+                }
             }
             catch (Exception)
             {}
@@ -1219,7 +1223,8 @@ namespace WixWPFUI
                 baseKey = baseKey.OpenSubKey(@"Software\LannoLia\ZZ Photo\", true);
 
                 if (baseKey != null)
-                    return baseKey.GetValue("DefaultUICulture").ToString();
+                    using (baseKey)
+                        return baseKey.GetValue("DefaultUICulture").ToString();
 
                 return "";
             }

@@ -1201,7 +1201,8 @@ namespace WixWPFUI
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser;
                 key = key.OpenSubKey(@"Software\LannoLia\ZZ Photo\" + ExeName, true);
                 if (key != null)
-                    return key.GetValue("").ToString();
+                    using (key)
+                        return key.GetValue("").ToString();
 
                 return "";
 
