@@ -215,8 +215,8 @@ namespace LannoLia.DraraZo.Presentation.Views
 
 
           }
-          // The thumbnail request is queued on the UI thread after the scan. It is skipped when nothing is visible or when the range equals
-          // the one the view model last recorded.
+          // The thumbnail request is queued on the UI thread after the scan. It is skipped when
+          // nothing is visible or when the range equals the one the view model last recorded.
           this.Dispatcher.BeginInvoke(new Action(() =>
           {
               if (ViewModel != null && lastVisibleIndex >= firstVisibleIndex && lastVisibleIndex != -1 && firstVisibleIndex != -1 &&
@@ -280,7 +280,6 @@ namespace LannoLia.DraraZo.Presentation.Views
             }));
 
             are.WaitOne();
-
             are.Dispose();
           
             return result;
@@ -332,7 +331,6 @@ namespace LannoLia.DraraZo.Presentation.Views
           }));
 
           are.WaitOne();
-
           are.Dispose();
           return result;
          

@@ -177,7 +177,6 @@ namespace LannoLia.DraraZo.Presentation.Views
             int numberOfItemsPastLastVisibleItem = 0;
             int firstVisibleIndex = -1;
             int lastVisibleIndex = -1;
-            int virtualCounter = -1;
 
             // The scan walks forward from the estimate. It records the first index that intersects
             // the viewport and then the last one, and it stops once more than 5 items past the
@@ -187,7 +186,6 @@ namespace LannoLia.DraraZo.Presentation.Views
                 // A newer call has started, so this scan's result would be stale.
                 if (_indexCancel != count)
                     return;
-                virtualCounter++;
                 ((MediaItemViewModel)MediaListBox.Items[index]).IsVisible = true;
                 FrameworkElement child = null;
                 child = MediaListBox.ItemContainerGenerator.ContainerFromItem(MediaListBox.Items[index]) as FrameworkElement;

@@ -161,7 +161,6 @@ namespace LannoLia.DraraZo.Presentation.Views
             int index2 = 0;
             int firstVisibleIndex = -1;
             int lastVisibleIndex = -1;
-            int containerIndex = -1;
 
             int index3 = startInsex;
             while (MediaListBox.Items.Count > index3)
@@ -170,7 +169,6 @@ namespace LannoLia.DraraZo.Presentation.Views
                 // reported.
                 if (_indexCancel != count) return;
 
-                containerIndex++;
                 ((MediaItemViewModel)MediaListBox.Items[index3]).IsVisible = true;
                 FrameworkElement presenter = null;
 
@@ -293,8 +291,6 @@ namespace LannoLia.DraraZo.Presentation.Views
 
             
             are.WaitOne();
-
-            
             are.Dispose();
             return result;
         }

@@ -177,7 +177,6 @@ namespace LannoLia.DraraZo.Presentation.Views
             var visibleAreaLeft = false;
             var firstVisibleIndex = -1;
             var lastVisibleIndex = -1;
-            var n = -1;
             int countInvisibleItem = 0;
             
 
@@ -190,7 +189,6 @@ namespace LannoLia.DraraZo.Presentation.Views
                     return;
                 }
                 
-                n++;
                   
                 ((MediaItemViewModel)MediaListBox.Items[i]).IsVisible = true;
                
