@@ -37,8 +37,6 @@ namespace WixWPFUI
             AnswerCancel(args.Arguments);
         }
 
-        private int u = 0;
-
         #region Constructors
 
         public MainWindow()
