@@ -246,7 +246,6 @@ namespace LannoLia.DraraZo.Presentation.GeoMap
                         TagsViewModel.AutoSearchText = tempText;
                     }));
                 }
-                var asd = TaggingAndSearchService.CurentCountry;
             }
         }
     }
