@@ -49,15 +49,15 @@ internal partial class Module1 {
     internal static unsafe void delete(void* memory, void* place) {
     }
 
-    internal static unsafe void* bzf(uint size) {
+    internal static unsafe void* NewArray(uint size) {
         return malloc(size);
     }
 
-    internal static unsafe void bzh(void* memory) {
+    internal static unsafe void DeleteArray(void* memory) {
         free(memory);
     }
 
-    internal static void byr() {
+    internal static void ThrowBadAlloc() {
         throw new OutOfMemoryException("bad allocation");
     }
 

@@ -6,9 +6,9 @@ using System;
 using System.Runtime.InteropServices;
 
 internal partial class Module1 {
-    internal static unsafe sbyte* aij;
-    internal static int aii;
-    internal static int abq;
+    internal static unsafe sbyte* readLineBuffer;
+    internal static int readLineBufferSize;
+    internal static int initialConversionState;
     internal static uint __native_dllmain_reason = uint.MaxValue;
     internal static __enative_startup_state __native_startup_state;
     internal static bool appExitPending, startupFinished, isInitialized, unloadHandled, needsCExit;
@@ -19,23 +19,23 @@ internal partial class Module1 {
     internal static uint atexitListSize, __exit_list_size_app_domain;
     internal static unsafe std._Fac_node* facetNodeList;
 
-    internal static bool bwc() {
+    internal static bool IsDefaultDomain() {
         return AppDomain.CurrentDomain.IsDefaultAppDomain();
     }
 
-    internal static bool bwd() {
+    internal static bool IsModuleInitialized() {
         return isInitialized;
     }
 
-    internal static void bwg() {
+    internal static void RunDefaultDomainInitializers() {
     }
 
-    internal static unsafe void bwu(c.LanguageSupport* support) {
+    internal static unsafe void InitializeLanguageSupport(c.LanguageSupport* support) {
         isInitialized = true;
     }
 
     // Runs the functions registered through _atexit_m, newest first.
-    internal static unsafe void bwx() {
+    internal static unsafe void RunAtexitFunctions() {
         if (atexitBegin == null) {
             return;
         }
@@ -55,7 +55,7 @@ internal partial class Module1 {
     }
 
     internal static void _cexit() {
-        bwx();
+        RunAtexitFunctions();
     }
 
     internal static unsafe int _atexit_m(delegate*<void> func) {
@@ -69,23 +69,23 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void bxz() {
+    internal static unsafe void FreeFacetNodesAtExit() {
         FreeFacetNodes(null);
     }
 
     // The facets themselves are native objects of the MSVC library; only the node is released.
-    internal static unsafe void bxw(std._Fac_node* node) {
+    internal static unsafe void DestroyFacetNode(std._Fac_node* node) {
     }
 
-    internal static unsafe void bxk(object value) {
+    internal static unsafe void StoreValue(object value) {
         storedValueHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
     }
 
-    internal static unsafe object bxl() {
+    internal static unsafe object LoadStoredValue() {
         return storedValueHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(storedValueHandle)).Target;
     }
 
-    internal static unsafe void bxm() {
+    internal static unsafe void FreeStoredValue() {
         if (storedValueHandle != null) {
             GCHandle.FromIntPtr(new IntPtr(storedValueHandle)).Free();
             storedValueHandle = null;

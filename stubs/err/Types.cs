@@ -8,38 +8,38 @@ using System.Runtime.InteropServices;
 [NativeCppClass] internal struct _iobuf { }
 [NativeCppClass] internal struct _GUID { }
 [StructLayout(LayoutKind.Sequential, Size=16), NativeCppClass] internal struct CvRect { }
-[NativeCppClass] internal struct jl { }
+[NativeCppClass] internal struct gcroot { }
 internal enum __enative_startup_state { __uninitialized, __initializing, __initialized }
 
 namespace std {
-    [NativeCppClass] internal struct bv { }
-    [NativeCppClass] internal struct cd { }
-    [NativeCppClass] internal struct cq { }
-    [NativeCppClass] internal struct cp { }
-    [NativeCppClass] internal struct dl { }
-    [NativeCppClass] internal struct cb { }
-    [NativeCppClass] internal struct dc { }
-    [NativeCppClass] internal struct ds { }
+    [NativeCppClass] internal struct basic_string { }
+    [NativeCppClass] internal struct vector_string { }
+    [NativeCppClass] internal struct vector_Value { }
+    [NativeCppClass] internal struct map_string_Value { }
+    [NativeCppClass] internal struct _Tree_val { }
+    [NativeCppClass] internal struct map { }
+    [NativeCppClass] internal struct _Tree { }
+    [NativeCppClass] internal struct _Tree_node { }
     [NativeCppClass] internal struct ih { }
-    [NativeCppClass] internal struct dt { }
-    [NativeCppClass] internal struct bt { }
-    [NativeCppClass] internal struct fe { }
+    [NativeCppClass] internal struct allocator_Value { }
+    [NativeCppClass] internal struct vector_Value_iterator { }
+    [NativeCppClass] internal struct vector { }
     [NativeCppClass] internal struct bo { }
-    [NativeCppClass] internal struct hr { }
-    [NativeCppClass] internal struct bs { }
+    [NativeCppClass] internal struct pair_byte_pointers { }
+    [NativeCppClass] internal struct less_byte { }
     [NativeCppClass] internal struct dq { }
     [NativeCppClass] internal struct br { }
     [NativeCppClass] internal struct im { }
-    [NativeCppClass] internal struct hn { }
-    [NativeCppClass] internal struct hu {
+    [NativeCppClass] internal struct allocator_Mat { }
+    [NativeCppClass] internal struct basic_filebuf {
         internal enum _Initfl { _Newfl, _Openfl, _Closefl }
     }
-    [NativeCppClass] internal struct cg { }
-    [NativeCppClass] internal struct cf { }
+    [NativeCppClass] internal struct basic_streambuf { }
+    [NativeCppClass] internal struct codecvt { }
     [NativeCppClass] internal struct codecvt_base { }
     [NativeCppClass] internal struct locale { }
-    [NativeCppClass] internal struct ht { }
-    [NativeCppClass] internal struct ch { }
+    [NativeCppClass] internal struct basic_fstream { }
+    [NativeCppClass] internal struct basic_ios { }
     [NativeCppClass] internal struct _Fac_node { }
     [NativeCppClass] internal struct _Fac_tidy_reg_t { }
     [NativeCppClass] internal struct _Facet_base { }
@@ -55,13 +55,13 @@ namespace std {
 }
 
 namespace cv {
-    [StructLayout(LayoutKind.Sequential, Size=8), NativeCppClass] internal struct eg { }
-    [StructLayout(LayoutKind.Sequential, Size=32), NativeCppClass] internal struct ca { }
-    [StructLayout(LayoutKind.Sequential, Size=16), NativeCppClass] internal struct ft { }
-    [StructLayout(LayoutKind.Sequential, Size=0x38), NativeCppClass] internal struct hv { }
+    [StructLayout(LayoutKind.Sequential, Size=8), NativeCppClass] internal struct Size { }
+    [StructLayout(LayoutKind.Sequential, Size=32), NativeCppClass] internal struct Scalar { }
+    [StructLayout(LayoutKind.Sequential, Size=16), NativeCppClass] internal struct Rect { }
+    [StructLayout(LayoutKind.Sequential, Size=0x38), NativeCppClass] internal struct Mat_float { }
     [StructLayout(LayoutKind.Sequential, Size=20), NativeCppClass] internal struct hw { }
     [NativeCppClass] internal struct MatConstIterator { }
-    [NativeCppClass] internal struct hm { }
+    [NativeCppClass] internal struct Ptr { }
 }
 
 namespace json {

@@ -60,8 +60,8 @@ namespace DraraZo.Tests
             var values = new double[8];
             fixed (double* value = values)
             {
-                double** first = (double**)Module1.bzf((uint)(3 * sizeof(double*)));
-                double** second = (double**)Module1.bzf((uint)(5 * sizeof(double*)));
+                double** first = (double**)Module1.NewArray((uint)(3 * sizeof(double*)));
+                double** second = (double**)Module1.NewArray((uint)(5 * sizeof(double*)));
                 for (int i = 0; i < 8; i++)
                 {
                     (i < 3 ? first : second - 3)[i] = value + i;
@@ -73,7 +73,7 @@ namespace DraraZo.Tests
                 {
                     Assert.True(joined[i] == value + i);
                 }
-                Module1.bzh(joined);
+                Module1.DeleteArray(joined);
             }
         }
 
@@ -105,7 +105,7 @@ namespace DraraZo.Tests
             byte** result = stackalloc byte*[2];
             fixed (byte* first = bytes)
             {
-                Module1.PartitionByMedianGuess((std.hr*)result, first, first + bytes.Length, default(std.bs));
+                Module1.PartitionByMedianGuess((std.pair_byte_pointers*)result, first, first + bytes.Length, default(std.less_byte));
 
                 Assert.True(first <= result[0] && result[0] < result[1] && result[1] <= first + bytes.Length);
                 byte pivot = *result[0];

@@ -9,62 +9,62 @@ using System.Threading;
 
 internal partial class Module1 {
     internal static unsafe double KernelValue(svm_node* x, svm_node* y, svm_parameter* param) {
-        double num;
+        double squaredDistance;
         switch (param->kernel_type) {
             case 0:
                 return Dot(x, y);
 
             case 1:
-                double num2;
+                double power;
                 int degree = param->degree;
-                double num3 = Dot(x, y) * param->gamma + param->coef0;
-                num2 = 1.0;
-                int num4 = degree;
+                double powerBase = Dot(x, y) * param->gamma + param->coef0;
+                power = 1.0;
+                int exponent = degree;
                 if (degree > 0) {
                     do {
                         // Exponentiation by squaring. For degree 3 the result collects base, then
                         // base * base^2, giving base^3 after two passes. A degree of zero or below
                         // returns 1.0.
-                        if ((num4 % 2) == 1) {
-                            num2 *= num3;
+                        if ((exponent % 2) == 1) {
+                            power *= powerBase;
                         }
-                        num3 *= num3;
-                        num4 /= 2;
+                        powerBase *= powerBase;
+                        exponent /= 2;
                     }
-                    while (num4 > 0);
+                    while (exponent > 0);
                 }
-                return num2;
+                return power;
 
             case 2:
-                num = 0.0;
+                squaredDistance = 0.0;
                 // Both vectors are sorted by ascending index and end with index -1. An index
                 // present in only one vector adds its value squared, as if the other held zero
                 // there.
                 while (x->index != -1 && y->index != -1) {
                     if (x->index == y->index) {
                         double diff = x->value - y->value;
-                        num += diff * diff;
+                        squaredDistance += diff * diff;
                         x++;
                         y++;
                     } else if (x->index > y->index) {
-                        num += y->value * y->value;
+                        squaredDistance += y->value * y->value;
                         y++;
                     } else {
-                        num += x->value * x->value;
+                        squaredDistance += x->value * x->value;
                         x++;
                     }
                 }
                 while (x->index != -1) {
-                    num += x->value * x->value;
+                    squaredDistance += x->value * x->value;
                     x++;
                 }
                 while (y->index != -1) {
-                    num += y->value * y->value;
+                    squaredDistance += y->value * y->value;
                     y++;
                 }
                 // Example: x = {1:1, 3:2} and y = {1:0, 2:1} give 1 + 1 + 4 = 6, so the result is
                 // exp(-6 * gamma).
-                return Math.Exp(-(param->gamma * num));
+                return Math.Exp(-(param->gamma * squaredDistance));
 
             case 3:
                 return Math.Tanh((Dot(x, y) * param->gamma) + param->coef0);
@@ -102,19 +102,19 @@ internal partial class Module1 {
     }
 
     internal static double SigmoidPredict(double decision_value, double A, double B) {
-        double num = (decision_value * A) + B;
+        double fApB = (decision_value * A) + B;
         // Branching on the sign keeps the argument of Math.Exp at or below zero, so it cannot
-        // overflow. Both branches equal 1 / (1 + exp(num)). Example: decision_value 2, A -1, B 0
-        // give num -2 and about 0.881.
-        if (num >= 0.0) {
-            double num2 = Math.Exp(-num);
-            return (num2 / (num2 + 1.0));
+        // overflow. Both branches equal 1 / (1 + exp(fApB)). Example: decision_value 2, A -1, B 0
+        // give fApB -2 and about 0.881.
+        if (fApB >= 0.0) {
+            double expTerm = Math.Exp(-fApB);
+            return (expTerm / (expTerm + 1.0));
         }
-        return (1.0 / (Math.Exp(num) + 1.0));
+        return (1.0 / (Math.Exp(fApB) + 1.0));
     }
 
     internal static unsafe double svm_predict(svm_model* model, svm_node* x) {
-        double* numPtr;
+        double* decisionValues;
         int nr_class = model->nr_class;
         // svm_type 2, 3 and 4 produce one decision value. Every other type needs one per class
         // pair, nr_class * (nr_class - 1) / 2, which is 6 doubles for 4 classes. The buffer is
@@ -123,42 +123,42 @@ internal partial class Module1 {
             case 2:
             case 3:
             case 4:
-                numPtr = (double*) Module1.malloc((uint) sizeof(double));
+                decisionValues = (double*) Module1.malloc((uint) sizeof(double));
                 break;
 
             default:
-                numPtr = (double*) Module1.malloc((uint) (sizeof(double) * ((nr_class * (nr_class - 1)) / 2)));
+                decisionValues = (double*) Module1.malloc((uint) (sizeof(double) * ((nr_class * (nr_class - 1)) / 2)));
                 break;
         }
-        double num2 = Module1.svm_predict_values(model, x, numPtr);
-        Module1.free(numPtr);
-        return num2;
+        double prediction = Module1.svm_predict_values(model, x, decisionValues);
+        Module1.free(decisionValues);
+        return prediction;
     }
 
     internal static unsafe sbyte* ReadLine(_iobuf* input) {
-        // Reads into the shared buffer aij of capacity aii. Null is returned only when the first
+        // Reads into the shared buffer readLineBuffer of capacity readLineBufferSize. Null is returned only when the first
         // read gets nothing.
-        if (Module1.fgets(Module1.aij, Module1.aii, input) == null) {
+        if (Module1.fgets(Module1.readLineBuffer, Module1.readLineBufferSize, input) == null) {
             return null;
         }
         // Doubles the capacity until a newline is in the buffer, e.g. 1024, 2048, 4096. Reading
         // resumes at the current terminator, so the part already read is kept. At end of file the
         // partial line is returned without a newline.
-        while (Module1.strrchr(Module1.aij, 10) == null) {
-            Module1.aii = Module1.aii << 1;
-            Module1.aij = (sbyte*) Module1.realloc((void*) Module1.aij, (uint) Module1.aii);
-            sbyte* numPtr = Module1.aij;
-            while (*numPtr != 0) {
-                numPtr++;
+        while (Module1.strrchr(Module1.readLineBuffer, 10) == null) {
+            Module1.readLineBufferSize = Module1.readLineBufferSize << 1;
+            Module1.readLineBuffer = (sbyte*) Module1.realloc(Module1.readLineBuffer, (uint) Module1.readLineBufferSize);
+            sbyte* end = Module1.readLineBuffer;
+            while (*end != 0) {
+                end++;
             }
-            int num = (int) (numPtr - Module1.aij);
-            if (Module1.fgets(Module1.aij + num, Module1.aii - num, input) == null) {
+            int length = (int) (end - Module1.readLineBuffer);
+            if (Module1.fgets(Module1.readLineBuffer + length, Module1.readLineBufferSize - length, input) == null) {
                 break;
             }
         }
         // The returned pointer is the shared buffer itself: the next call overwrites it, and the
         // caller must not free it.
-        return Module1.aij;
+        return Module1.readLineBuffer;
     }
 
     /// <summary>
@@ -179,26 +179,26 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe double** GetDataConcat(double** data_1, int ndata_1, double** data_2, int ndata_2) {
         uint size;
-        int num = ndata_2 + ndata_1;
+        int count = ndata_2 + ndata_1;
         // One row pointer each. A total too large for the size, or a negative one, saturates to
         // uint.MaxValue instead of wrapping to a small size. Example: 3 + 5 rows give 64 bytes
         // with 8-byte pointers.
-        if ((uint) num <= uint.MaxValue / (uint) sizeof(double*)) {
-            size = (uint) (num * sizeof(double*));
+        if ((uint) count <= uint.MaxValue / (uint) sizeof(double*)) {
+            size = (uint) (count * sizeof(double*));
         } else {
             size = uint.MaxValue;
         }
-        double** numPtr3 = (double**) Module1.bzf(size);
-        for (int num2 = 0; num2 < num; num2++) {
-            if (num2 < ndata_1) {
-                numPtr3[num2] = data_1[num2];
+        double** joined = (double**) Module1.NewArray(size);
+        for (int i = 0; i < count; i++) {
+            if (i < ndata_1) {
+                joined[i] = data_1[i];
             } else {
-                numPtr3[num2] = data_2[num2 - ndata_1];
+                joined[i] = data_2[i - ndata_1];
             }
         }
-        Module1.bzh((void*) data_1);
-        Module1.bzh((void*) data_2);
-        return numPtr3;
+        Module1.DeleteArray(data_1);
+        Module1.DeleteArray(data_2);
+        return joined;
     }
 
     /// <summary>
@@ -207,23 +207,23 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe double* GetLabelsConcat(double* labels, int nlabels_1, int nlabels_2) {
         uint size;
-        int num = nlabels_2 + nlabels_1;
+        int count = nlabels_2 + nlabels_1;
         // Uses 8 bytes per label, with the same saturation above 0x1fffffff.
-        if ((uint) num <= 0x1fffffff) {
-            size = (uint) (num << 3);
+        if ((uint) count <= 0x1fffffff) {
+            size = (uint) (count << 3);
         } else {
             size = uint.MaxValue;
         }
-        double* numPtr3 = (double*) Module1.bzf(size);
-        for (int num2 = 0; num2 < num; num2++) {
-            if (num2 < nlabels_1) {
-                numPtr3[num2] = labels[num2];
+        double* joined = (double*) Module1.NewArray(size);
+        for (int i = 0; i < count; i++) {
+            if (i < nlabels_1) {
+                joined[i] = labels[i];
             } else {
-                numPtr3[num2] = 0.0;
+                joined[i] = 0.0;
             }
         }
-        Module1.bzh((void*) labels);
-        return numPtr3;
+        Module1.DeleteArray(labels);
+        return joined;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -268,7 +268,7 @@ internal partial class Module1 {
     [SecuritySafeCritical]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldRunUninitialize() {
-        return (bwc() && !appExitPending) || (bwd() && !startupFinished && __native_startup_state == __enative_startup_state.__uninitialized);
+        return (IsDefaultDomain() && !appExitPending) || (IsModuleInitialized() && !startupFinished && __native_startup_state == __enative_startup_state.__uninitialized);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -306,14 +306,14 @@ internal partial class Module1 {
 
     [SecurityCritical]
     internal static unsafe void InitializeDefaultAppDomain(c.LanguageSupport* support) {
-        SetGcHandleTarget((jl*) support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        bwg();
+        SetGcHandleTarget((gcroot*) support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        RunDefaultDomainInitializers();
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     [SecurityCritical]
     internal static unsafe void RegisterUnloadEvents(c.LanguageSupport* support) {
-        SetGcHandleTarget((jl*) support, "The C++ module failed to load during registration for the unload events.\n");
+        SetGcHandleTarget((gcroot*) support, "The C++ module failed to load during registration for the unload events.\n");
         RegisterUninitializeHandler(new EventHandler(OnDomainUnload));
     }
 
@@ -342,13 +342,13 @@ internal partial class Module1 {
     [SecurityCritical]
     internal static void OnDomainUnload(object source, EventArgs arguments) {
         // Runs only when an unload is pending. Only the first caller gets past the exchange, so
-        // the exit callbacks run once until unloadStarted is reset. bwx runs only if this caller
+        // the exit callbacks run once until unloadStarted is reset. RunAtexitFunctions runs only if this caller
         // also brought activeThreadCount to zero.
         if (unloadPending != 0 && Interlocked.Exchange(ref unloadStarted, 1) == 0) {
             bool lastThread = Interlocked.Decrement(ref activeThreadCount) == 0;
             RunAppExitCallback();
             if (lastThread) {
-                bwx();
+                RunAtexitFunctions();
             }
         }
     }
@@ -363,7 +363,7 @@ internal partial class Module1 {
             bool lastThread = Interlocked.Decrement(ref activeThreadCount) == 0;
             RunAppExitCallback();
             if (lastThread) {
-                bwx();
+                RunAtexitFunctions();
             }
         } catch (Exception nestedException) {
             ThrowNestedLoadException(innerException, nestedException);
@@ -372,13 +372,13 @@ internal partial class Module1 {
 
     [SecurityCritical]
     internal static unsafe c.LanguageSupport* CreateGcHandleRef(c.LanguageSupport* support) {
-        AllocGcHandle((jl*) support);
+        AllocGcHandle((gcroot*) support);
         return support;
     }
 
     [SecurityCritical]
     internal static unsafe void FreeGcHandleRef(c.LanguageSupport* support) {
-        FreeGcHandle((jl*) support);
+        FreeGcHandle((gcroot*) support);
     }
 
     [System.Diagnostics.DebuggerStepThrough]
@@ -390,7 +390,7 @@ internal partial class Module1 {
         try {
             // The text stored here is what GetGcHandleTarget reads back if a later step throws, so
             // the message set by the last stage that ran is the one reported.
-            SetGcHandleTarget((jl*) support, "The C++ module failed to load.\n");
+            SetGcHandleTarget((gcroot*) support, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             try {
             } finally {
@@ -400,13 +400,13 @@ internal partial class Module1 {
                 Interlocked.Increment(ref activeThreadCount);
                 incremented = true;
             }
-            bwu(support);
+            InitializeLanguageSupport(support);
         } catch (Exception ex) {
             if (incremented) {
                 HandleUnloadException(support, ex);
             }
             // Always throws, wrapping the original exception with the stored stage message.
-            ThrowModuleLoadException(GetGcHandleTarget((jl*) support), ex);
+            ThrowModuleLoadException(GetGcHandleTarget((gcroot*) support), ex);
         }
     }
 
@@ -417,14 +417,14 @@ internal partial class Module1 {
     /// </summary>
     [System.Diagnostics.DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe jl* AllocGcHandle(jl* handleRef) {
+    internal static unsafe gcroot* AllocGcHandle(gcroot* handleRef) {
         *(IntPtr*) handleRef = (IntPtr) GCHandle.Alloc(null);
         return handleRef;
     }
 
     [SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeGcHandle(jl* handleRef) {
+    internal static unsafe void FreeGcHandle(gcroot* handleRef) {
         GCHandle handle = (GCHandle) (*(IntPtr*) handleRef);
         handle.Free();
         *(IntPtr*) handleRef = IntPtr.Zero;
@@ -432,14 +432,14 @@ internal partial class Module1 {
 
     [SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe jl* SetGcHandleTarget(jl* handleRef, string text) {
+    internal static unsafe gcroot* SetGcHandleTarget(gcroot* handleRef, string text) {
         GCHandle handle = (GCHandle) (*(IntPtr*) handleRef);
         handle.Target = text;
         return handleRef;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string GetGcHandleTarget(jl* handleRef) {
+    internal static unsafe string GetGcHandleTarget(gcroot* handleRef) {
         GCHandle handle = (GCHandle) (*(IntPtr*) handleRef);
         return (string) handle.Target;
     }
@@ -457,21 +457,21 @@ internal partial class Module1 {
     [SecurityCritical]
     internal static unsafe void SetStoredValue(object value) {
         storedValueHandle = null;
-        bxk(value);
+        StoreValue(value);
     }
 
     [SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool HasLockObject() {
-        return bxl() != null;
+        return LoadStoredValue() != null;
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     [SecurityCritical]
     internal static void IncrementLockDepth() {
         // The lock object is created on first use and the depth restarts from zero. Each increment
-        // must be matched by DecrementLockDepth, which calls bxm when the depth returns to zero.
+        // must be matched by DecrementLockDepth, which calls FreeStoredValue when the depth returns to zero.
         if (!HasLockObject()) {
             SetStoredValue(new object());
             lockDepth = 0;
@@ -484,20 +484,20 @@ internal partial class Module1 {
     internal static void DecrementLockDepth() {
         lockDepth = lockDepth - 1;
         if (lockDepth == 0) {
-            bxm();
+            FreeStoredValue();
         }
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     [SecurityCritical]
     internal static void EnterLock() {
-        Monitor.Enter(bxl());
+        Monitor.Enter(LoadStoredValue());
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     [SecurityCritical]
     internal static void ExitLock() {
-        Monitor.Exit(bxl());
+        Monitor.Exit(LoadStoredValue());
     }
 
     [SecurityCritical]
@@ -631,13 +631,13 @@ internal partial class Module1 {
             // Each node holds the next pointer at offset 0 and the facet pointer at offset 4. A
             // node is unlinked before it is freed.
             facetNodeList = *(std._Fac_node**) node;
-            bxw(node);
-            delete((void*) node);
+            DestroyFacetNode(node);
+            delete(node);
         }
     }
 
     internal static unsafe void RegisterFacetCleanup() {
-        _atexit_m(&bxz);
+        _atexit_m(&FreeFacetNodesAtExit);
     }
 
     internal static unsafe void AddFacetNode(std._Facet_base* _This) {
@@ -657,7 +657,7 @@ internal partial class Module1 {
             constructed = true;
         } finally {
             if (!constructed) {
-                delete((void*) node);
+                delete(node);
             }
         }
         facetNodeList = result;
@@ -733,17 +733,17 @@ namespace msclr.interop {
         private unsafe sbyte* _ptr;
 
         private unsafe void DisposeBuffer() {
-            Module1.bzh((void*) this._ptr);
+            Module1.DeleteArray(this._ptr);
         }
 
         private unsafe void FinalizeBuffer() {
-            Module1.bzh((void*) this._ptr);
+            Module1.DeleteArray(this._ptr);
         }
 
         [HandleProcessCorruptedStateExceptions]
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                Module1.bzh((void*) this._ptr);
+                Module1.DeleteArray(this._ptr);
             } else {
                 this.FinalizeBuffer();
             }
@@ -799,13 +799,13 @@ namespace std {
         public static unsafe void CopyFromVector(StdVectorBase* target, StdVectorBase* source) {
             *(int*) ((byte*) target + 16) = 0;
             *(int*) ((byte*) target + 20) = 0;
-            Module1.aqm(target, false, 0u);
-            Module1.aqk(target, source, 0u, uint.MaxValue);
+            Module1.StringTidy(target, false, 0u);
+            Module1.StringAssign(target, source, 0u, uint.MaxValue);
         }
 
         [SpecialName]
         public static unsafe void DestroyVector(StdVectorBase* target) {
-            Module1.aqm(target, true, 0u);
+            Module1.StringTidy(target, true, 0u);
         }
     }
 
@@ -823,17 +823,17 @@ namespace cv {
     internal struct Mat {
         [SpecialName]
         public static unsafe void CopyFromMat(Mat* target, Mat* source) {
-            Module1.amr(target, source);
+            Module1.MatConstruct(target, source);
         }
 
         [SpecialName]
         public static unsafe void ReleaseMat(Mat* target) {
-            Module1.amt(target);
+            Module1.MatRelease(target);
             // The pointer at offset 44 either points at the inline storage at offset 48 inside
-            // target, which needs no freeing, or at a separate block that byz releases.
+            // target, which needs no freeing, or at a separate block that FastFree releases.
             void* allocated = *(void**) ((byte*) target + 44);
             if (allocated != (void*) ((byte*) target + 48)) {
-                Module1.byz(allocated);
+                Module1.FastFree(allocated);
             }
         }
     }
@@ -845,7 +845,7 @@ namespace json {
     internal struct Object {
         [SpecialName]
         public static unsafe void CopyFromObject(Object* target, Object* source) {
-            Module1.bpg(target, source);
+            Module1.ObjectCopyConstruct(target, source);
         }
     }
 }
@@ -855,7 +855,7 @@ namespace json {
 internal struct CppDetectorSettings {
     [SpecialName]
     public static unsafe void CopyFromDetectorSettings(CppDetectorSettings* target, CppDetectorSettings* source) {
-        Module1.anx(target, source);
+        Module1.DetectorSettingsCopy(target, source);
     }
 }
 
@@ -864,12 +864,12 @@ internal struct CppDetectorSettings {
 internal struct FaceStruct {
     [SpecialName]
     public static unsafe void CopyFromFaceStruct(FaceStruct* target, FaceStruct* source) {
-        Module1.aoj(target, source);
+        Module1.FaceStructCopy(target, source);
     }
 
     [SpecialName]
     public static unsafe void ReleaseFaceStruct(FaceStruct* target) {
-        Module1.avu(target);
+        Module1.FaceStructRelease(target);
     }
 }
 
@@ -878,13 +878,13 @@ internal struct FaceStruct {
 internal struct FaceData {
     [SpecialName]
     public static unsafe void CopyFromFaceData(FaceData* target, FaceData* source) {
-        Module1.aod(target, source);
+        Module1.FaceDataCopy(target, source);
     }
 
     [SpecialName]
     public static unsafe void ReleaseFaceData(FaceData* target) {
         // Only the vector at offset 0x34 is released; nothing else in FaceData is torn down here.
-        Module1.aqm((std.StdVectorBase*) ((byte*) target + 0x34), true, 0u);
+        Module1.StringTidy((std.StdVectorBase*) ((byte*) target + 0x34), true, 0u);
     }
 }
 
@@ -895,12 +895,12 @@ internal struct DetectMode {
     public struct InputDataDetect {
         [SpecialName]
         public static unsafe void CopyFromInputData(DetectMode.InputDataDetect* target, DetectMode.InputDataDetect* source) {
-            Module1.aoe(target, source);
+            Module1.InputDataDetectCopy(target, source);
         }
 
         [SpecialName]
         public static unsafe void ReleaseInputData(DetectMode.InputDataDetect* target) {
-            Module1.aok(target);
+            Module1.InputDataDetectRelease(target);
         }
     }
 }

@@ -8,9 +8,9 @@ internal partial class Module1
 	/// words in _Right so the source no longer refers to the storage and its destruction frees
 	/// nothing.
 	/// </summary>
-	internal static unsafe void MoveAssignVector(std.fe* target, std.fe* _Right, std.bo tag)
+	internal static unsafe void MoveAssignVector(std.vector* target, std.vector* _Right, std.bo tag)
 	{
-		bzl((std._Container_base0*)target, (std._Container_base0*)_Right);
+		ContainerSwapAll((std._Container_base0*)target, (std._Container_base0*)_Right);
 		*(int*)target = *(int*)_Right;
 		*(int*)((byte*)target + 4) = *(int*)((byte*)_Right + 4);
 		*(int*)((byte*)target + 8) = *(int*)((byte*)_Right + 8);
@@ -61,14 +61,14 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe cv.eg* InitSize(cv.eg* size, int _width, int _height)
+	internal static unsafe cv.Size* InitSize(cv.Size* size, int _width, int _height)
 	{
 		*(int*)size = _width;
 		*(int*)((byte*)size + 4) = _height;
 		return size;
 	}
 
-	internal static unsafe cv.ca* InitScalar(cv.ca* scalar, double v0)
+	internal static unsafe cv.Scalar* InitScalar(cv.Scalar* scalar, double v0)
 	{
 		*(double*)scalar = v0;
 		*(double*)((byte*)scalar + 24) = 0.0;
@@ -77,7 +77,7 @@ internal partial class Module1
 		return scalar;
 	}
 
-	internal static unsafe cv.ft* InitRect(cv.ft* rect, CvRect* r)
+	internal static unsafe cv.Rect* InitRect(cv.Rect* rect, CvRect* r)
 	{
 		*(int*)rect = *(int*)r;
 		*(int*)((byte*)rect + 4) = *(int*)((byte*)r + 4);
@@ -86,9 +86,9 @@ internal partial class Module1
 		return rect;
 	}
 
-	internal static unsafe void ReleaseObject(cv.hm* obj)
+	internal static unsafe void ReleaseObject(cv.Ptr* obj)
 	{
-		blc(obj);
+		PtrRelease(obj);
 	}
 
 	/// <summary>
@@ -96,7 +96,7 @@ internal partial class Module1
 	/// result holds [pivotFirst, pivotLast), the run equal to the pivot; bytes before it are
 	/// smaller and bytes after it are larger.
 	/// </summary>
-	internal static unsafe std.hr* PartitionByMedianGuess(std.hr* result, byte* _First, byte* _Last, std.bs _Pred)
+	internal static unsafe std.pair_byte_pointers* PartitionByMedianGuess(std.pair_byte_pointers* result, byte* _First, byte* _Last, std.less_byte _Pred)
 	{
 		byte* mid = _First + (_Last - _First) / 2;
 		GuessMedian(_First, mid, _Last - 1, _Pred);
@@ -237,14 +237,14 @@ internal partial class Module1
 		return (byte*)memmove(_Dest, _First, byteCount) + byteCount;
 	}
 
-	internal static unsafe void DestroyMat(std.hn* _Al, cv.Mat* _Ptr)
+	internal static unsafe void DestroyMat(std.allocator_Mat* _Al, cv.Mat* _Ptr)
 	{
-		amt(_Ptr);
+		MatRelease(_Ptr);
 		uint stepPointer = (uint)*(int*)((byte*)_Ptr + 44);
 		// The step buffer is freed only when it is not the inline storage at offset 48.
 		if (stepPointer != (uint)((byte*)_Ptr + 48))
 		{
-			byz(stepPointer);
+			FastFree(stepPointer);
 		}
 	}
 
@@ -253,7 +253,7 @@ internal partial class Module1
 	/// samples gives a better pivot on large ranges. Example: count 80 gives step (81)/8 = 10. The
 	/// result is left at _Mid.
 	/// </summary>
-	internal static unsafe void GuessMedian(byte* _First, byte* _Mid, byte* _Last, std.bs _Pred)
+	internal static unsafe void GuessMedian(byte* _First, byte* _Mid, byte* _Last, std.less_byte _Pred)
 	{
 		int count = (int)(_Last - _First);
 		if (40 < count)
@@ -273,7 +273,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void InsertionSort(byte* _First, byte* _Last, std.bs _Pred, byte* unused)
+	internal static unsafe void InsertionSort(byte* _First, byte* _Last, std.less_byte _Pred, byte* unused)
 	{
 		if (_First == _Last)
 		{
@@ -318,7 +318,7 @@ internal partial class Module1
 		while (next != _Last);
 	}
 
-	internal static unsafe void MedianOfThree(byte* _First, byte* _Mid, byte* _Last, std.bs _Pred)
+	internal static unsafe void MedianOfThree(byte* _First, byte* _Mid, byte* _Last, std.less_byte _Pred)
 	{
 		byte midValue = *_Mid;
 		byte firstValue = *_First;
@@ -347,7 +347,7 @@ internal partial class Module1
 	/// Heap sift over a max-heap of bytes rooted at _First: the hole moves down to a leaf along the
 	/// larger child, then *_Val sifts back up no higher than the starting hole.
 	/// </summary>
-	internal static unsafe void PopHeapHole(byte* _First, int _Hole, int _Bottom, byte* _Val, std.bs _Pred)
+	internal static unsafe void PopHeapHole(byte* _First, int _Hole, int _Bottom, byte* _Val, std.less_byte _Pred)
 	{
 		int top = _Hole;
 		int child = _Hole * 2 + 2;
@@ -396,7 +396,7 @@ internal partial class Module1
 	/// Scale factor that maps the longer side of in_size to bigger_side_size. Example: 800x600 with
 	/// 400 gives 0.5. A 0x0 size divides by zero and yields infinity or NaN.
 	/// </summary>
-	internal static unsafe double GetSizeCoef(cv.eg* in_size, int bigger_side_size)
+	internal static unsafe double GetSizeCoef(cv.Size* in_size, int bigger_side_size)
 	{
 		int* height = (int*)((byte*)in_size + 4);
 		int biggerSide;
@@ -411,14 +411,14 @@ internal partial class Module1
 		return (double)bigger_side_size / (double)biggerSide;
 	}
 
-	internal static unsafe void DestroyStream(std.ht* stream)
+	internal static unsafe void DestroyStream(std.basic_fstream* stream)
 	{
-		std.ht* buffer = (std.ht*)((byte*)stream + 112);
-		bme(buffer);
-		cbf((std.ch*)buffer);
+		std.basic_fstream* buffer = (std.basic_fstream*)((byte*)stream + 112);
+		FstreamDestroy(buffer);
+		IosDestroy((std.basic_ios*)buffer);
 	}
 
-	internal static unsafe void LockFile(std.hu* fileBuffer)
+	internal static unsafe void LockFile(std.basic_filebuf* fileBuffer)
 	{
 		_iobuf* file = *(_iobuf**)((byte*)fileBuffer + 80);
 		if (file != null)
@@ -427,7 +427,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void UnlockFile(std.hu* fileBuffer)
+	internal static unsafe void UnlockFile(std.basic_filebuf* fileBuffer)
 	{
 		_iobuf* file = *(_iobuf**)((byte*)fileBuffer + 80);
 		if (file != null)
@@ -443,13 +443,13 @@ internal partial class Module1
 	/// -1 on failure. A -1 argument returns 0 rather than -1 so that success can be told apart from
 	/// failure.
 	/// </summary>
-	internal static unsafe int PutBackFail(std.hu* fileBuffer, int _Meta)
+	internal static unsafe int PutBackFail(std.basic_filebuf* fileBuffer, int _Meta)
 	{
-		if (cbk((std.cg*)fileBuffer) != null && cbj((std.cg*)fileBuffer) < cbk((std.cg*)fileBuffer))
+		if (StreambufGptr((std.basic_streambuf*)fileBuffer) != null && StreambufEback((std.basic_streambuf*)fileBuffer) < StreambufGptr((std.basic_streambuf*)fileBuffer))
 		{
-			if (-1 == _Meta || (byte)*((sbyte*)cbk((std.cg*)fileBuffer) - 1) == _Meta)
+			if (-1 == _Meta || (byte)*((sbyte*)StreambufGptr((std.basic_streambuf*)fileBuffer) - 1) == _Meta)
 			{
-				cbo((std.cg*)fileBuffer);
+				StreambufGndec((std.basic_streambuf*)fileBuffer);
 				int result;
 				if (_Meta == -1)
 				{
@@ -484,7 +484,7 @@ internal partial class Module1
 			sbyte* putBackSlot = (sbyte*)fileBuffer + 68;
 			// The slot holds only one byte; if the get area already points at it, a second
 			// put-back fails.
-			if ((sbyte*)cbk((std.cg*)fileBuffer) != putBackSlot)
+			if ((sbyte*)StreambufGptr((std.basic_streambuf*)fileBuffer) != putBackSlot)
 			{
 				*putBackSlot = (sbyte)_Meta;
 				SetBack(fileBuffer);
@@ -494,7 +494,7 @@ internal partial class Module1
 		return -1;
 	}
 
-	internal static unsafe std.cg* SetBuffer(std.hu* fileBuffer, sbyte* _Buffer, long _Count)
+	internal static unsafe std.basic_streambuf* SetBuffer(std.basic_filebuf* fileBuffer, sbyte* _Buffer, long _Count)
 	{
 		int mode;
 		_iobuf* file = *(_iobuf**)((byte*)fileBuffer + 80);
@@ -512,54 +512,54 @@ internal partial class Module1
 			}
 			if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
 			{
-				InitFileBuffer(fileBuffer, *(_iobuf**)((byte*)fileBuffer + 80), std.hu._Initfl._Openfl);
-				return (std.cg*)fileBuffer;
+				InitFileBuffer(fileBuffer, *(_iobuf**)((byte*)fileBuffer + 80), std.basic_filebuf._Initfl._Openfl);
+				return (std.basic_streambuf*)fileBuffer;
 			}
 		}
 		return null;
 	}
 
-	internal static unsafe void Imbue(std.hu* fileBuffer, std.locale* _Loc)
+	internal static unsafe void Imbue(std.basic_filebuf* fileBuffer, std.locale* _Loc)
 	{
-		std.cf* converter = bna(_Loc);
-		// When cbd reports that the locale's converter does no conversion, offset 64 is cleared so
+		std.codecvt* converter = UseFacet(_Loc);
+		// When CodecvtAlwaysNoconv reports that the locale's converter does no conversion, offset 64 is cleared so
 		// ungetc can be used directly.
-		if (cbd((std.codecvt_base*)converter))
+		if (CodecvtAlwaysNoconv((std.codecvt_base*)converter))
 		{
 			*(int*)((byte*)fileBuffer + 64) = 0;
 		}
 		else
 		{
 			*(int*)((byte*)fileBuffer + 64) = (int)converter;
-			cbx((std.cg*)fileBuffer);
+			StreambufInit((std.basic_streambuf*)fileBuffer);
 		}
 	}
 
-	internal static unsafe void InitFileBuffer(std.hu* fileBuffer, _iobuf* _File, std.hu._Initfl _Which)
+	internal static unsafe void InitFileBuffer(std.basic_filebuf* fileBuffer, _iobuf* _File, std.basic_filebuf._Initfl _Which)
 	{
-		int opened = _Which == std.hu._Initfl._Openfl ? 1 : 0;
+		int opened = _Which == std.basic_filebuf._Initfl._Openfl ? 1 : 0;
 		*(sbyte*)((byte*)fileBuffer + 76) = (sbyte)opened;
 		*(sbyte*)((byte*)fileBuffer + 69) = 0;
-		cbx((std.cg*)fileBuffer);
+		StreambufInit((std.basic_streambuf*)fileBuffer);
 		if (_File != null)
 		{
 			// The stream buffer's get and put pointers are aliased onto the C FILE's own pointer
 			// and count fields, so both share one buffer.
 			sbyte** basePointer = (sbyte**)((byte*)_File + 8);
 			int* countPointer = (int*)((byte*)_File + 4);
-			cbx((std.cg*)fileBuffer, basePointer, (sbyte**)_File, countPointer, basePointer, (sbyte**)_File, countPointer);
+			StreambufInit((std.basic_streambuf*)fileBuffer, basePointer, (sbyte**)_File, countPointer, basePointer, (sbyte**)_File, countPointer);
 		}
 		*(int*)((byte*)fileBuffer + 80) = (int)_File;
-		*(int*)((byte*)fileBuffer + 72) = abq;
+		*(int*)((byte*)fileBuffer + 72) = initialConversionState;
 		*(int*)((byte*)fileBuffer + 64) = 0;
 	}
 
-	internal static unsafe void ResetBack(std.hu* fileBuffer)
+	internal static unsafe void ResetBack(std.basic_filebuf* fileBuffer)
 	{
-		if ((byte*)cbj((std.cg*)fileBuffer) == (byte*)fileBuffer + 68)
+		if ((byte*)StreambufEback((std.basic_streambuf*)fileBuffer) == (byte*)fileBuffer + 68)
 		{
 			sbyte* savedStart = *(sbyte**)((byte*)fileBuffer + 56);
-			cbw((std.cg*)fileBuffer, savedStart, savedStart, *(sbyte**)((byte*)fileBuffer + 60));
+			StreambufSetg((std.basic_streambuf*)fileBuffer, savedStart, savedStart, *(sbyte**)((byte*)fileBuffer + 60));
 		}
 	}
 
@@ -568,18 +568,18 @@ internal partial class Module1
 	/// ResetBack can restore it; this is skipped when the slot is already active so the saved area
 	/// is not overwritten.
 	/// </summary>
-	internal static unsafe void SetBack(std.hu* fileBuffer)
+	internal static unsafe void SetBack(std.basic_filebuf* fileBuffer)
 	{
 		sbyte* putBackSlot = (sbyte*)fileBuffer + 68;
-		if ((sbyte*)cbj((std.cg*)fileBuffer) != putBackSlot)
+		if ((sbyte*)StreambufEback((std.basic_streambuf*)fileBuffer) != putBackSlot)
 		{
-			*(int*)((byte*)fileBuffer + 56) = (int)cbj((std.cg*)fileBuffer);
-			*(int*)((byte*)fileBuffer + 60) = (int)cbm((std.cg*)fileBuffer);
+			*(int*)((byte*)fileBuffer + 56) = (int)StreambufEback((std.basic_streambuf*)fileBuffer);
+			*(int*)((byte*)fileBuffer + 60) = (int)StreambufEgptr((std.basic_streambuf*)fileBuffer);
 		}
-		cbw((std.cg*)fileBuffer, putBackSlot, putBackSlot, (sbyte*)fileBuffer + 69);
+		StreambufSetg((std.basic_streambuf*)fileBuffer, putBackSlot, putBackSlot, (sbyte*)fileBuffer + 69);
 	}
 
-	internal static unsafe cv.ca* InitScalar(cv.ca* scalar)
+	internal static unsafe cv.Scalar* InitScalar(cv.Scalar* scalar)
 	{
 		*(double*)((byte*)scalar + 24) = 0.0;
 		*(double*)((byte*)scalar + 16) = 0.0;
@@ -613,7 +613,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Steps one element forward. When the position reaches the end pointer at offset 16, the step
-	/// is undone and ccp moves on, so the iterator never holds an out-of-range pointer. A zero
+	/// is undone and MatConstIteratorSeek moves on, so the iterator never holds an out-of-range pointer. A zero
 	/// first word means no matrix, and the iterator is left unchanged.
 	/// </summary>
 	internal static unsafe cv.MatConstIterator* AdvanceIterator(cv.MatConstIterator* iterator)
@@ -627,19 +627,19 @@ internal partial class Module1
 			if ((uint)position >= (uint)*(int*)((byte*)iterator + 16))
 			{
 				*current = position - elementSize;
-				ccp(iterator, 1, true);
+				MatConstIteratorSeek(iterator, 1, true);
 			}
 		}
 		return iterator;
 	}
 
-	internal static unsafe void DestroyTypedMat(cv.hv* mat)
+	internal static unsafe void DestroyTypedMat(cv.Mat_float* mat)
 	{
-		amt((cv.Mat*)mat);
+		MatRelease((cv.Mat*)mat);
 		uint stepPointer = (uint)*(int*)((byte*)mat + 44);
 		if (stepPointer != (uint)((byte*)mat + 48))
 		{
-			byz(stepPointer);
+			FastFree(stepPointer);
 		}
 	}
 
@@ -683,9 +683,9 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe cv.hv* InitFloatMat(cv.hv* mat, int _rows, int _cols)
+	internal static unsafe cv.Mat_float* InitFloatMat(cv.Mat_float* mat, int _rows, int _cols)
 	{
-		amr((cv.Mat*)mat, _rows, _cols, 5);
+		MatConstruct((cv.Mat*)mat, _rows, _cols, 5);
 		return mat;
 	}
 
@@ -718,7 +718,7 @@ internal partial class Module1
 		switch (type - 1)
 		{
 		case 0:
-			cfa((std.bv*)((byte*)target + 24), (std.bv*)((byte*)v + 24));
+			StringAssign((std.basic_string*)((byte*)target + 24), (std.basic_string*)((byte*)v + 24));
 			break;
 		case 1:
 			*(int*)((byte*)target + 4) = *(int*)((byte*)v + 4);
@@ -741,8 +741,8 @@ internal partial class Module1
 			json.Object* targetObject = (json.Object*)((byte*)target + 48);
 			if (sourceObject != targetObject)
 			{
-				asm((std.cp*)targetObject);
-				bqd((std.cp*)targetObject, (std.cp*)sourceObject);
+				MapClear((std.map_string_Value*)targetObject);
+				TreeCopy((std.map_string_Value*)targetObject, (std.map_string_Value*)sourceObject);
 			}
 			break;
 		}
@@ -757,9 +757,9 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool ValueHasKey(json.Value* value, std.bv* key)
+	internal static unsafe bool ValueHasKey(json.Value* value, std.basic_string* key)
 	{
-		return bpj((json.Object*)((byte*)value + 48), key);
+		return ObjectHasKey((json.Object*)((byte*)value + 48), key);
 	}
 
 	internal static unsafe json.Array* InitArray(json.Array* array)
@@ -773,7 +773,7 @@ internal partial class Module1
 	[SpecialName]
 	internal static unsafe json.Array* InitArray(json.Array* target, json.Array* source)
 	{
-		bpy((std.cq*)target, (std.cq*)source);
+		VectorCopyConstruct((std.vector_Value*)target, (std.vector_Value*)source);
 		return target;
 	}
 
@@ -783,10 +783,10 @@ internal partial class Module1
 		{
 			return target;
 		}
-		byd((std._Container_base0*)target);
-		asb((std.cq*)target, *(int*)target, *(int*)((byte*)target + 4));
+		ContainerOrphanAll((std._Container_base0*)target);
+		VectorDestroy((std.vector_Value*)target, *(int*)target, *(int*)((byte*)target + 4));
 		*(int*)((byte*)target + 4) = *(int*)target;
-		bpz((std.cq*)target, (std.cq*)source);
+		VectorAssign((std.vector_Value*)target, (std.vector_Value*)source);
 		return target;
 	}
 
@@ -800,7 +800,7 @@ internal partial class Module1
 
 	internal static unsafe void ArrayPush(json.Array* array, json.Value* v)
 	{
-		PushBackValue((std.cq*)array, v);
+		PushBackValue((std.vector_Value*)array, v);
 	}
 
 	internal static unsafe uint ArraySize(json.Array* array)
@@ -812,7 +812,7 @@ internal partial class Module1
 	{
 		*(int*)obj = 0;
 		*(int*)((byte*)obj + 4) = 0;
-		*(int*)obj = bra((std.dl*)obj);
+		*(int*)obj = TreeBuyHeadNode((std._Tree_val*)obj);
 		return obj;
 	}
 
@@ -822,12 +822,12 @@ internal partial class Module1
 		{
 			return target;
 		}
-		asm((std.cp*)target);
-		bqd((std.cp*)target, (std.cp*)obj);
+		MapClear((std.map_string_Value*)target);
+		TreeCopy((std.map_string_Value*)target, (std.map_string_Value*)obj);
 		return target;
 	}
 
-	internal static unsafe int FirstMissingKey(json.Object* obj, std.cd* keys)
+	internal static unsafe int FirstMissingKey(json.Object* obj, std.vector_string* keys)
 	{
 		uint index = 0u;
 		int keysBegin = *(int*)keys;
@@ -836,8 +836,8 @@ internal partial class Module1
 			int offset = 0;
 			do
 			{
-				std.bv* key = (std.bv*)(offset + keysBegin);
-				if (!bpj(obj, key))
+				std.basic_string* key = (std.basic_string*)(offset + keysBegin);
+				if (!ObjectHasKey(obj, key))
 				{
 					return (int)index;
 				}
@@ -853,15 +853,15 @@ internal partial class Module1
 		return -1;
 	}
 
-	internal static unsafe std.cb* InitMap(std.cb* map)
+	internal static unsafe std.map* InitMap(std.map* map)
 	{
 		*(int*)map = 0;
 		*(int*)((byte*)map + 4) = 0;
-		*(int*)map = bra((std.dl*)map);
+		*(int*)map = TreeBuyHeadNode((std._Tree_val*)map);
 		return map;
 	}
 
-	internal static unsafe void PushBackValue(std.cq* vector, json.Value* _Val)
+	internal static unsafe void PushBackValue(std.vector_Value* vector, json.Value* _Val)
 	{
 		uint last = (uint)*(int*)((byte*)vector + 4);
 		// When _Val points inside this vector, its index is recorded before a possible regrowth
@@ -872,7 +872,7 @@ internal partial class Module1
 			int index = ((int)_Val - *(int*)vector) / 72;
 			if ((int)last == *(int*)((byte*)vector + 8))
 			{
-				bqf(vector, 1u);
+				VectorReserve(vector, 1u);
 			}
 			json.Value* element = (json.Value*)(index * 72 + *(int*)vector);
 			json.Value* slot = *(json.Value**)((byte*)vector + 4);
@@ -880,7 +880,7 @@ internal partial class Module1
 			{
 				if (slot != null)
 				{
-					auj(slot, element);
+					ValueCopyConstruct(slot, element);
 				}
 			}
 			catch
@@ -894,14 +894,14 @@ internal partial class Module1
 		{
 			if ((int)last == *(int*)((byte*)vector + 8))
 			{
-				bqf(vector, 1u);
+				VectorReserve(vector, 1u);
 			}
 			json.Value* slot = *(json.Value**)((byte*)vector + 4);
 			try
 			{
 				if (slot != null)
 				{
-					auj(slot, _Val);
+					ValueCopyConstruct(slot, _Val);
 				}
 			}
 			catch
@@ -913,14 +913,14 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void ClearValues(std.cq* vector)
+	internal static unsafe void ClearValues(std.vector_Value* vector)
 	{
-		byd((std._Container_base0*)vector);
-		asb(vector, *(int*)vector, *(int*)((byte*)vector + 4));
+		ContainerOrphanAll((std._Container_base0*)vector);
+		VectorDestroy(vector, *(int*)vector, *(int*)((byte*)vector + 4));
 		*(int*)((byte*)vector + 4) = *(int*)vector;
 	}
 
-	internal static unsafe std.bt* InitValueIterator(std.bt* iterator, json.Value* _Parg, std._Container_base0* _Pvector)
+	internal static unsafe std.vector_Value_iterator* InitValueIterator(std.vector_Value_iterator* iterator, json.Value* _Parg, std._Container_base0* _Pvector)
 	{
 		*(int*)iterator = (int)_Parg;
 		return iterator;
@@ -941,26 +941,26 @@ internal partial class Module1
 
 	internal static unsafe void OrphanIterators(std.ik* container)
 	{
-		ccs((std._Container_base12*)container);
+		ContainerOrphanAll((std._Container_base12*)container);
 	}
 
 	internal static unsafe void FreeContainerProxy(std.ii* container)
 	{
-		cct((std._Container_base12*)container);
+		ContainerFreeProxy((std._Container_base12*)container);
 		delete(*(int*)container);
 		*(int*)container = 0;
 	}
 
-	internal static unsafe std.dc* InitTree(std.dc* tree, std.ih* _Al)
+	internal static unsafe std._Tree* InitTree(std._Tree* tree, std.ih* _Al)
 	{
 		*(int*)tree = 0;
 		*(int*)((byte*)tree + 4) = 0;
-		*(int*)tree = bra((std.dl*)tree);
+		*(int*)tree = TreeBuyHeadNode((std._Tree_val*)tree);
 		return tree;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool StringLess(std.bv* _Left, std.bv* _Right)
+	internal static unsafe bool StringLess(std.basic_string* _Left, std.basic_string* _Right)
 	{
 		uint rightSize = (uint)*(int*)((byte*)_Right + 16);
 		sbyte* rightData;
@@ -974,41 +974,41 @@ internal partial class Module1
 		{
 			rightData = (sbyte*)_Right;
 		}
-		return bau(_Left, 0u, (uint)*(int*)((byte*)_Left + 16), rightData, rightSize) < 0;
+		return StringCompare(_Left, 0u, (uint)*(int*)((byte*)_Left + 16), rightData, rightSize) < 0;
 	}
 
-	internal static unsafe std.ds* AllocateNodes(uint _Count, std.ds* tag)
+	internal static unsafe std._Tree_node* AllocateNodes(uint _Count, std._Tree_node* tag)
 	{
 		void* memory = null;
 		if (_Count != 0)
 		{
 			// 38347922 * 112 still fits in 32 bits; larger counts would overflow the byte size, so
-			// they are reported through byr instead.
+			// they are reported through ThrowBadAlloc instead.
 			if (38347922u < _Count)
 			{
-				byr();
+				ThrowBadAlloc();
 				return null;
 			}
 			memory = @new(_Count * 112u);
 			if (memory == null)
 			{
-				byr();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
-		return (std.ds*)memory;
+		return (std._Tree_node*)memory;
 	}
 
-	internal static unsafe json.Value* CopyValues(json.Value* _First, json.Value* _Last, json.Value* _Dest, std.dt* _Al)
+	internal static unsafe json.Value* CopyValues(json.Value* _First, json.Value* _Last, json.Value* _Dest, std.allocator_Value* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag category = default(std._Nonscalar_ptr_iterator_tag);
-		return brr(_First, _Last, _Dest, _Al, category);
+		return UninitializedCopy(_First, _Last, _Dest, _Al, category);
 	}
 
-	internal static unsafe json.Value* MoveValues(json.Value* _First, json.Value* _Last, json.Value* _Dest, std.dt* _Al)
+	internal static unsafe json.Value* MoveValues(json.Value* _First, json.Value* _Last, json.Value* _Dest, std.allocator_Value* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag category = default(std._Nonscalar_ptr_iterator_tag);
-		return brr(_First, _Last, _Dest, _Al, category);
+		return UninitializedCopy(_First, _Last, _Dest, _Al, category);
 	}
 
 	internal static unsafe json.StackDepthType** CopyStackDepthPointers(json.StackDepthType** _First, json.StackDepthType** _Last, json.StackDepthType** _Dest, std.im* tag, std._Scalar_ptr_iterator_tag category)
