@@ -16,8 +16,6 @@ namespace LannoLia.DraraZo.Common.Presentation
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class Preferences : UserControl, IPreferencesView
     {
-        private static Action fb;
-
         private UIElement _parent;
 
         private static Action EmptyDelegate = () => { };
