@@ -92,7 +92,7 @@ namespace LannoLia.DraraZo.ZZTools
                     Name = tagName,
                     Description = "NormalTag Tag",
                     Specification = tagName,
-                    Destination = 1,
+                    Destination = (int)DestinationType.TagT,
                     PreviewImage = BitmapToByteArray(TagsResource.IconNewTag)
                 };
                 if (_entityService.AddTag(tag_add))
@@ -396,7 +396,7 @@ namespace LannoLia.DraraZo.ZZTools
                     Name = "Travel",
                     Description = TagsResource.Travel,
                     Specification = "Travel",
-                    Destination = 1,
+                    Destination = (int)DestinationType.TagT,
                     IsMultiLanguage = true,
                     PreviewImage = BitmapToByteArray(TagsResource.IconTravel)
                 };
@@ -426,7 +426,7 @@ namespace LannoLia.DraraZo.ZZTools
                     Name = "Documents",
                     Description = TagsResource.Documents,
                     Specification = "Documents",
-                    Destination = 1,
+                    Destination = (int)DestinationType.TagT,
                     IsMultiLanguage = true,
                     PreviewImage = BitmapToByteArray(TagsResource.IconDocument)
                 };
@@ -456,7 +456,7 @@ namespace LannoLia.DraraZo.ZZTools
                     Name = "Pets",
                     Description = TagsResource.Pets,
                     Specification = "Pets",
-                    Destination = 1,
+                    Destination = (int)DestinationType.TagT,
                     IsMultiLanguage = true,
                     PreviewImage = BitmapToByteArray(TagsResource.IconCat)
                 };

@@ -574,8 +574,7 @@ namespace LannoLia.DraraZo.ZZTools.Common
       {
         try
         {
-          string dos = di.Key.ToString();
-          switch (dos)
+          switch (di.Key)
           {
             case "ImageWidth":
               media.Exif_MediaResolution_X = Convert.ToInt32(di.Value);
@@ -586,8 +585,7 @@ namespace LannoLia.DraraZo.ZZTools.Common
             case "CreateDate":
               try
               {
-                string tmp = string.Empty;
-                tmp = di.Value;
+                string tmp = di.Value;
                 // EXIF dates are "yyyy:MM:dd HH:mm:ss", exactly 19 characters, so any suffix is
                 // trimmed; shorter values are ignored and the file creation time is kept.
                 if (tmp.Length > 19)

@@ -118,8 +118,7 @@ namespace LannoLia.DraraZo.ZZTools.Core
         private int hardCounterMaximumDelta = 5;
         private int hardNeedOverload;
 
-        private Timer pTimer;
-        private Timer pTimerAdd;
+        private Timer performanceTimer;
 
         private volatile bool _loadHard = false;
         private volatile bool _loadCPU = false;
@@ -133,7 +132,6 @@ namespace LannoLia.DraraZo.ZZTools.Core
         /// </summary>
         private bool _changePool;
 
-        private volatile int indexlock;
         #endregion
         #endregion
         #region constructors
@@ -791,7 +789,7 @@ namespace LannoLia.DraraZo.ZZTools.Core
                 TimerCallback timerDelegate = new TimerCallback(PerformanceTimerTick);
                 // The first tick comes after 10 s, then one tick per second. "% Processor Time"
                 // needs an earlier NextValue call before its reading is meaningful.
-                pTimer = new Timer(timerDelegate, null, TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(1));
+                performanceTimer = new Timer(timerDelegate, null, TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(1));
                 Program.WriteLog("InitPerformanceTimer Complected");
             }
             catch (Exception)

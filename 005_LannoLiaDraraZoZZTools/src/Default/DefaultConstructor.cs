@@ -228,7 +228,7 @@ namespace LannoLia.DraraZo.ZZTools.Default
                                       Name = "Duplicates",
                                       Description = TagsResource.Duplicates,
                                       Specification = "Duplicates",
-                                      Destination = 1,
+                                      Destination = (int)DestinationType.TagT,
                                       IsMultiLanguage = true,
                                       IsSearchOnly = true,
                                       PreviewImage = BitmapToByteArray(TagsResource.IconDuplicates)
@@ -488,7 +488,7 @@ namespace LannoLia.DraraZo.ZZTools.Default
           Name = "Family",
           Description = TagsResource.Family,
           Specification = "Family",
-          Destination = 1,
+          Destination = (int)DestinationType.TagT,
           IsMultiLanguage = true,
           PreviewImage = BitmapToByteArray(TagsResource.IconFamily)
         };

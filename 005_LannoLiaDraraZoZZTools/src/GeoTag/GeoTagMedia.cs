@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Drawing.Imaging;
+using LannoLia.DraraZo.Applications.Common;
 using LannoLia.DraraZo.Applications.Common.ItemElement;
 using LannoLia.DraraZo.Applications.Common.ZZTools;
 using LannoLia.DraraZo.Applications.Resources.Tags;
@@ -62,7 +63,7 @@ namespace LannoLia.DraraZo.ZZTools.GeoTag
                     Specification = tagName,
                     Latitude = lat,
                     Longitude = lng,
-                    Destination = 3,
+                    Destination = (int)DestinationType.Map,
                     PreviewImage = preview1
                 };
                 if (_entityService.AddTag(tagNew))
