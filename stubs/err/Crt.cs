@@ -1,4 +1,4 @@
-// Stand-in: the C runtime functions the decompiled err module calls. The memory functions work on
+// Stand-in: the C runtime functions the err module calls. The memory functions work on
 // unmanaged memory for real; the FILE functions call the C library of the machine; EncodePointer
 // and DecodePointer obscure a pointer with a per-process cookie as the Windows ones do.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in: the native MSVC STL, OpenCV 2.x, SuperEasyJSON, libsvm and detector functions that the
-// decompiled err module calls. Their native code is not part of this build and no served package
+// err module calls. Their native code is not part of this build and no served package
 // provides it for these layouts: the container bookkeeping that has nothing to do in this build
 // (_Container_base0) does nothing, the rest reports that the native library is not available.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in: the MSVC runtime, MSVC STL, OpenCV 2.x, SuperEasyJSON and C++/CLI start-up types that
-// the decompiled err module names. The native originals are not available; each type here is an
+// the err module names. The native originals are not available; each type here is an
 // opaque value type (or, for the start-up, a small managed class) so that the module compiles.
 using System;
 using System.Runtime.CompilerServices;
