@@ -185,10 +185,9 @@ namespace LannoLia.DraraZo.Presentation.GeoMap
                 // country takes only its first match across all results.
                 foreach (GeocodingResult result in geocode.Results)
                 {
-                    var results = result.Types;
                     // Once the neighborhood has been found, the else branch breaks out at once for
                     // every later result.
-                    foreach (AddressType type in results)
+                    foreach (AddressType type in result.Types)
                     {
                         if (firstNeighborhoodForDesene)
                         {
@@ -205,12 +204,11 @@ namespace LannoLia.DraraZo.Presentation.GeoMap
                         }
                         else break;
                     }
-                    var results2 = result.Types;
-                    foreach (AddressType type2 in results2)
+                    foreach (AddressType type in result.Types)
                     {
                         if (firstLocalityForDesene)
                         {
-                            if (type2 == AddressType.Locality)
+                            if (type == AddressType.Locality)
                             {
                                 // Kept as a fallback search text for when no neighborhood appears
                                 // in any result.
@@ -221,8 +219,7 @@ namespace LannoLia.DraraZo.Presentation.GeoMap
                         }
                         else break;
                     }
-                    var results3 = result.Types;
-                    foreach (AddressType type in results3)
+                    foreach (AddressType type in result.Types)
                     {
                         if (firstCountryForDesene)
                         {

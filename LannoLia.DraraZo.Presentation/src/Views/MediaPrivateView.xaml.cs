@@ -158,25 +158,25 @@ namespace LannoLia.DraraZo.Presentation.Views
             bool IsVisibleElementsStarted = false;
             bool IsEndStarted = false;
 
-            int index2 = 0;
+            int itemsAfterRun = 0;
             int firstVisibleIndex = -1;
             int lastVisibleIndex = -1;
 
-            int index3 = startInsex;
-            while (MediaListBox.Items.Count > index3)
+            int index = startInsex;
+            while (MediaListBox.Items.Count > index)
             {
                 // Stop if a newer ShowVisibleItems call has begun, so its result is the only one
                 // reported.
                 if (_indexCancel != count) return;
 
-                ((MediaItemViewModel)MediaListBox.Items[index3]).IsVisible = true;
+                ((MediaItemViewModel)MediaListBox.Items[index]).IsVisible = true;
                 FrameworkElement presenter = null;
 
                 // This looks up the container by item first. If none is found, it falls back to the
                 // item's index.
-                presenter = MediaListBox.ItemContainerGenerator.ContainerFromItem(MediaListBox.Items[index3] as MediaItemViewModel) as FrameworkElement;
+                presenter = MediaListBox.ItemContainerGenerator.ContainerFromItem(MediaListBox.Items[index] as MediaItemViewModel) as FrameworkElement;
                 if (presenter == null)
-                    presenter = MediaListBox.ItemContainerGenerator.ContainerFromIndex(index3) as FrameworkElement;
+                    presenter = MediaListBox.ItemContainerGenerator.ContainerFromIndex(index) as FrameworkElement;
 
                 // Visibility is tracked as a single run. The first visible item opens the run, and
                 // the first non-visible item after it closes the run.
@@ -184,33 +184,33 @@ namespace LannoLia.DraraZo.Presentation.Views
                 {
                     if (IsVisibleElementsStarted == false)
                     {
-                        firstVisibleIndex = MediaListBox.Items.IndexOf(MediaListBox.Items[index3] as MediaItemViewModel);
+                        firstVisibleIndex = MediaListBox.Items.IndexOf(MediaListBox.Items[index] as MediaItemViewModel);
                     }
                     IsVisibleElementsStarted = true;
                 }
                 else if (IsVisibleElementsStarted == true)
                 {
                     IsEndStarted = true;
-                    lastVisibleIndex = MediaListBox.Items.IndexOf(MediaListBox.Items[index3] as MediaItemViewModel);
+                    lastVisibleIndex = MediaListBox.Items.IndexOf(MediaListBox.Items[index] as MediaItemViewModel);
                 }
 
                 if (IsVisibleElementsStarted == true)
                 {
-                    lastVisibleIndex = MediaListBox.Items.IndexOf(MediaListBox.Items[index3] as MediaItemViewModel);
+                    lastVisibleIndex = MediaListBox.Items.IndexOf(MediaListBox.Items[index] as MediaItemViewModel);
 
                     if (IsEndStarted == true)
                     {
                         // After the run closes, up to five more items are scanned before stopping.
                         // Each of them moves lastVisibleIndex further on, so the reported range
                         // extends past the visible run.
-                        if ((index2 = index2 + 1) > 5)
+                        if ((itemsAfterRun = itemsAfterRun + 1) > 5)
                         {
                             break;
                         }
                     }
                 }
 
-                index3++;
+                index++;
             }
 
             Dispatcher.Invoke(new Action(() =>
@@ -276,9 +276,9 @@ namespace LannoLia.DraraZo.Presentation.Views
                     GeneralTransform childTransform = child.TransformToAncestor(scrollViewer);
                     Rect rectangle = childTransform.TransformBounds(new Rect(new Point(0, 0), child.RenderSize));
 
-                    Rect result1 = new Rect(new Point(0, 0), scrollViewer.RenderSize);
+                    Rect viewport = new Rect(new Point(0, 0), scrollViewer.RenderSize);
 
-                    result = result1.IntersectsWith(rectangle);
+                    result = viewport.IntersectsWith(rectangle);
                 }
                 catch (Exception)
                 {
@@ -298,13 +298,13 @@ namespace LannoLia.DraraZo.Presentation.Views
         protected bool IsFullyVisible(FrameworkElement child, FrameworkElement scrollViewer)
         {
             var indexCancel = _indexCancel;
-            var are2 = new AutoResetEvent(true);
+            var are = new AutoResetEvent(true);
             bool result = false;
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
             {
                 if (_indexCancel != indexCancel)
                 {
-                    are2.Set();
+                    are.Set();
                     return;
                 }
 
@@ -318,19 +318,19 @@ namespace LannoLia.DraraZo.Presentation.Views
                     GeneralTransform childTransform = child.TransformToAncestor(scrollViewer);
                     Rect rectangle = childTransform.TransformBounds(new Rect(new Point(0, 0), child.RenderSize));
 
-                    Rect result1 = new Rect(new Point(0, 0), scrollViewer.RenderSize);
-                    result = result1.Contains(rectangle);
+                    Rect viewport = new Rect(new Point(0, 0), scrollViewer.RenderSize);
+                    result = viewport.Contains(rectangle);
                 }
                 catch (Exception)
                 {
                 }
                 finally
                 {
-                    are2.Set();
+                    are.Set();
                 }
             }));
-            are2.WaitOne();
-            are2.Dispose();
+            are.WaitOne();
+            are.Dispose();
             return result;
         }
 

@@ -275,8 +275,8 @@ namespace LannoLia.DraraZo.Presentation.Views
                             // The element's bounds are mapped into the scroll viewer's
                             // coordinates. Any overlap with the viewport counts as visible.
                             Rect rectangle = childTransform.TransformBounds(new Rect(new Point(0, 0), child.RenderSize));
-                            Rect result2 = new Rect(new Point(0, 0), scrollViewer.RenderSize);
-                            result = result2.IntersectsWith(rectangle);
+                            Rect viewport = new Rect(new Point(0, 0), scrollViewer.RenderSize);
+                            result = viewport.IntersectsWith(rectangle);
                         }
                         catch (Exception e)
                         {
@@ -324,10 +324,10 @@ namespace LannoLia.DraraZo.Presentation.Views
                         {
                             GeneralTransform childTransform = child.TransformToAncestor(scrollViewer);
                             Rect rectangle = childTransform.TransformBounds(new Rect(new Point(0, 0), child.RenderSize));
-                            Rect result2 = new Rect(new Point(0, 0), scrollViewer.RenderSize);
+                            Rect viewport = new Rect(new Point(0, 0), scrollViewer.RenderSize);
                             // Contains requires the element's whole rectangle to lie inside the
                             // viewport, so an item cut off at any edge returns false.
-                            result = result2.Contains(rectangle);
+                            result = viewport.Contains(rectangle);
                         }
                         catch (Exception e)
                         {
