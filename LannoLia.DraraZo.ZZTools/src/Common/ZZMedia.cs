@@ -734,8 +734,8 @@ namespace LannoLia.DraraZo.ZZTools.Common
 
       if (split.Length == 2)
       {
-        string value2 = split[1].ToLower().TrimStart(' ').TrimEnd(' ');
-        switch (value2)
+        string hemisphere = split[1].ToLower().TrimStart(' ').TrimEnd(' ');
+        switch (hemisphere)
         {
           case "w":
             wens = WENS.West;
