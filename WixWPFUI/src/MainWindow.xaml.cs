@@ -48,7 +48,7 @@ namespace WixWPFUI
 
             // FinishState starts as the install-complete screen, so progress reaching its end
             // before any plan shows that screen.
-            _finishSatate = Install.TheInstallationIsComplete;
+            _finishState = Install.TheInstallationIsComplete;
             // set the DataContext
             this.InstallData = new InstallerInfo();
            
@@ -947,13 +947,13 @@ namespace WixWPFUI
         }
 
         public Result _wixResult;
-        private Install _finishSatate;
+        private Install _finishState;
         private bool _isError;
 
         public Install FinishState
         {
-            get { return _finishSatate; }
-            set { _finishSatate = value; }
+            get { return _finishState; }
+            set { _finishState = value; }
         }
         
 
@@ -1167,12 +1167,12 @@ namespace WixWPFUI
         {
             try
             {
-                string zzImagesConversionPath = GetApplicationPath("App Path");
-                if (!string.IsNullOrWhiteSpace(zzImagesConversionPath))
+                string applicationPath = GetApplicationPath("App Path");
+                if (!string.IsNullOrWhiteSpace(applicationPath))
                 {
-                    if (System.IO.File.Exists(zzImagesConversionPath))
+                    if (System.IO.File.Exists(applicationPath))
                     { 
-                        Process proc = Process.Start(zzImagesConversionPath);
+                        Process.Start(applicationPath);
                         return;
 
                     }
