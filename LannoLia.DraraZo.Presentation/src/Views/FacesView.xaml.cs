@@ -26,8 +26,8 @@ namespace LannoLia.DraraZo.Presentation.Views
             get { return DataContext as FacesViewModel; }
         }
 
-        private bool _whois = false;
-        private bool _faceis = false;
+        private bool _isWhoIsItListVisible = false;
+        private bool _isFaceAllListVisible = false;
 
         public FacesView()
         {
@@ -213,16 +213,16 @@ namespace LannoLia.DraraZo.Presentation.Views
 
             if (name == "WhoIsItList")
             {
-                _whois = (bool) e.NewValue;
+                _isWhoIsItListVisible = (bool) e.NewValue;
             }
 
             if (name == "FaceAllList")
             {
-                _faceis = (bool)e.NewValue;
+                _isFaceAllListVisible = (bool)e.NewValue;
             }
 
             // The non-short-circuit & is harmless here, because both operands are plain bools.
-            if ((!_whois) & (!_faceis))
+            if ((!_isWhoIsItListVisible) & (!_isFaceAllListVisible))
             {
                 EmptyPage.Visibility = Visibility.Visible;
             }

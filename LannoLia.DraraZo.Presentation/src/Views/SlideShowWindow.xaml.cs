@@ -34,7 +34,7 @@ public partial class SlideShowWindow : ISlideShowView
     /// </summary>
     public void PlaySlideShow()
     {
-        if (this._flag)
+        if (this._isStarted)
         {
             var hideFirstPicture = new DoubleAnimation(1.0, 0.0, new Duration(TimeSpan.FromSeconds(1.5)));
             // A null animation removes the one still running on Opacity before the next starts.
@@ -47,12 +47,12 @@ public partial class SlideShowWindow : ISlideShowView
         FirstPicture.BeginAnimation(OpacityProperty, null);
         FirstPicture.BeginAnimation(OpacityProperty, showSecondPicture);
 
-        if (!this._flag)
+        if (!this._isStarted)
         {
             MainGrid.BeginAnimation(OpacityProperty, null);
             MainGrid.BeginAnimation(OpacityProperty, showSecondPicture);
         }
-        this._flag = true;
+        this._isStarted = true;
     }
 
     private void Picture_MouseMove(object sender, MouseEventArgs e)
@@ -96,7 +96,7 @@ public partial class SlideShowWindow : ISlideShowView
 
     #endregion
 
-    private bool _flag;
+    private bool _isStarted;
     private void MainGrid_OnLoaded(object sender, RoutedEventArgs e)
     {
         // ViewModel is only usable once this has run; _viewModel stays null until the grid loads.
@@ -104,9 +104,9 @@ public partial class SlideShowWindow : ISlideShowView
         this.ViewModel.StartSlideShow += (o, args) => PlaySlideShow();
         this.ViewModel.ResetSlideShow += (o, args) =>
         {
-            // Clearing _flag makes the next play take the first-show path, fading the grid in
+            // Clearing _isStarted makes the next play take the first-show path, fading the grid in
             // again.
-            this._flag = false;
+            this._isStarted = false;
             PlaySlideShow();
         };
         
