@@ -1974,7 +1974,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
                     // Takes a new generation number. If another refresh bumps the counter before
                     // the loop below finishes, this call still sends the reset, but not its own
                     // per-tag states.
-                    int numberMathIsActive = GetChangeMediaAlbumTag();
+                    int generation = GetChangeMediaAlbumTag();
 
                     if (countMedia > 0)
                     {
@@ -2007,7 +2007,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
                         // would clear them.
                         ZZEvent.Instance.SendTagState(Guid.NewGuid(),
                             new StateTagControl(-1, StateControls.СertainlyNonactive, false, tagL));
-                        if (numberMathIsActive == _changeMediaAlbumTag)
+                        if (generation == _changeMediaAlbumTag)
                         {
                             foreach (StateTagControl statePerson in stateTagControls)
                             {
@@ -2077,7 +2077,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
                 {
                     List<int> tagL = new List<int>();
 
-                    int numberMathIsActive = GetChangeFace();
+                    int generation = GetChangeFace();
 
                     tagL = faceItem.GroupBy(a => a).Select(x => x.First()).ToList();
 
@@ -2085,11 +2085,11 @@ namespace LannoLia.DraraZo.ZZTools.Services
 
                     // The face generation is checked before the scan, before each face and before
                     // the send. A newer refresh makes this one return without calling the client.
-                    if (numberMathIsActive == _changeFace)
+                    if (generation == _changeFace)
                     {
                         foreach (var faceId in tagL)
                         {
-                            if (numberMathIsActive == _changeFace)
+                            if (generation == _changeFace)
                             {
                                 FaceItemElement face;
                                 lock (FaceItemElements)
@@ -2107,7 +2107,7 @@ namespace LannoLia.DraraZo.ZZTools.Services
                             }
                             else { return; }
                         }
-                        if (numberMathIsActive == _changeFace)
+                        if (generation == _changeFace)
                         {
                             _notificationZzToolsCallback.FaceCollectionToClient(idTransaction, faceItemElements);
                         }
