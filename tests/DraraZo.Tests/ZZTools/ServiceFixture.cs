@@ -56,6 +56,7 @@ namespace DraraZo.Tests.ZZTools
                 channel => channel.InitializeChannel());
             // The tests load the machine; the scan must not pause for it.
             Client.SetScanLoadPerformance(LoadPerformance.NoPause);
+            Folders(Client, Callback);
             Client.ApplicationOn();
             Callback.Wait("SendTagItemElementCollectionToClient", args => ((List<TagItemElement>)args[2]).Any(tag => tag.Name == "Family"));
         }
@@ -141,10 +142,7 @@ namespace DraraZo.Tests.ZZTools
             AlbumItemElement album = null;
             WaitUntil(() =>
             {
-                Guid id = Guid.NewGuid();
-                client.GetAlbumCollection(id, SmartAlbumType.Folder);
-                var albums = (List<AlbumItemElement>)callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == id)[1];
-                album = albums.FirstOrDefault(item => item.Path == directory);
+                album = Folders(client, callback).FirstOrDefault(item => item.Path == directory);
                 return album != null && Media(client, callback, album.AlbumId).Count == pictures;
             }, "The pictures of " + directory + " did not reach the catalogue.");
             return album;
@@ -187,6 +185,18 @@ namespace DraraZo.Tests.ZZTools
         public List<MediaItemElement> Media(int albumId)
         {
             return Media(Client, Callback, albumId);
+        }
+
+        /// <summary>
+        /// The folder albums. Asked before the load, it also opens the service's callback channel
+        /// with a single call: under Mono the channel opens at its first call back, and the load's
+        /// concurrent calls would race to open it.
+        /// </summary>
+        public static List<AlbumItemElement> Folders(IZZToolsService client, RecordingCallback callback)
+        {
+            Guid id = Guid.NewGuid();
+            client.GetAlbumCollection(id, SmartAlbumType.Folder);
+            return (List<AlbumItemElement>)callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == id)[1];
         }
 
         public static List<MediaItemElement> Media(IZZToolsService client, RecordingCallback callback, int albumId)

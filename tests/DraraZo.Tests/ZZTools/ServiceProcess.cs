@@ -68,11 +68,7 @@ namespace DraraZo.Tests.ZZTools
             IZZToolsService client = ServiceFixture.Connect(() => new DuplexChannelFactory<IZZToolsService>(new InstanceContext(callback), ZZToolsClient.Binding(), Address).CreateChannel(),
                 channel => channel.InitializeChannel());
             client.SetScanLoadPerformance(LoadPerformance.NoPause);
-            // Under Mono the service opens its callback channel at the first call back; one answer
-            // before the load keeps the load's concurrent calls from racing to open it.
-            Guid id = Guid.NewGuid();
-            client.GetAlbumCollection(id, SmartAlbumType.Folder);
-            callback.Wait("AlbumCollectionToClient", args => (Guid)args[0] == id);
+            ServiceFixture.Folders(client, callback);
             client.ApplicationOn();
             return client;
         }
